@@ -1,0 +1,67 @@
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
+using GalaSoft.MvvmLight.Threading;
+using System;
+using System.ServiceModel;
+
+namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
+{
+    /// <summary>
+    /// Wraps the End half of an asynchronous service call so the busy flag is cleared on the UI
+    /// thread however the call finishes.
+    /// </summary>
+    public static class FailSafe
+    {
+        public static void Query(Action<IAsyncResult> call, IAsyncResult proxy, IBusy subject)
+        {
+            try
+            {
+                call(proxy);
+            }
+            catch (Exception e)
+            {
+                // Only ProtocolException and CDSException propagate; any other exception is
+                // swallowed, leaving the caller with no result.
+                if (e is ProtocolException)
+                {
+                    throw new CDSException(1032);
+                }
+                else if (e is CDSException)
+                {
+                    throw;
+                }
+            }
+            finally
+            {
+                // Queued to the dispatcher because the End call may complete on a worker thread.
+                DispatcherHelper.InvokeAsync(() => subject.IsBusy = false);
+            }
+        }
+
+        public static T Query<T>(Func<IAsyncResult, T> call, IAsyncResult proxy, IBusy subject)
+        {
+            try
+            {
+                return call(proxy);
+            }
+            catch (Exception e)
+            {
+                if (e is ProtocolException)
+                {
+                    throw new CDSException(1032);
+                }
+                else if (e is CDSException)
+                {
+                    throw;
+                }
+            }
+            finally
+            {
+                DispatcherHelper.InvokeAsync(() => subject.IsBusy = false);
+            }
+
+            // Reached only when a non-CDS, non-protocol exception was swallowed, so callers get
+            // default(T).
+            return default(T);
+        }
+    }
+}

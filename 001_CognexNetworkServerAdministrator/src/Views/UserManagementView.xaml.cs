@@ -1,0 +1,50 @@
+using System.Windows.Controls;
+using System.Windows.Navigation;
+
+using Cognex.NetworkServer.Administrator.Client.ViewModels;
+
+namespace Cognex.NetworkServer.Administrator.Client.Views
+{
+    /// <summary>
+    /// Main view of the User manager page.
+    /// </summary>
+    public partial class UserManagementView : Page
+    {
+        /// <summary>
+        /// Constructs the object.
+        /// </summary>
+        public UserManagementView()
+        {
+            InitializeComponent();
+
+            // All instances of this page share one view model, so state persists across visits.
+            DataContext = UserManagementViewModel.Instance;
+        }
+
+        #region model events
+
+        /// <summary>
+        /// Called when this page is navigated to.
+        /// </summary>
+        /// <param name="e">Navigation data</param>
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Called before this page is navigated away from
+        /// (because the user clicked on a link)
+        /// </summary>
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+
+            // UserList is disposed whenever the page is left. A new page instance is therefore
+            // needed for each visit, or the disposed control would be reused.
+            UserList.Dispose();
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,68 @@
+using Cognex.CNSM.Service.Models;
+using Cognex.CNSM.Service.Repos;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Cognex.CNSM.Service.Controllers
+{
+    [Route("api/[controller]")]
+    [Authorize]
+    [ApiController]
+    public class UsersController : ControllerBase
+    {
+        private IUserRepo mUserRepo { get; set; }
+
+        public UsersController(IUserRepo userRepo)
+        {
+            mUserRepo = userRepo;
+        }
+
+        [HttpGet]
+        public async Task<IEnumerable<User>> GetUsers()
+        {
+            var users = await mUserRepo.GetUsers(); 
+
+            return users; 
+        }
+
+        [HttpPost()]
+        public async Task<IEnumerable<User>> CreateUsers([FromBody] List<User> users)
+        {
+            await mUserRepo.CreateOrUpdateUsers(users);
+
+            var allUsers = await mUserRepo.GetUsers(); 
+
+            return allUsers;
+        }
+
+        [HttpPost("password")]
+        public async Task SetPassword([FromBody] UserCredentials userCredentials)
+        {
+            await mUserRepo.SetPassword(userCredentials);
+        }
+
+        [HttpGet("user")]
+        public async Task<User> GetUser([FromBody] string cognexUID)
+        {
+            var user = await mUserRepo.GetUser(cognexUID); 
+
+            return user;
+        }
+
+        [HttpDelete("{cognexUID}")]
+        public async Task<IEnumerable<User>> DeleteUser(string cognexUID)
+        {
+            try
+            {
+                await mUserRepo.DeleteUser(cognexUID);
+            }
+            catch { }
+
+            var users = await mUserRepo.GetUsers();
+
+            return users;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Cognex.CNSM.Service.Services
+{
+    public interface IInSightService
+    {
+        Task JoinDeviceToCns(); 
+    }
+}

@@ -1,0 +1,30 @@
+using System.IO;
+using System.ServiceModel.Web;
+
+namespace Cognex.CogNode.Services
+{
+    /// <summary>
+    /// A file host that mounts one path when it is created and serves index.html as its default
+    /// page.
+    /// </summary>
+    internal class SilverlightFileHost : FileHost, ISilverlightHost
+    {
+        internal SilverlightFileHost(string path)
+            : this(path, new WebOperationContextWrapper())
+        {
+        }
+
+        internal SilverlightFileHost(string path, IWebOperationContextWrapper webOperationContextWrapper)
+            : base(webOperationContextWrapper)
+        {
+            Mount(path);
+        }
+
+        public Stream RedirectToIndex()
+        {
+            // Resolved relative to the current directory, so index.html is only served when that
+            // file is mounted.
+            return GetFile("index.html");
+        }
+    }
+}
