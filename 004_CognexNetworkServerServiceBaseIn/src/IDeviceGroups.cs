@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Collections.Generic;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -12,6 +13,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract()]
     public interface IDeviceGroups
     {
+#if SILVERLIGHT
         /// <summary>
         /// A number the server changes on edits, for checking whether a cached list is out of date.
         /// </summary>
@@ -68,5 +70,46 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetDeviceGroups(AsyncCallback callback, object state);	// no page
         List<CognexDeviceGroup> End_GetDeviceGroups(IAsyncResult asyncResult);
+#else
+        [OperationContract]
+        [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void AddUpdateDeviceGroups(List<CognexDeviceGroup> deviceGroups);
+
+        [OperationContract]
+        [WebInvoke(Method = "DELETE", UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeleteDeviceGroup(string id);
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/delete/{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeleteDeviceGroupSL(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "/root", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexDeviceGroup GetRootDeviceGroup();
+
+        [OperationContract]
+        [WebGet(UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexDeviceGroup GetDeviceGroupByID(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "?name={name}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexDeviceGroup GetDeviceGroupByName(string name);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        List<CognexDeviceGroup> GetDeviceGroups();
+#endif
     }
 }

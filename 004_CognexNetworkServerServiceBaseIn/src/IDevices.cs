@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Collections.Generic;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -11,6 +12,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract()]
     public interface IDevices
     {
+#if SILVERLIGHT
         /// <summary>
         /// Changes when devices change; compare with a cached value before fetching the whole list
         /// again.
@@ -55,5 +57,35 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetDevices(AsyncCallback callback, object state);	// no paged version
         List<CognexDevice> End_GetDevices(IAsyncResult asyncResult);
+#else
+        [OperationContract]
+        [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        /// <summary>
+        /// A single device; "/update" keeps apart from the POST on the base address that
+        /// IDevicesSecure adds for batches.
+        /// </summary>
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/update", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void UpdateDevice(CognexDevice device);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexDevice GetDeviceByID(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "?name={name}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexDevice GetDeviceByName(string name);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        List<CognexDevice> GetDevices();
+#endif
     }
 }

@@ -4,6 +4,7 @@ using System.ServiceModel.Web;
 using System.Collections.Generic;
 
 using Cognex.NetworkServer.ServiceBase.Internal.Models;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -13,6 +14,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract()]
     public interface ILocalUsers
     {
+#if SILVERLIGHT
         [OperationContract(AsyncPattern = true)]
         [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetLastChange(AsyncCallback callback, object state);
@@ -66,5 +68,46 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         IAsyncResult Begin_SetPassword(UserCredentials userCredentials, AsyncCallback callback, object state);
         void End_SetPassword(IAsyncResult asyncResult);
 
+#else
+        [OperationContract]
+        [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void AddUpdateLocalUsers(List<LocalUser> localUsers);
+
+        [OperationContract]
+        [WebInvoke(Method = "DELETE", UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeleteLocalUser(string id);
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/delete/{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeleteLocalUserSL(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        LocalUser GetLocalUserByID(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "?login={login}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        LocalUser GetLocalUserByLogin(string login);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        List<LocalUser> GetLocalUsers();
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/setpassword", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void SetPassword(UserCredentials userCredentials);
+#endif
     }
 }

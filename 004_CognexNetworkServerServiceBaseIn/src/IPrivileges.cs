@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Collections.Generic;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -11,6 +12,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract()]
     public interface IPrivileges
     {
+#if SILVERLIGHT
         [OperationContract(AsyncPattern = true)]
         [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetLastChange(AsyncCallback callback, object state);
@@ -71,5 +73,56 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         List<CognexPrivilege> End_GetPrivileges(IAsyncResult asyncResult);
 
 
+#else
+        [OperationContract]
+        [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void AddUpdatePrivileges(List<CognexPrivilege> privileges);
+
+        [OperationContract]
+        [WebInvoke(Method = "DELETE", UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeletePrivilege(string id);
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/delete/{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeletePrivilegeSL(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "/paged?pagenum={page}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        List<CognexPrivilege> GetPrivilegesPage(int page);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "/pagecount", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        int GetPrivilegesPageCount();
+
+        [OperationContract]
+        [WebGet(UriTemplate = "/root", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexPrivilege GetRootPrivilege();
+
+        [OperationContract]
+        [WebGet(UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexPrivilege GetPrivilegeByID(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "?name={name}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexPrivilege GetPrivilegeByName(string name);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        List<CognexPrivilege> GetPrivileges();
+#endif
     }
 }

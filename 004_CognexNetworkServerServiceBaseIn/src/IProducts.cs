@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Collections.Generic;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -11,6 +12,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract()]
     public interface IProducts
     {
+#if SILVERLIGHT
         [OperationContract(AsyncPattern = true)]
         [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetLastChange(AsyncCallback callback, object state);
@@ -51,5 +53,41 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetProducts(AsyncCallback callback, object state);	// no paged version
         List<CognexProduct> End_GetProducts(IAsyncResult asyncResult);
+#else
+        [OperationContract]
+        [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void AddUpdateProducts(List<CognexProduct> products);
+
+        [OperationContract]
+        [WebInvoke(Method = "DELETE", UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeleteProduct(string id);
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/delete/{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void DeleteProductSL(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "{id}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexProduct GetProductByID(string id);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "?name={name}", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexProduct GetProductByName(string name);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        List<CognexProduct> GetProducts();
+#endif
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -10,6 +11,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract()]
     public interface ISecurity
     {
+#if SILVERLIGHT
         [OperationContract(AsyncPattern = true)]
         [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_GetLastChange(AsyncCallback callback, object state);
@@ -35,5 +37,26 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         [WebInvoke(Method = "POST", UriTemplate = "/siteCA", ResponseFormat = WebMessageFormat.Json)]
         IAsyncResult Begin_SetCA(String data, AsyncCallback callback, object state);
         void End_SetCA(IAsyncResult asyncResult);
+#else
+        [OperationContract]
+        [WebGet(UriTemplate = "/lastchange", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [OperationContract]
+        [WebGet(UriTemplate = "/passwordPolicy", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        CognexPasswordPolicy GetPasswordPolicy();
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/passwordPolicy", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void SetPasswordPolicy(CognexPasswordPolicy passwordPolicy);
+
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "/siteCA", ResponseFormat = WebMessageFormat.Json)]
+        [FaultContract(typeof(WebFault))]
+        void SetCA(String data);
+#endif
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Web;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -13,6 +14,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract]
     public interface IServiceConfigurator
     {
+#if SILVERLIGHT
         [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/ldapconfig")]
         [OperationContract(AsyncPattern = true)]
         IAsyncResult Begin_GetLDAPConfig(AsyncCallback callback, object state);
@@ -98,5 +100,51 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         IAsyncResult Begin_GetServerInfo(AsyncCallback callback, object state);
 
         ServerInformation End_GetServerInfo(IAsyncResult asyncResult);
+#else
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/ldapconfig")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        LDAPConnectionConfig GetLDAPConfig();
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/ldapconfig")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void SetLDAPConfig(LDAPConnectionConfig config);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/serviceconfig")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        ControlServiceConfig GetServiceConfig();
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/serviceconfig")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void SetServiceConfig(ControlServiceConfig config);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/backup")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void Backup();
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/restore/{name}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void Restore(string name);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/getbackups")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        List<String> GetBackups();
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/deletebackups")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void DeleteBackups(List<String> names);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        ServerInformation GetServerInfo();
+#endif
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -10,6 +11,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract]
     public interface ISession
     {
+#if SILVERLIGHT
         /// <summary>
         /// The user name forms the whole relative URI.
         /// </summary>
@@ -18,5 +20,11 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         IAsyncResult Begin_GetSession(string username, AsyncCallback callback, object state);
 
         AuthorizedUser End_GetSession(IAsyncResult asyncResult);
+#else
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "{username}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        AuthorizedUser GetSession(string username);
+#endif
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Web;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -12,6 +13,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract]
     public interface IUserImporter
     {
+#if SILVERLIGHT
         [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
         [OperationContract(AsyncPattern = true)]
         IAsyncResult Begin_GetUsers(UserImportConnectionConfig importConnectionConfig, AsyncCallback callback, object state);
@@ -36,5 +38,21 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         IAsyncResult Begin_GetUsersPageCount(UserImportConnectionConfig importConnectionConfig, AsyncCallback callback, object state);
 
         int End_GetUsersPageCount(IAsyncResult asyncResult);
+#else
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        List<User> GetUsers(UserImportConnectionConfig importConnectionConfig);
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/paged?pagenum={page}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        List<User> GetUsersPage(UserImportConnectionConfig importConnectionConfig, int page);
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/pagecount")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        int GetUsersPageCount(UserImportConnectionConfig importConnectionConfig);
+#endif
     }
 }

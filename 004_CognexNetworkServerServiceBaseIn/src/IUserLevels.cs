@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Web;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -11,6 +12,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract]
     public interface IUserLevels
     {
+#if SILVERLIGHT
         /// <summary>
         /// Returns a long change marker, so a client can check this before fetching the full list
         /// again.
@@ -74,5 +76,41 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
         IAsyncResult Begin_GetUserLevels(AsyncCallback callback, object state);
 
         List<UserLevel> End_GetUserLevels(IAsyncResult asyncResult);
+#else
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/lastchange")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void AddUpdateUserLevels(List<UserLevel> userLevels);
+
+        [WebInvoke(Method = "DELETE", ResponseFormat = WebMessageFormat.Json, UriTemplate = "{id}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void DeleteUserLevel(string id);
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/delete/{id}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void DeleteUserLevelSL(string id);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "{id}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        UserLevel GetUserLevelByID(string id);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "?name={name}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        UserLevel GetUserLevelByName(string name);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        List<UserLevel> GetUserLevels();
+#endif
     }
 }

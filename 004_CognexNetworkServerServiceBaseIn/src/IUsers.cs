@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Web;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal
 {
@@ -11,6 +12,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     [ServiceContract]
     public interface IUsers
     {
+#if SILVERLIGHT
         /// <summary>
         /// Returns a long change marker that can be compared before fetching users again.
         /// </summary>
@@ -121,5 +123,66 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
             object state);
 
         UserPasswordState End_GetPasswordState(IAsyncResult asyncResult);
+#else
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/lastchange")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        long GetLastChange();
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void AddUpdateUsers(List<User> users);
+
+        [WebInvoke(Method = "DELETE", ResponseFormat = WebMessageFormat.Json, UriTemplate = "{id}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void DeleteUser(string id);
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/delete/{id}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void DeleteUserSL(string id);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "{id}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        User GetUserByID(string id);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "?login={login}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        User GetUserByLogin(string login);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        List<User> GetUsers();
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/paged?pagenum={page}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        List<User> GetUsersPage(int page);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/pagecount")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        int GetUsersPageCount();
+
+        [WebInvoke(Method = "POST", ResponseFormat = WebMessageFormat.Json, UriTemplate = "/setpassword")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void SetPassword(UserCredentials userCredentials);
+
+        [WebInvoke(Method = "POST", BodyStyle = WebMessageBodyStyle.WrappedRequest, ResponseFormat = WebMessageFormat.Json, UriTemplate = "/setuserpassword")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        void SetUserPassword(UserCredentials userCredentials, string newPassword);
+
+        [WebGet(ResponseFormat = WebMessageFormat.Json, UriTemplate = "/passwordstate?login={login}")]
+        [OperationContract]
+        [FaultContract(typeof(WebFault))]
+        UserPasswordState GetPasswordState(string login);
+#endif
     }
 }

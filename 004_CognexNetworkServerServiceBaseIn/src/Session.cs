@@ -1,9 +1,4 @@
 using System;
-using System.Windows.Resources;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 
 namespace Cognex.NetworkServer.ServiceBase.Internal

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
 {
@@ -59,6 +60,14 @@ namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
         public const int PASSWORD_IN_HISTORY = 1041;
         public const int PRIVILEGE_NAME_INUSE = 1042;
 
+        /// <summary>
+        /// Codes a client raises itself, mapped onto the codes above.
+        /// </summary>
+        public enum ExceptionCode
+        {
+            Server_Unavailable = GENERAL_COMMUNICATION_ERROR
+        }
+
         public int MessageCDSID
         {
             get
@@ -84,6 +93,14 @@ namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
         {
             this.messageCDSID = messageCDSID;
             this.exceptionParams = exceptionParams;
+        }
+
+        /// <summary>
+        /// Code from an enum whose values are codes, such as ExceptionCode or ErrorCode.
+        /// </summary>
+        public CDSException(Enum code, params string[] exceptionParams)
+            : this(Convert.ToInt32(code), exceptionParams)
+        {
         }
 
         /// <summary>
@@ -122,6 +139,37 @@ namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
             }
             return string.Format("{0}", messageCDSID);
 
+        }
+
+        /// <summary>
+        /// Rebuilds the exception from a message that is, or ends with, the text of
+        /// ToHTTPStatusMessage, e.g. "The remote server returned an error: (500) 1029;8." gives code
+        /// 1029 with parameter "8" and "-1;text" gives free text. Returns false for any other message.
+        /// </summary>
+        public static bool TryGetCDSExceptionFromMessage(string message, out CDSException cdsException)
+        {
+            cdsException = null;
+            if (string.IsNullOrEmpty(message))
+            {
+                return false;
+            }
+
+            Match match = Regex.Match(message.Trim(), @"^(?:.*\(\d{3}\)\s*)?(-?\d+)(?:;(.*?))?\.?$", RegexOptions.Singleline);
+            int code;
+            if (!match.Success || !Int32.TryParse(match.Groups[1].Value, out code))
+            {
+                return false;
+            }
+
+            if (code < 0)
+            {
+                cdsException = new CDSException(match.Groups[2].Value);
+            }
+            else
+            {
+                cdsException = new CDSException(code, match.Groups[2].Success ? match.Groups[2].Value.Split(';') : new string[0]);
+            }
+            return true;
         }
 
     }
