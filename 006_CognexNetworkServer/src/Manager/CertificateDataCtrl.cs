@@ -59,7 +59,7 @@ namespace Cognex.NetworkServer.Manager {
 
     private const string ServerCertToP12 =
       @"pkcs12 -export -nodes -in {0} -inkey {1} -certfile {2} -name ""Cognex Network Server Certificate""" +
-      " -out servercert.p12 -passout pass:";
+      " -out servercert.p12 -passout pass: -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1";
 
     /// <summary>
     /// Files copied by BackupCerts, in this order.
