@@ -67,7 +67,7 @@ namespace Cognex.CogNode.Services
                                 Binding binding, 
                                 string endPointName, 
                                 UserNamePasswordValidator validator,
-                                AuthorizationStoreRoleProvider roleProvider)
+                                RoleProvider roleProvider)
         {
             _service = new CustomService.CustomWebServiceImpl<HostedServiceType>(serviceImpl,
                                                                                       serviceInterfaceType,

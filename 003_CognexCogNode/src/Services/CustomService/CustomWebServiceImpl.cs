@@ -12,13 +12,17 @@ namespace Cognex.CogNode.Services.CustomService
     {
         private readonly Type _serviceInterfaceType;
         private readonly string _endPointName;
+        private readonly UserNamePasswordValidator _validator;
+        private readonly RoleProvider _roleProvider;
 
-        public CustomWebServiceImpl(HostedService service, Type serviceInterfaceType, Binding binding, string endPointName, UserNamePasswordValidator validator, AuthorizationStoreRoleProvider roleProvider)
+        public CustomWebServiceImpl(HostedService service, Type serviceInterfaceType, Binding binding, string endPointName, UserNamePasswordValidator validator, RoleProvider roleProvider)
             : base(service)
         {
             _serviceInterfaceType = serviceInterfaceType;
             _binding = binding;
             _endPointName = endPointName;
+            _validator = validator;
+            _roleProvider = roleProvider;
 
             // Custom mode checks user names with this validator instead of Windows accounts.
             if (validator != null)
@@ -46,7 +50,16 @@ namespace Cognex.CogNode.Services.CustomService
         protected override void AddEndPoints()
         {
             // Node Uri plus name: ".../node" and "images" give ".../node/images".
-            _serviceHost.AddServiceEndpoint(_serviceInterfaceType, _binding, _cogNodeInfo.Uri + @"/" + _endPointName);
+            var endPoint = _serviceHost.AddServiceEndpoint(_serviceInterfaceType, _binding, _cogNodeInfo.Uri + @"/" + _endPointName);
+            // Under Mono the validator, the role provider and PrincipalPermission demands only work
+            // through this behavior.
+            if (MonoSecurityBehavior.IsMono)
+            {
+                foreach (var operation in endPoint.Contract.Operations)
+                {
+                    operation.Behaviors.Add(new MonoSecurityBehavior(_binding, _validator, _roleProvider));
+                }
+            }
             if (_customEndPointBehavior != null)
             {
                 // Index 0 is taken to be the endpoint just added.
