@@ -6,7 +6,6 @@ using System.Text;
 using Cognex.NetworkServer.ServiceBase.Internal;
 using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 using Cognex.NetworkServer.ServiceBase.Internal.Models;
-using static Cognex.NetworkServer.ServiceBase.Internal.Diagnostics.LogLib;
 using SolutionConfigurationLib = Cognex.NetworkServer.ServiceBase.Internal.SolutionConfiguration;
 
 

@@ -1,4 +1,3 @@
-using Cognex.NetworkServer.Client.OperationControl;
 using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 using System;
 using System.Collections.Generic;

@@ -202,14 +202,11 @@ namespace Cognex.NetworkServer.LDAP.Client
 
                 DoPrivilegeCreate(privilege, StatusOK);
             }
-            catch (DirectoryOperationException ex)
+            catch (DirectoryOperationException ex) when (ex.Response.ErrorMessage?.Contains("unique") == true)
             {
                 // The server reports a duplicate as an error message containing "unique". That
-                // case is turned into DB_E_PRIVILEGEALREADYEXIST.
-                if (ex.Response.ErrorMessage.Contains("unique"))
-                {
-                    throw new CDSException((int)CentralizedDataStore.DBErrors.DB_E_PRIVILEGEALREADYEXIST);
-                }
+                // case is turned into DB_E_PRIVILEGEALREADYEXIST; other failures go to the next catch.
+                throw new CDSException((int)CentralizedDataStore.DBErrors.DB_E_PRIVILEGEALREADYEXIST);
             }
             catch (Exception ex)
             {

@@ -301,6 +301,12 @@ namespace Cognex.NetworkServer.LDAP.Client
                 throw;
             }
         }
+
+        public void DeleteProductSL(string id)
+        {
+            DeleteProduct(id);
+        }
+
         public Cognex.NetworkServer.ServiceBase.Internal.CognexProduct GetProductByID(string id)
         {
             using (LDAPConnection conn = Client.LDAPConnectionFactory.GetRootConnection())

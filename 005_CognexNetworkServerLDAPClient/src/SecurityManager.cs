@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using Cognex.NetworkServer.LDAP.Client.Utilities;
 using Cognex.NetworkServer.ServiceBase;
 using Cognex.NetworkServer.ServiceBase.Internal;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cognex.NetworkServer.LDAP.Client.Utilities;
 using Cognex.NetworkServer.ServiceBase.Internal;
 using System.DirectoryServices.Protocols;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.DirectoryServices.Protocols;
-using Cognex.NetworkServer.LDAP.Client.Utilities;
 using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 using System.Diagnostics;
 using Cognex.NetworkServer.ServiceBase.Internal;
@@ -11,15 +10,6 @@ using System.Globalization;
 
 namespace Cognex.NetworkServer.LDAP.Client
 {
-    /// <summary>
-    /// status is StatusOK on success, or the exception message on failure. The long return value is
-    /// ignored by this class.
-    /// </summary>
-    public delegate long AddUserDelegate(User user, string status);
-    public delegate long UpdateUserDelegate(User oldUser, User newUser, string status);
-    public delegate long DeleteUserDelegate(User user, string status);
-    public delegate long SetPasswordDelegate(string userName, string status);
-
     /// <summary>
     /// User entries sit one level under ou=UserDirectory. Each one's permissions are child entries
     /// named by their cognexUID. Every write path bumps the Users change marker and notifies
@@ -306,13 +296,13 @@ namespace Cognex.NetworkServer.LDAP.Client
             catch (DirectoryOperationException e)
             {
                 // These exceptions come from SLAPD running the password policy
-                if (e.Response.ErrorMessage.Contains("too young"))
+                if (e.Response.ErrorMessage?.Contains("too young") == true)
                 {
                     // The two mapped cases rethrow as CDSException without raising PasswordChange.
                     // Every other failure raises it with the exception message.
                     throw new CDSException(1040);
                 }
-                if (e.Response.ErrorMessage.Contains("in history") || e.Response.ErrorMessage.Contains("not being changed"))
+                if (e.Response.ErrorMessage?.Contains("in history") == true || e.Response.ErrorMessage?.Contains("not being changed") == true)
                 {
                     throw new CDSException(1041);
                 }
@@ -329,8 +319,9 @@ namespace Cognex.NetworkServer.LDAP.Client
 
         /// <summary>
         /// Absent single-valued attributes map to 1900-01-01 UTC. FailureTime is null when no
-        /// failures are stored, otherwise it has one entry per stored time. ParseExact throws
-        /// FormatException for any value not in GeneralizedTimeFormat.
+        /// failures are stored, otherwise it has one entry per stored time (slapd writes these with
+        /// microseconds). ParseExact throws FormatException for any other value not in
+        /// GeneralizedTimeFormat.
         /// </summary>
         public UserPasswordState GetPasswordState(string login)
         {
@@ -366,7 +357,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                     pwdFailureTime = new List<DateTime>();
                     pwdFailureTimesTimesString.ForEach((value) =>
                     {
-                        pwdFailureTime.Add(DateTime.ParseExact(value, GeneralizedTimeFormat, CultureInfo.InvariantCulture)); 
+                        pwdFailureTime.Add(DateTime.ParseExact(value, new[] { GeneralizedTimeFormat, "yyyyMMddHHmmss.ffffff'Z'" }, CultureInfo.InvariantCulture, DateTimeStyles.None));
                     });
                 }
 

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices.Protocols;
+using System.IO;
+using Cognex.NetworkServer.LDAP.Client;
+using Cognex.NetworkServer.ServiceBase.Internal;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
+using Cognex.NetworkServer.ServiceBase.Internal.Models;
+using Xunit;
+
+namespace Security.Tests.Ldap
+{
+    /// <summary>
+    /// The managers as the control service (010) calls them, against the seeded directory. Each
+    /// test leaves the directory as it found it.
+    /// </summary>
+    [Collection("Directory")]
+    public class DirectoryTests
+    {
+        private const string Suffix = "o=cognexRoot";
+        private const string ManagePrivilege = "cn=NETWORKSERVER.MANAGE,cn=NETWORKSERVER,cn=ALL,ou=PrivilegeDirectory,o=cognexRoot";
+        private readonly LDAPClient _client;
+
+        public DirectoryTests(DirectoryFixture fixture)
+        {
+            _client = fixture.Client;
+        }
+
+        private static CognexPermission AdministratorOn(string entity)
+        {
+            return new CognexPermission { UserLevelRef = "Administrator", EntityRef = entity };
+        }
+
+        private static int Code(Action action)
+        {
+            return Assert.Throws<CDSException>(action).MessageCDSID;
+        }
+
+        [Fact]
+        public void Users_AddFindPageSetPasswordsAndDelete()
+        {
+            var users = _client.UserManager;
+            var user = new User { Login = "u.one", Password = "first1" };
+            user.Permissions.Add(AdministratorOn("CognexNetworkServer"));
+            users.AddUpdateUsers(new List<User> { user });
+
+            Assert.Equal("CognexNetworkServer", Assert.Single(users.GetUserByLogin("u.one").Permissions).EntityRef);
+            Assert.Equal("u.one", users.GetUserByID(user.CognexUID).Login);
+            Assert.Contains(users.GetUsersPage(0), u => u.Login == "u.one");
+
+            users.SetPassword(new UserCredentials("u.one", "second2"));
+            // The user's own change goes through the password policy (pwdMinLength 4).
+            Assert.Throws<DirectoryOperationException>(() => users.SetUserPassword(new UserCredentials("u.one", "second2"), "abc"));
+            users.SetUserPassword(new UserCredentials("u.one", "second2"), "third3");
+            LDAPConnectionFactory.GetConnection(UserManager.GetUserDN("u.one", Suffix), "third3").Dispose();
+            Assert.Equal(DateTime.UtcNow.Date, users.GetPasswordState("u.one").ChangedTime.Date);
+
+            users.DeleteUser(user.CognexUID);
+            Assert.Null(users.GetUserByLogin("u.one"));
+        }
+
+        [Fact]
+        public void LocalUsers_RefuseMoreThanTheLimitAndADirectoryUsersLogin()
+        {
+            var localUsers = _client.LocalUserManager;
+            var batch = new List<LocalUser>();
+            for (int i = 0; i < SolutionConfiguration.MAX_LOCAL_USER_COUNT; i++)
+            {
+                batch.Add(new LocalUser { Login = "local" + i, Password = "pw" });
+            }
+            batch[0].Permissions.Add(AdministratorOn("CognexNetworkServer"));
+            try
+            {
+                localUsers.AddUpdateLocalUsers(batch);
+                Assert.Single(localUsers.GetLocalUserByLogin("local0").Permissions);
+                Assert.Equal(CDSException.LOCAL_USER_MAX_COUNT_EXCEEDED, Code(() => localUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "local9" } })));
+                Assert.Equal(CDSException.USER_WITH_THAT_NAME_EXISTS, Code(() => localUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "adminserver" } })));
+            }
+            finally
+            {
+                localUsers.GetLocalUsers().ForEach(u => localUsers.DeleteLocalUser(u.CognexUID));
+            }
+        }
+
+        [Fact]
+        public void UserLevels_AddRenameRefuseAnUnknownPrivilegeAndDelete()
+        {
+            var levels = _client.UserLevelsManager;
+            var level = new UserLevel { Name = "Operator", LoginTimeout = 60, PrivilegesModify = new List<string> { ManagePrivilege } };
+            levels.AddUpdateUserLevels(new List<UserLevel> { level });
+            level.Name = "Operators";
+            level.LoginTimeout = 120;
+            levels.AddUpdateUserLevels(new List<UserLevel> { level });
+
+            var stored = levels.GetUserLevelByName("Operators");
+            Assert.Equal((level.CognexUID, 120), (stored.CognexUID, stored.LoginTimeout));
+            Assert.Equal(new[] { ManagePrivilege }, stored.PrivilegesModify);
+
+            level.PrivilegesModify.Add("cn=NONE,cn=ALL,ou=PrivilegeDirectory," + Suffix);
+            Assert.Equal(CDSException.PRIVILEGE_DOES_NOT_EXIST, Code(() => levels.AddUpdateUserLevels(new List<UserLevel> { level })));
+
+            levels.DeleteUserLevel(level.CognexUID);
+            Assert.Null(levels.GetUserLevelByID(level.CognexUID));
+        }
+
+        [Fact]
+        public void Privileges_AddUpdateRefuseADuplicateAndKeepAll()
+        {
+            var privileges = _client.PrivilegeManager;
+            var privilege = new CognexPrivilege { Name = "NETWORKSERVER.TEST", ParentCognexUID = "NETWORKSERVER" };
+            privileges.AddUpdatePrivileges(new List<CognexPrivilege> { privilege });
+            privilege.Flags = CognexPrivilege.CustomFlag;
+            privileges.AddUpdatePrivileges(new List<CognexPrivilege> { privilege });
+
+            var stored = privileges.GetPrivilegeByName("NETWORKSERVER.TEST");
+            Assert.Equal((privilege.CognexUID, "NETWORKSERVER", CognexPrivilege.CustomFlag), (stored.CognexUID, stored.ParentCognexUID, stored.Flags));
+            Assert.Throws<DirectoryOperationException>(() => privileges.AddUpdatePrivileges(new List<CognexPrivilege> { new CognexPrivilege { Name = "NETWORKSERVER.TEST", ParentCognexUID = "NETWORKSERVER" } }));
+            Assert.Equal((int)CentralizedDataStore.DBErrors.DB_E_PRIVILEGELOCKED, Code(() => privileges.DeletePrivilege("ALL")));
+
+            privileges.DeletePrivilege(privilege.CognexUID);
+            Assert.Null(privileges.GetPrivilegeByID(privilege.CognexUID));
+        }
+
+        [Fact]
+        public void Products_AddWithAReleaseAndAPrivilegeThenDelete()
+        {
+            var products = _client.ProductManager;
+            var date = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+            var product = new CognexProduct { Name = "Reader", SupportedFeatures = new List<string> { "Permissions" } };
+            product.Releases.Add(new CognexProductRelease { Name = "R1", ProductVersion = "1.0", ProductDate = date });
+            product.Privileges.Add(new CognexPrivilege { Name = "READER.RUN", ParentCognexUID = "ALL" });
+            products.AddUpdateProducts(new List<CognexProduct> { product });
+
+            var release = Assert.Single(products.GetProductByName("Reader").Releases);
+            Assert.Equal(("R1", "1.0", date), (release.Name, release.ProductVersion, release.ProductDate));
+            Assert.Equal("ALL", _client.PrivilegeManager.GetPrivilegeByName("READER.RUN").ParentCognexUID);
+
+            products.DeleteProductSL(product.CognexUID);
+            Assert.Null(products.GetProductByID(product.CognexUID));
+            _client.PrivilegeManager.DeletePrivilege(product.Privileges[0].CognexUID);
+        }
+
+        [Fact]
+        public void DeviceGroups_MoveRenameKeepTheRootAndDeleteTheSubtreeWithItsPermissions()
+        {
+            var groups = _client.DeviceGroupManager;
+            var hall = new CognexDeviceGroup { Name = "Hall", ParentCognexUID = "DeviceDirectory" };
+            var line = new CognexDeviceGroup { Name = "Line", ParentCognexUID = "DeviceDirectory" };
+            groups.AddUpdateDeviceGroups(new List<CognexDeviceGroup> { hall, line });
+            line.ParentCognexUID = hall.CognexUID;
+            line.Name = "Line 1";
+            groups.AddUpdateDeviceGroups(new List<CognexDeviceGroup> { line });
+
+            var moved = groups.GetDeviceGroupByName("Line 1");
+            Assert.Equal((line.CognexUID, hall.CognexUID), (moved.CognexUID, moved.ParentCognexUID));
+            Assert.Equal(CDSException.ROOT_DEVICE_DIRECTORY_CAN_NOT_BE_DELETED, Code(() => groups.DeleteDeviceGroup(groups.GetRootDeviceGroup().CognexUID)));
+
+            var device = new CognexDevice { Name = "cam-a", ParentCognexUID = line.CognexUID };
+            _client.DeviceManager.AddUpdateDevices(new List<CognexDevice> { device });
+            var user = new User { Login = "u.devices", Password = "secret" };
+            user.Permissions.Add(AdministratorOn(device.CognexUID));
+            _client.UserManager.AddUpdateUsers(new List<User> { user });
+
+            groups.DeleteDeviceGroup(hall.CognexUID);
+            Assert.Null(groups.GetDeviceGroupByID(line.CognexUID));
+            Assert.Null(_client.DeviceManager.GetDeviceByID(device.CognexUID));
+            Assert.Empty(_client.UserManager.GetUserByLogin("u.devices").Permissions);
+            _client.UserManager.DeleteUser(user.CognexUID);
+        }
+
+        [Fact]
+        public void Devices_AddUpdateMoveAndDelete()
+        {
+            var devices = _client.DeviceManager;
+            var device = new CognexDevice { Name = "cam-1", ProductType = "Reader", IpAddress = "10.0.0.5", ParentCognexUID = "DeviceDirectory" };
+            devices.AddUpdateDevices(new List<CognexDevice> { device });
+            var dock = new CognexDeviceGroup { Name = "Dock", ParentCognexUID = "DeviceDirectory" };
+            _client.DeviceGroupManager.AddUpdateDeviceGroups(new List<CognexDeviceGroup> { dock });
+
+            var update = devices.GetDeviceByName("cam-1");
+            update.IpAddress = "10.0.0.6";
+            update.ProductType = null;
+            update.ParentCognexUID = dock.CognexUID;
+            devices.UpdateDevice(update);
+
+            var stored = Assert.Single(devices.GetDevices());
+            Assert.Equal((device.CognexUID, "10.0.0.6", null, dock.CognexUID), (stored.CognexUID, stored.IpAddress, stored.ProductType, stored.ParentCognexUID));
+            devices.DeleteDevice(device.CognexUID);
+            Assert.Null(devices.GetDeviceByID(device.CognexUID));
+            _client.DeviceGroupManager.DeleteDeviceGroup(dock.CognexUID);
+        }
+
+        [Fact]
+        public void PasswordPolicy_RoundTripsAndItsLockoutRecordsFailedBinds()
+        {
+            var security = _client.SecurityManager;
+            var original = security.GetPasswordPolicy();
+            var policy = original.Clone();
+            policy.Lockout = true;
+            policy.MaxFailure = 3;
+            policy.InHistory = 2;
+            security.SetPasswordPolicy(policy);
+            try
+            {
+                var stored = security.GetPasswordPolicy();
+                Assert.Equal((true, 3, 2), (stored.Lockout, stored.MaxFailure, stored.InHistory));
+                Assert.Throws<LdapException>(() => LDAPConnectionFactory.GetConnection(UserManager.GetUserDN("adminserver", Suffix), "wrong"));
+                Assert.Single(_client.UserManager.GetPasswordState("adminserver").FailureTime);
+            }
+            finally
+            {
+                security.SetPasswordPolicy(original);
+            }
+        }
+
+        [Fact]
+        public void RootManager_ServiceConfigRoundTrips()
+        {
+            var root = _client.RootManager;
+            var original = root.GetServiceConfig();
+            root.SetServiceConfig(new ControlServiceConfig { PasswordRequiredComplexity = PasswordComplexityLevel.Medium, PasswordRequiredLength = 8, AuditClientEnabled = true, AuditServerHost = "127.0.0.1", AuditServerPort = 5753 });
+            try
+            {
+                var stored = root.GetServiceConfig();
+                Assert.Equal((PasswordComplexityLevel.Medium, 8, true, "127.0.0.1", 5753),
+                    (stored.PasswordRequiredComplexity, stored.PasswordRequiredLength, stored.AuditClientEnabled, stored.AuditServerHost, stored.AuditServerPort));
+            }
+            finally
+            {
+                root.SetServiceConfig(original);
+            }
+        }
+
+        [Fact]
+        public void Backup_EmptyDirectoryThenRestoreBringsTheDataBack()
+        {
+            var backup = new BackupManager();
+            var stream = new MemoryStream();
+            backup.Backup(stream, "1.0");
+            backup.EmptyDirectory();
+            Assert.ThrowsAny<DirectoryException>(() => _client.UserManager.GetUserByLogin("adminserver"));
+
+            backup.Restore(new MemoryStream(stream.ToArray()));
+            Assert.Equal("Administrator", Assert.Single(_client.UserManager.GetUserByLogin("adminserver").Permissions).UserLevelRef);
+            LDAPConnectionFactory.GetConnection(UserManager.GetUserDN("adminserver", Suffix), "adminserver").Dispose();
+        }
+    }
+}
