@@ -9,6 +9,7 @@ using Microsoft.Extensions.Hosting;
 using Serilog;
 using System;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 
@@ -29,7 +30,7 @@ namespace Cognex.CNSM.Service
             Log.Logger = new LoggerConfiguration()
     .MinimumLevel.Information()
     .WriteTo.Console(outputTemplate: "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj}{NewLine}{Exception}")
-    .WriteTo.File($@"{env.ContentRootPath}\logs\cnsm_.txt", outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", fileSizeLimitBytes: 1073741824, retainedFileCountLimit: 30, rollingInterval: RollingInterval.Day)
+    .WriteTo.File(Path.Combine(env.ContentRootPath, "logs", "cnsm_.txt"), outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", fileSizeLimitBytes: 1073741824, retainedFileCountLimit: 30, rollingInterval: RollingInterval.Day)
     .CreateLogger();
 
             var configuration = webHost.Services.CreateScope().ServiceProvider
@@ -45,20 +46,25 @@ namespace Cognex.CNSM.Service
             webHost.Run();
         }
 
-        private static X509Certificate2 LoadCognexCert()
+        private static X509Certificate2 LoadCognexCert(string sslFolder)
         {
+            // The control service setup writes the certificate there; the SslFolder setting may
+            // name another folder.
+            if (string.IsNullOrEmpty(sslFolder))
+                sslFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Cognex", "Cognex Network Server", "ssl");
+
             // Waits up to 120 seconds, polling once a second, for the server certificate to
             // appear; if it never does, CreateFromPemFile below throws.
             for (int i = 0; i < 120; i++)
             {
-                var exists = File.Exists($@"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\Cognex\Cognex Network Server\ssl\servercert.pem");
+                var exists = File.Exists(Path.Combine(sslFolder, "servercert.pem"));
                 if (exists)
                     break;
 
                 Thread.Sleep(1000);
             }
 
-            var cert = X509Certificate2.CreateFromPemFile($@"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\Cognex\Cognex Network Server\ssl\servercert.pem", $@"{Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)}\Cognex\Cognex Network Server\ssl\serverkey.pem");
+            var cert = X509Certificate2.CreateFromPemFile(Path.Combine(sslFolder, "servercert.pem"), Path.Combine(sslFolder, "serverkey.pem"));
             // Re-imports through a PFX export so the key is held in a form Kestrel can use for
             // TLS; the PEM-loaded key is kept only for this process.
             return new X509Certificate2(cert.Export(X509ContentType.Pfx));
@@ -70,12 +76,15 @@ namespace Cognex.CNSM.Service
             .ConfigureWebHostDefaults(webBuilder =>
             {
                 webBuilder.UseStartup<Startup>();
-                webBuilder.ConfigureKestrel(serverOptions =>
+                webBuilder.ConfigureKestrel((context, serverOptions) =>
                 {
-                    // Listens on every interface on port 52447, HTTPS only.
-                    serverOptions.ListenAnyIP(52447, listenOptions =>
+                    // Listens on port 52447, HTTPS only: on the ListenAddress setting, or on every
+                    // interface when it is empty.
+                    var listenAddress = context.Configuration["ListenAddress"];
+                    var address = string.IsNullOrEmpty(listenAddress) ? IPAddress.Any : IPAddress.Parse(listenAddress);
+                    serverOptions.Listen(address, 52447, listenOptions =>
                     {
-                        listenOptions.UseHttps(httpsOptions => { httpsOptions.ServerCertificate = LoadCognexCert(); });
+                        listenOptions.UseHttps(httpsOptions => { httpsOptions.ServerCertificate = LoadCognexCert(context.Configuration["SslFolder"]); });
                     });
                 });
             })

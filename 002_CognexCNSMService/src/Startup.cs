@@ -114,7 +114,7 @@ namespace Cognex.CNSM.Service
                 app.UseDeveloperExceptionPage();
                 // The OpenAPI document and Swagger UI are served only in development.
                 app.UseOpenApi(); // serve documents
-                app.UseSwaggerUi3(); //serve Swgger UI
+                app.UseSwaggerUi(); //serve Swgger UI
             }
             else
             {

@@ -2,7 +2,6 @@ using Cognex.CNSM.Models.CNS;
 using Cognex.CNSM.Service.Models;
 using Cognex.CNSM.Service.Repos;
 using Cognex.CNSM.Service.Services;
-using Cognex.CNSM.Service.Utilities;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;

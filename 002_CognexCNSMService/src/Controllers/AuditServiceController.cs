@@ -84,7 +84,7 @@ namespace Cognex.CNSM.Service.Controllers
             _auditService.AuditSettings= auditServer;
 
             Repos.AppsettingsRepo.AddOrUpdateAppSetting("AuditServiceConfig", auditServer);
-            ConfigurationManager.RefreshSection("AuditServiceConfig");
+            System.Configuration.ConfigurationManager.RefreshSection("AuditServiceConfig");
 
 
             if (_auditService.AuditSettings.UseLocal)

@@ -18,11 +18,11 @@ namespace Cognex.CNSM.Service.Repos.CNS
         }
 
         /// <summary>
-        /// Posts to the singular "Device" path, while the read calls use "Devices".
+        /// Posts one device to the "/update" operation of the Devices service.
         /// </summary>
         public async Task UpdateDevice(Device device)
         {
-            await mCnsService.PostAsync($"ControlService/Device/", device);
+            await mCnsService.PostAsync($"ControlService/Devices/update", device);
         }
 
         /// <summary>

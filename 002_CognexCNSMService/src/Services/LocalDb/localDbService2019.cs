@@ -3,7 +3,6 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Diagnostics;
 using System.Timers;
-using static Cognex.CNSM.Models.CNS.CNSResponse;
 
 namespace Cognex.CNSM.Service.Services.LocalDb
 {
