@@ -7,7 +7,7 @@ using Cognex.NetworkServer.LDAP.Client;
 
 namespace ControlService.WindowsService
 {
-    public class ControlService : ServiceBase
+    public class ControlService : System.ServiceProcess.ServiceBase
     {
         public const string Product = "Cognex Network Server";
         private IContainer components = null;

@@ -8,7 +8,7 @@ namespace ControlService.WindowsService
     {
         private static void Main()
         {
-            var servicesToRun = new ServiceBase[] {new ControlService()};
+            var servicesToRun = new System.ServiceProcess.ServiceBase[] {new ControlService()};
 
             // This is based on the executable's folder because a service starts with the system
             // folder as its current directory.
@@ -28,7 +28,7 @@ namespace ControlService.WindowsService
             // Relative paths then resolve against AdminGUI.
             System.Environment.CurrentDirectory = serviceDirectory;
 
-            ServiceBase.Run(servicesToRun);
+            System.ServiceProcess.ServiceBase.Run(servicesToRun);
         }
     }
 }

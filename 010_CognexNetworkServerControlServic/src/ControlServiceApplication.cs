@@ -53,14 +53,15 @@ namespace Cognex.NetworkServer.ControlService.Application
         public const string EventLogName = "Cognex Network Service";
 
         /// <summary>
-        /// Web Http binding selected for Secure HTTPS communications
+        /// Web Http binding selected for Secure HTTPS communications (Mono takes the scheme from
+        /// the security mode the binding is constructed with).
         /// </summary>
-        private static readonly WebHttpBinding SecureBinding = new WebHttpBinding();
+        private static readonly WebHttpBinding SecureBinding = SolutionConfiguration.HTTPS ? new WebHttpBinding(WebHttpSecurityMode.Transport) : new WebHttpBinding();
 
         /// <summary>
         /// Web Http binding selected for unSecure communications
         /// </summary>
-        private static readonly WebHttpBinding LicenseBinding = new WebHttpBinding();
+        private static readonly WebHttpBinding LicenseBinding = SolutionConfiguration.HTTPS ? new WebHttpBinding(WebHttpSecurityMode.Transport) : new WebHttpBinding();
 
         /// <summary>
         /// The service handler that translates exceptions from strongly typed service faults.
@@ -161,14 +162,18 @@ namespace Cognex.NetworkServer.ControlService.Application
                 CrossDomainBinding.Security.Mode = BasicHttpSecurityMode.Transport;
             }
 
+            // The nodes take the machine's first IPv4 address unless SECURITY_NODE_ADDRESS names
+            // one: Mono's HttpListener listens on that one address only.
+            var nodeAddress = Environment.GetEnvironmentVariable("SECURITY_NODE_ADDRESS");
+
             // Convert.ToUInt16 throws an OverflowException for a port outside 0 to 65535, which
             // aborts Start before any node is started.
-            _mainNode = new Cognex.CogNode.CogNode(SolutionConfiguration.ServiceName, Version, ServiceDescription, Convert.ToUInt16(SolutionConfiguration.SecurePort), null, SolutionConfiguration.HTTPS, true);
+            _mainNode = new Cognex.CogNode.CogNode(SolutionConfiguration.ServiceName, Version, ServiceDescription, Convert.ToUInt16(SolutionConfiguration.SecurePort), nodeAddress, SolutionConfiguration.HTTPS, true);
             // The manage node never uses HTTPS, whatever the solution setting.
-            _manageNode = new Cognex.CogNode.CogNode(SolutionConfiguration.UnSecureServiceName, Version, ServiceDescription, Convert.ToUInt16(SolutionConfiguration.UnSecurePort), null, false, true);
+            _manageNode = new Cognex.CogNode.CogNode(SolutionConfiguration.UnSecureServiceName, Version, ServiceDescription, Convert.ToUInt16(SolutionConfiguration.UnSecurePort), nodeAddress, false, true);
             // Certificate installation gets its own plain HTTP node and port, so it can still be
             // reached while HTTPS is not yet usable on the main node.
-            _certInstallNode = new Cognex.CogNode.CogNode("cert-install", Version, ServiceDescription, Convert.ToUInt16(SolutionConfiguration.UnSecurePortForCertInstall), null, false, true);
+            _certInstallNode = new Cognex.CogNode.CogNode("cert-install", Version, ServiceDescription, Convert.ToUInt16(SolutionConfiguration.UnSecurePortForCertInstall), nodeAddress, false, true);
 
             // mount Certificate Installation Host
             var certService = new Services.CustomWebService<ICertificateInstallationHost>(new CertificateInstallationHost(), typeof(ICertificateInstallationHost), new WebHttpBinding(), string.Empty);

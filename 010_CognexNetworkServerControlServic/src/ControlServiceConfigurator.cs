@@ -234,7 +234,7 @@ namespace Cognex.NetworkServer.ControlService.Application
                 //filter by name
                 foreach (var backupPath in files)
                 {
-                    var backup = backupPath.Replace(_backupFolderPath, "").Replace(@"\", "");
+                    var backup = Path.GetFileName(backupPath);
                     if (names.Contains(backup, StringComparer.InvariantCultureIgnoreCase))
                     {
                         File.Delete(backupPath);
@@ -345,7 +345,7 @@ namespace Cognex.NetworkServer.ControlService.Application
 
                 config = config.Replace(LDAPRemoteAuthCacertDir, _certFolderPath);
                 config = config.Replace(LDAPRemoteAuthRetries, ldapConfig.RemoteAuthRetries.ToString());
-                config = config.Replace(LDAPRemoteAuthValidateCerts, "on".Equals(ldapConfig.RemoteAuthValidateCerts) ? "on" : "off");
+                config = config.Replace(LDAPRemoteAuthValidateCerts, ldapConfig.RemoteAuthValidateCerts ? "on" : "off");
 
                 DoLDAPServiceConfigChange(rootFolder, ldapConfig, template, StatusOK);
 

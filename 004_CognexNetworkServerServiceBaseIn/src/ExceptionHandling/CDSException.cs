@@ -7,6 +7,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
     /// Error carrying a numeric code and string parameters that the formatter turns into readable
     /// text; -1 marks an error that carries only free text.
     /// </summary>
+    [Serializable]
     public class CDSException : Exception
     {
         private int messageCDSID;

@@ -174,11 +174,17 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
             try
             {
 
+                // The first connect is tried at once, not after the first minute.
+                var firstAttempt = true;
                 while (_started)
                 {
                     // The result is ignored. A timeout and a stop signal are told apart only by
                     // _started.
-                    WaitHandle.WaitAny(waithandles, 60000);
+                    if (!firstAttempt)
+                    {
+                        WaitHandle.WaitAny(waithandles, 60000);
+                    }
+                    firstAttempt = false;
 
                     if (!_started)
                     {

@@ -17,6 +17,14 @@ namespace Cognex.NetworkServer.ControlService.Application.ExceptionHandling
         {
            EventLog.WriteEntry("Cognex Network Service", error.ToString(), EventLogEntryType.Error);
 
+            // Mono calls this outside any operation for a URL no operation takes: there is no
+            // response to mark (a NullReferenceException here ends the process); the web
+            // behaviour's own handler answers 404.
+            if (WebOperationContext.Current == null)
+            {
+                return false;
+            }
+
             //Let WCF know that the error has been handled
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.InternalServerError;
             WebOperationContext.Current.OutgoingResponse.StatusDescription = error.Message;
@@ -26,7 +34,7 @@ namespace Cognex.NetworkServer.ControlService.Application.ExceptionHandling
 
         public void ProvideFault(Exception error, MessageVersion ver, ref Message msg)
         {
-            if (error is FaultException)
+            if (error is FaultException && WebOperationContext.Current != null)
             {
                 WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.InternalServerError;
                 WebOperationContext.Current.OutgoingResponse.StatusDescription = error.Message;

@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Cognex.NetworkServer.ServiceBase.Internal;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
+using Cognex.NetworkServer.ServiceBase.Internal.Models;
+using Xunit;
+
+namespace Security.Tests.ControlService
+{
+    /// <summary>
+    /// The running control service through CDSClient, as the administrator client and the manager
+    /// reach it. Each test leaves the directory as it found it.
+    /// </summary>
+    [Collection("ControlService")]
+    public class ControlServiceTests
+    {
+        private const string ManagePrivilege = "cn=NETWORKSERVER.MANAGE,cn=NETWORKSERVER,cn=ALL,ou=PrivilegeDirectory,o=cognexRoot";
+        private readonly ControlServiceFixture _fixture;
+        private readonly IControlServiceClient _client;
+
+        public ControlServiceTests(ControlServiceFixture fixture)
+        {
+            _fixture = fixture;
+            _client = fixture.Client;
+        }
+
+        private static HttpStatusCode Refused(Action call)
+        {
+            return ((HttpWebResponse)Assert.Throws<WebException>(call).Response).StatusCode;
+        }
+
+        private static void As(string user, string password, Action call)
+        {
+            Session.UserName = user;
+            Session.Password = password;
+            try
+            {
+                call();
+            }
+            finally
+            {
+                Session.UserName = "adminserver";
+                Session.Password = "adminserver";
+            }
+        }
+
+        [Fact]
+        public void Login_AdminserverGetsItsPrivileges()
+        {
+            var user = _client.Session.GetSession("adminserver");
+            Assert.Equal("adminserver", user.UserName);
+            Assert.Equal(new[] { PrivilegeTree.CNS, PrivilegeTree.CDSMANAGE, PrivilegeTree.CDSACCOUNTMANAGEMENT, PrivilegeTree.CDSSERVERSETTINGS }.OrderBy(p => p),
+                user.Privileges.OrderBy(p => p));
+        }
+
+        [Fact]
+        public void Login_WrongOrEmptyPasswordIsRefused()
+        {
+            As("adminserver", "wrong", () => Assert.Equal(HttpStatusCode.Unauthorized, Refused(() => _client.Session.GetSession("adminserver"))));
+            As("adminserver", "", () => Assert.Equal(HttpStatusCode.Unauthorized, Refused(() => _client.Users.GetUsers())));
+        }
+
+        [Fact]
+        public void Users_AddWithAPermissionReadBackDelete_AndAUserWithoutTheRoleIsRefused()
+        {
+            var user = new User { Login = "u.rest", Surname = "Rest", Password = "restpw1" };
+            user.Permissions.Add(new CognexPermission { UserLevelRef = "Administrator", EntityRef = "CognexNetworkServer" });
+            var plain = new User { Login = "u.plain", Surname = "Plain", Password = "plainpw1" };
+            _client.Users.AddUpdateUsers(new List<User> { user, plain });
+            try
+            {
+                var stored = _client.Users.GetUserByLogin("u.rest");
+                Assert.Equal(("Administrator", "CognexNetworkServer"), (stored.Permissions.Single().UserLevelRef, stored.Permissions.Single().EntityRef));
+                As("u.rest", "restpw1", () => Assert.Contains(PrivilegeTree.CDSACCOUNTMANAGEMENT, _client.Session.GetSession("u.rest").Privileges));
+                As("u.plain", "plainpw1", () =>
+                {
+                    Assert.Empty(_client.Session.GetSession("u.plain").Privileges);
+                    Assert.Equal(HttpStatusCode.Forbidden, Refused(() => _client.Users.GetUsers()));
+                });
+            }
+            finally
+            {
+                _client.Users.GetUsers().Where(u => u.Login.StartsWith("u.")).ToList().ForEach(u => _client.Users.DeleteUser(u.CognexUID));
+            }
+            Assert.Null(_client.Users.GetUserByLogin("u.rest"));
+        }
+
+        [Fact]
+        public void LocalUsers_AddReadDelete_AndTheServersCDSExceptionComesBack()
+        {
+            var refused = Assert.Throws<CDSException>(() => _client.LocalUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "adminserver" } }));
+            Assert.Equal(CDSException.USER_WITH_THAT_NAME_EXISTS, refused.MessageCDSID);
+            _client.LocalUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "local.rest", Password = "pw" } });
+            var stored = _client.LocalUsers.GetLocalUserByLogin("local.rest");
+            _client.LocalUsers.DeleteLocalUser(stored.CognexUID);
+            Assert.Null(_client.LocalUsers.GetLocalUserByID(stored.CognexUID));
+        }
+
+        [Fact]
+        public void UserLevels_AddReadDelete()
+        {
+            _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { new UserLevel { Name = "Operator", LoginTimeout = 60, PrivilegesModify = new List<string> { ManagePrivilege } } });
+            var stored = _client.UserLevels.GetUserLevelByName("Operator");
+            Assert.Equal(new[] { ManagePrivilege }, stored.PrivilegesModify);
+            _client.UserLevels.DeleteUserLevel(stored.CognexUID);
+            Assert.Null(_client.UserLevels.GetUserLevelByID(stored.CognexUID));
+        }
+
+        [Fact]
+        public void Privileges_AddReadDelete()
+        {
+            _client.Privileges.AddUpdatePrivileges(new List<CognexPrivilege> { new CognexPrivilege { Name = "NETWORKSERVER.REST", ParentCognexUID = "NETWORKSERVER" } });
+            var stored = _client.Privileges.GetPrivilegeByName("NETWORKSERVER.REST");
+            Assert.Equal("NETWORKSERVER", stored.ParentCognexUID);
+            _client.Privileges.DeletePrivilege(stored.CognexUID);
+            Assert.Null(_client.Privileges.GetPrivilegeByID(stored.CognexUID));
+        }
+
+        [Fact]
+        public void Products_AddReadDelete()
+        {
+            _client.Products.AddUpdateProducts(new List<CognexProduct> { new CognexProduct { Name = "Reader", SupportedFeatures = new List<string> { "Permissions" } } });
+            var stored = _client.Products.GetProductByName("Reader");
+            Assert.Equal(new[] { "Permissions" }, stored.SupportedFeatures);
+            _client.Products.DeleteProduct(stored.CognexUID);
+            Assert.Null(_client.Products.GetProductByID(stored.CognexUID));
+        }
+
+        [Fact]
+        public void DeviceGroupAndDevice_AddedThroughTheSecureNodeAreReadFromTheManageNode()
+        {
+            _client.DeviceGroups.AddUpdateDeviceGroups(new List<CognexDeviceGroup> { new CognexDeviceGroup { Name = "Hall", ParentCognexUID = "DeviceDirectory" } });
+            var group = _client.DeviceGroups.GetDeviceGroupByName("Hall");
+            var devices = (IDevicesSecure)_client.Devices;
+            devices.AddUpdateDevices(new List<CognexDevice> { new CognexDevice { Name = "cam-rest", IpAddress = "10.0.0.7", ParentCognexUID = group.CognexUID } });
+            try
+            {
+                var device = new CDSClient(ControlServiceFixture.Manage).Devices.GetDeviceByName("cam-rest");
+                Assert.Equal(("10.0.0.7", group.CognexUID), (device.IpAddress, device.ParentCognexUID));
+                devices.DeleteDevice(device.CognexUID);
+                Assert.Null(_client.Devices.GetDeviceByID(device.CognexUID));
+            }
+            finally
+            {
+                _client.DeviceGroups.DeleteDeviceGroup(group.CognexUID);
+            }
+        }
+
+        [Fact]
+        public void ServiceConfig_WrittenAndReadBack()
+        {
+            var original = _client.ServiceConfigurator.GetServiceConfig();
+            var config = original.Clone();
+            config.PasswordRequiredLength = original.PasswordRequiredLength + 2;
+            _client.ServiceConfigurator.SetServiceConfig(config);
+            try
+            {
+                Assert.Equal(original.PasswordRequiredLength + 2, _client.ServiceConfigurator.GetServiceConfig().PasswordRequiredLength);
+            }
+            finally
+            {
+                _client.ServiceConfigurator.SetServiceConfig(original);
+            }
+        }
+
+        [Fact]
+        public void LdapConfig_WrittenRestartsSlapdAndReadsBack()
+        {
+            var config = _client.ServiceConfigurator.GetLDAPConfig();
+            Assert.Equal(52442, config.Port);
+            config.EnableDeviceGroups = !config.EnableDeviceGroups;
+            _client.ServiceConfigurator.SetLDAPConfig(config);
+            Assert.Equal(config.EnableDeviceGroups, _client.ServiceConfigurator.GetLDAPConfig().EnableDeviceGroups);
+            Assert.NotNull(_client.Users.GetUserByLogin("adminserver"));
+        }
+
+        [Fact]
+        public void PasswordPolicy_WrittenAndReadBack()
+        {
+            var original = _client.Security.GetPasswordPolicy();
+            var policy = original.Clone();
+            policy.InHistory = 2;
+            _client.Security.SetPasswordPolicy(policy);
+            try
+            {
+                Assert.Equal(2, _client.Security.GetPasswordPolicy().InHistory);
+            }
+            finally
+            {
+                _client.Security.SetPasswordPolicy(original);
+            }
+        }
+
+        [Fact]
+        public void Backups_MadeListedRestoredDeleted()
+        {
+            _client.ServiceConfigurator.Backup();
+            var backup = Assert.Single(_client.ServiceConfigurator.GetBackups());
+            _client.ServiceConfigurator.Restore(backup);
+            Assert.NotNull(_client.Users.GetUserByLogin("adminserver"));
+            _client.ServiceConfigurator.DeleteBackups(new List<string> { backup });
+            Assert.Empty(_client.ServiceConfigurator.GetBackups());
+        }
+
+        [Fact]
+        public void UserImport_CountsThePagesOfTheSecondDirectory()
+        {
+            var import = new UserImportConnectionConfig
+            {
+                Host = "127.0.0.1", Port = ControlServiceFixture.ImportPort, User = "cn=admin,dc=example,dc=com", Password = "importPassword",
+                SearchBase = "ou=People,dc=example,dc=com", LoginAttribute = "sAMAccountName", SurnameAttribute = "sn", GivenNameAttribute = "givenName"
+            };
+            Assert.Equal(1, _client.UserImporter.GetUsersPageCount(import));
+            Assert.Equal(new[] { "alee", "broe", "cdoe" }, _client.UserImporter.GetUsersPage(import, 0).Select(u => u.Login).OrderBy(l => l));
+        }
+
+        [Fact]
+        public void Help_ServesItsFiles()
+        {
+            var file = Path.Combine(_fixture.AdminGui, "Help", "security-tests.html");
+            File.WriteAllText(file, "help text");
+            try
+            {
+                Assert.Equal("help text", new WebClient().DownloadString("https://127.0.0.1:52443/Help/security-tests.html"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CertificateResponder_AnswersJsonp()
+        {
+            Assert.Equal("probe({result:'OK'});", new WebClient().DownloadString(ControlServiceFixture.Secure + "/CertificateResponder/?callback=probe"));
+        }
+
+        [Fact]
+        public void Audit_MessagesReachTheAuditServerWhileAuditingIsOn()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var received = new StringBuilder();
+            // The sender drops a message from its queue once the server answers a byte.
+            var server = Task.Run(() =>
+            {
+                using (var connection = listener.AcceptTcpClient())
+                {
+                    var stream = connection.GetStream();
+                    var buffer = new byte[8192];
+                    int count;
+                    while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        lock (received)
+                        {
+                            received.Append(Encoding.UTF8.GetString(buffer, 0, count));
+                        }
+                        stream.WriteByte(1);
+                    }
+                }
+            });
+
+            var original = _client.ServiceConfigurator.GetServiceConfig();
+            var config = original.Clone();
+            config.AuditClientEnabled = true;
+            config.AuditServerHost = "127.0.0.1";
+            config.AuditServerPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            _client.ServiceConfigurator.SetServiceConfig(config);
+            try
+            {
+                var deadline = DateTime.Now.AddSeconds(20);
+                while (!received.ToString().Contains("Audit ENABLED") && DateTime.Now < deadline)
+                {
+                    Thread.Sleep(100);
+                }
+                var text = received.ToString();
+                Assert.Contains("<AuditMessage", text);
+                Assert.Contains("Audit ENABLED", text);
+                Assert.Contains("user=\"adminserver\"", text);
+            }
+            finally
+            {
+                _client.ServiceConfigurator.SetServiceConfig(original);
+                listener.Stop();
+            }
+        }
+    }
+}
