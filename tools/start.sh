@@ -25,7 +25,7 @@ done
 if ! alive "$dir/service.pid"; then
     answers 52443 && busy 52443
     rm -f "$dir/service.pid"
-    (cd "$SECURITY_BIN" && setsid mono-service --no-daemon -l:"$dir/service.pid" -m:CognexNetworkServer \
+    (cd "$SECURITY_BIN" && exec setsid mono-service --no-daemon -l:"$dir/service.pid" -m:CognexNetworkServer \
         Cognex.NetworkServer.ControlService.exe </dev/null >>"$dir/service.log" 2>&1 &)
 fi
 for _ in $(seq 150); do

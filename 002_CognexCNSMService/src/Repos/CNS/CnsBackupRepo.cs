@@ -24,7 +24,8 @@ namespace Cognex.CNSM.Service.Repos.CNS
         public async Task<List<string>> GetBackups()
         {
             // Returns null rather than throwing when the request fails.
-            var backups = await mCnsService.GetAsync<List<string>>($@"ControlService/ServiceConfigurator/getBackups");
+            // The contract's template is "/getbackups"; Mono matches templates case-sensitively.
+            var backups = await mCnsService.GetAsync<List<string>>($@"ControlService/ServiceConfigurator/getbackups");
 
             return backups;
         }

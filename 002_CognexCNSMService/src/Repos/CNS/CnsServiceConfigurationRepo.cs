@@ -40,7 +40,8 @@ namespace Cognex.CNSM.Service.Repos.CNS
 
         public async Task<ServiceConfiguration> GetServiceConfiguration()
         {
-            var config = await mCnsService.GetAsync<ServiceConfiguration>($"ControlService/ServiceConfigurator/serviceConfig");
+            // The contract's template is "/serviceconfig"; Mono matches templates case-sensitively.
+            var config = await mCnsService.GetAsync<ServiceConfiguration>($"ControlService/ServiceConfigurator/serviceconfig");
             return config;
         }
 
@@ -126,7 +127,7 @@ namespace Cognex.CNSM.Service.Repos.CNS
         /// </summary>
         public async Task<ServiceConfiguration> UpdateServiceConfiguration(ServiceConfiguration serviceConfiguration)
         {
-            await mCnsService.PostAsync($"ControlService/ServiceConfigurator/serviceConfig", serviceConfiguration);
+            await mCnsService.PostAsync($"ControlService/ServiceConfigurator/serviceconfig", serviceConfiguration);
             ServiceConfiguration config = await GetServiceConfiguration();
             return config;
         }

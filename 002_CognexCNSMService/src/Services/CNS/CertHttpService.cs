@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Configuration;
 using System;
 using System.Linq;
 using System.Net;
@@ -13,14 +14,19 @@ namespace Cognex.CNSM.Service.Services.CNS
     {
         public HttpClient Client { get; }
 
-        public CertHttpService(HttpClient httpClient)
+        public CertHttpService(HttpClient httpClient, IConfiguration configuration)
         {
             Client = httpClient;
-            Client.BaseAddress = GetUri();
+            Client.BaseAddress = GetUri(configuration["ControlServiceAddress"]);
         }
 
         // get CNS IP and valid port address
-        public Uri GetUri() {
+        public Uri GetUri(string address = null) {
+
+            // The ControlServiceAddress setting, when given, names the control service's address
+            // instead of this machine's first one.
+            if (!string.IsNullOrEmpty(address))
+                return new Uri($"http://{address}:52445");
 
             // Resolves this machine's own addresses, so the backend must be on the same host.
             IPHostEntry entry = Dns.GetHostEntry(Dns.GetHostName());

@@ -25,7 +25,7 @@ namespace Cognex.CNSM.Service.Services.CNS
         {
             Client = httpClient;
             // Resolved on each construction, so every instance does a DNS lookup of its own host.
-            Client.BaseAddress = GetUri();
+            Client.BaseAddress = GetUri(configuration["ControlServiceAddress"]);
 
             // pass-through user credentials to CNS
             if (httpContextAccessor.HttpContext.User.Claims.Any(claim => claim.Type == "cns")) 
@@ -50,7 +50,12 @@ namespace Cognex.CNSM.Service.Services.CNS
         }
 
         // to get CNS IP and valid port address
-        public Uri GetUri() {
+        public Uri GetUri(string address = null) {
+
+            // The ControlServiceAddress setting, when given, names the control service's address
+            // instead of this machine's first one.
+            if (!string.IsNullOrEmpty(address))
+                return new Uri($"https://{address}:52443");
 
             IPHostEntry entry = Dns.GetHostEntry(Dns.GetHostName());
             for (int i = 0; i < entry.AddressList.Count(); i++)

@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Api.Tests
+{
+    /// <summary>
+    /// One short test per job of the management web API, as adminserver (the seed user).
+    /// </summary>
+    public class ApiTests : IClassFixture<ApiFixture>
+    {
+        readonly HttpClient _client;
+
+        public ApiTests(ApiFixture fixture)
+        {
+            _client = fixture.Client;
+        }
+
+        Task<HttpResponseMessage> Login(string user, string password)
+        {
+            return _client.PostAsJsonAsync("api/Account/Login", new { User = user, Password = password });
+        }
+
+        async Task<JsonNode> Send(HttpMethod method, string path, object body = null)
+        {
+            var login = await Login("adminserver", "adminserver");
+            var token = JsonNode.Parse(await login.Content.ReadAsStringAsync())["message"].GetValue<string>();
+            var request = new HttpRequestMessage(method, path);
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+            if (body != null)
+                request.Content = JsonContent.Create(body);
+            var response = await _client.SendAsync(request);
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, $"{method} {path}: {(int)response.StatusCode} {text}");
+            return text.Length == 0 ? null : JsonNode.Parse(text);
+        }
+
+        static object NewUser(string login)
+        {
+            return new
+            {
+                Login = login,
+                GivenName = "Api",
+                Surname = "Test",
+                Password = "Api-Test-" + login,
+                CognexUID = "",
+                Permissions = new[] { new { EntityRef = "CognexNetworkServer", UserLevelRef = "Administrator" } }
+            };
+        }
+
+        [Fact]
+        public async Task Login_GivesToken_WrongPasswordRefused()
+        {
+            var login = await Login("adminserver", "adminserver");
+            Assert.Equal(HttpStatusCode.OK, login.StatusCode);
+            await Send(HttpMethod.Get, "api/Account/TestToken");
+
+            var wrong = await Login("adminserver", "not-the-password");
+            Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _client.GetAsync("api/Users")).StatusCode);
+        }
+
+        [Fact]
+        public async Task Users_ListedAndAdded()
+        {
+            var users = (await Send(HttpMethod.Get, "api/Users")).AsArray();
+            Assert.Contains(users, u => (string)u["login"] == "adminserver");
+
+            var login = "apiuser" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var after = (await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) })).AsArray();
+            Assert.Contains(after, u => (string)u["login"] == login);
+        }
+
+        [Fact]
+        public async Task UserLevels_Products_Devices_Listed()
+        {
+            Assert.Contains((await Send(HttpMethod.Get, "api/UserLevels")).AsArray(), l => (string)l["name"] == "Administrator");
+            Assert.Contains((await Send(HttpMethod.Get, "api/Products")).AsArray(), p => (string)p["cognexUID"] == "CognexNetworkServer");
+            Assert.NotNull((await Send(HttpMethod.Get, "api/Devices")).AsArray());
+        }
+
+        [Fact]
+        public async Task Backup_MadeAndListed()
+        {
+            var made = (await Send(HttpMethod.Post, "api/Backups")).AsArray();
+            Assert.NotEmpty(made);
+            var listed = (await Send(HttpMethod.Get, "api/Backups")).AsArray();
+            Assert.Equal(made.Select(b => (string)b), listed.Select(b => (string)b));
+        }
+
+        [Fact]
+        public async Task PasswordPolicy_ReadAndWritten()
+        {
+            var policy = await Send(HttpMethod.Get, "api/Services/passwordPolicy");
+            var minLength = (int)policy["minLength"];
+            policy["minLength"] = minLength + 1;
+            var written = await Send(HttpMethod.Post, "api/Services/passwordPolicy", policy);
+            Assert.Equal(minLength + 1, (int)written["minLength"]);
+
+            policy["minLength"] = minLength;
+            Assert.Equal(minLength, (int)(await Send(HttpMethod.Post, "api/Services/passwordPolicy", policy))["minLength"]);
+        }
+
+        [Fact]
+        public async Task Audit_ControlServiceMessageStoredAndListed()
+        {
+            // Auditing on in the control service: its AuditMsgSender sends to the API's listener.
+            var config = await Send(HttpMethod.Get, "api/Services/config");
+            config["auditClientEnabled"] = true;
+            config["auditServerHost"] = "127.0.0.1";
+            config["auditServerPort"] = 5753;
+            Assert.True((bool)(await Send(HttpMethod.Post, "api/Services/config", config))["auditClientEnabled"]);
+            try
+            {
+                var login = "audituser" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) });
+
+                JsonNode record = null;
+                for (int i = 0; record == null && i < 100; i++)
+                {
+                    Thread.Sleep(200);
+                    record = (await Send(HttpMethod.Get, "api/Audit")).AsArray()
+                        .FirstOrDefault(r => r["auditDetailRecords"].AsArray().Any(d => ((string)d["details"]).Contains(login)));
+                }
+                Assert.NotNull(record);
+                Assert.Equal("adminserver", (string)record["user"]);
+            }
+            finally
+            {
+                config["auditClientEnabled"] = false;
+                await Send(HttpMethod.Post, "api/Services/config", config);
+            }
+        }
+    }
+}
