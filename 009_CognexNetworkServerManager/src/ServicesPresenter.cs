@@ -1,4 +1,4 @@
-using Cognex.LDAP.Client;
+using Cognex.NetworkServer.LDAP.Client;
 using Cognex.NetworkServer.ControlService.Application;
 using Cognex.NetworkServer.Manager.Properties;
 using Cognex.NetworkServer.ServiceBase;

@@ -113,7 +113,8 @@ namespace Cognex.NetworkServer.Manager
         {
             try
             {
-                IPHostEntry hEntry = Dns.GetHostEntry(string.Empty);
+                // By name: Mono answers GetHostEntry(string.Empty) with an empty HostName.
+                IPHostEntry hEntry = Dns.GetHostEntry(Dns.GetHostName());
                 return hEntry.HostName;
             }
             catch (Exception ex)

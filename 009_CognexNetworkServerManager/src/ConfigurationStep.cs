@@ -1,0 +1,10 @@
+namespace Cognex.NetworkServer.Manager
+{
+    /// <summary>
+    /// The pages of the manager.
+    /// </summary>
+    public enum ConfigurationStep
+    {
+        Services
+    }
+}
