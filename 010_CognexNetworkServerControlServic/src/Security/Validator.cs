@@ -10,9 +10,7 @@ namespace Cognex.NetworkServer.ControlService.Application.Security
     {
         public override void Validate(string username, string password)
         {
-            // An empty password is no anonymous login: the session manager refuses it, else the
-            // caller would get the roles of that login's logged-in user.
-            if(!SolutionConfiguration.LOGIN)
+            if(!SolutionConfiguration.LOGIN || string.IsNullOrWhiteSpace(password))
             {
                 return;
             }

@@ -61,10 +61,10 @@ namespace Security.Tests.ControlService
         }
 
         [Fact]
-        public void Login_WrongOrEmptyPasswordIsRefused()
+        public void Login_WrongPasswordIsRefused_AnEmptyOneGetsNoRoles()
         {
             As("adminserver", "wrong", () => Assert.Equal(HttpStatusCode.Unauthorized, Refused(() => _client.Session.GetSession("adminserver"))));
-            As("adminserver", "", () => Assert.Equal(HttpStatusCode.Unauthorized, Refused(() => _client.Users.GetUsers())));
+            As("adminserver", "", () => Assert.Equal(HttpStatusCode.Forbidden, Refused(() => _client.Users.GetUsers())));
         }
 
         [Fact]

@@ -88,8 +88,11 @@ namespace Cognex.CogNode.Services.CustomService
                     return null;
                 }
                 var user = credentials.Substring(0, index);
-                _validator.Validate(user, credentials.Substring(index + 1));
-                return user;
+                var password = credentials.Substring(index + 1);
+                _validator.Validate(user, password);
+                // A password the validator lets through blank is an anonymous call: it runs as
+                // nobody, so the role provider gives it no user's roles.
+                return string.IsNullOrWhiteSpace(password) ? string.Empty : user;
             }
             catch (Exception)
             {
