@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceProcess;
@@ -342,7 +343,8 @@ namespace Cognex.NetworkServer.Monitor
             string computerFqdn = null;
             try
             {
-                computerFqdn = Dns.GetHostEntry(string.Empty).HostName;
+                // By name: Mono answers GetHostEntry(string.Empty) with an empty HostName.
+                computerFqdn = Dns.GetHostEntry(Dns.GetHostName()).HostName;
             }
             catch (Exception ex)
             {
@@ -370,8 +372,8 @@ namespace Cognex.NetworkServer.Monitor
                     return null;
                 }
 
-                var cert = new X509Certificate2();
-                cert.Import(path);
+                // Mono's Import throws PlatformNotSupportedException: the constructor reads the file.
+                var cert = new X509Certificate2(path);
 
                 return cert;
             }
@@ -403,7 +405,8 @@ namespace Cognex.NetworkServer.Monitor
                 {
                     // Format(true) puts each name on its own line, so each line is one SAN entry.
                     var sans = asnData.Format(true).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                    sanList.AddRange(sans);
+                    // Mono writes an IP address entry as "Unknown (135)=" and its bytes in hex.
+                    sanList.AddRange(sans.Select(san => san.StartsWith("Unknown (135)=") ? "IP Address=" + new IPAddress(SoapHexBinary.Parse(san.Substring(14)).Value) : san));
                 }
             }
 

@@ -790,8 +790,8 @@ namespace Cognex.NetworkServer.Manager {
           return null;
         }
 
-        var cert = new X509Certificate2();
-        cert.Import(certFile);
+        // Mono's Import throws PlatformNotSupportedException: the constructor reads the file.
+        var cert = new X509Certificate2(certFile);
         return cert;
       } catch (Exception e) {
         EventLog.WriteEntry(_evtLogSource, $"Exception in {nameof(GetServerCertificate)}\n{e}",
