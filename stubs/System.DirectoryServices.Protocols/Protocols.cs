@@ -159,6 +159,13 @@ namespace System.DirectoryServices.Protocols
     public class LdapConnection : IDisposable
     {
         private static readonly object SslConnectLock = new object();
+
+        /// <summary>
+        /// Novell's reader thread dies on a stream closed under it (an ObjectDisposedException that
+        /// ends the process), so a connection is never disconnected: Dispose keeps it for the next
+        /// connection to the same server, which binds it again with its own credentials.
+        /// </summary>
+        private static readonly Dictionary<string, Stack<Novell.LdapConnection>> Idle = new Dictionary<string, Stack<Novell.LdapConnection>>();
         private readonly LdapDirectoryIdentifier _identifier;
         private NetworkCredential _credential;
         private Novell.LdapConnection _ldap;
@@ -331,18 +338,25 @@ namespace System.DirectoryServices.Protocols
 
         public void Dispose()
         {
-            if (_ldap != null)
+            if (_ldap != null && _ldap.Connected)
             {
-                try
+                lock (Idle)
                 {
-                    _ldap.Disconnect();
+                    Stack<Novell.LdapConnection> idle;
+                    if (!Idle.TryGetValue(IdleKey, out idle))
+                    {
+                        Idle[IdleKey] = idle = new Stack<Novell.LdapConnection>();
+                    }
+                    idle.Push(_ldap);
                 }
-                catch (Novell.LdapException)
-                {
-                }
-                _ldap = null;
             }
+            _ldap = null;
             _bound = false;
+        }
+
+        private string IdleKey
+        {
+            get { return _identifier.Servers[0] + ":" + _identifier.PortNumber + (SessionOptions.SecureSocketLayer ? "/ssl" : ""); }
         }
 
         private void Connect()
@@ -350,6 +364,19 @@ namespace System.DirectoryServices.Protocols
             if (_ldap != null && _ldap.Connected)
             {
                 return;
+            }
+
+            lock (Idle)
+            {
+                Stack<Novell.LdapConnection> idle;
+                while (Idle.TryGetValue(IdleKey, out idle) && idle.Count > 0)
+                {
+                    _ldap = idle.Pop();
+                    if (_ldap.Connected)
+                    {
+                        return;
+                    }
+                }
             }
 
             _ldap = new Novell.LdapConnection();
