@@ -1,7 +1,6 @@
 namespace Cognex.NetworkServer.LDAP.Client {
     using System;
     using System.Collections.Generic;
-    using System.Text;
     using System.DirectoryServices.Protocols;
     using Cognex.NetworkServer.ServiceBase.Internal;
     using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
@@ -237,26 +236,6 @@ namespace Cognex.NetworkServer.LDAP.Client {
             try {
                 DeviceRemove?.Invoke(device, status);
             } catch (Exception) { }
-        }
-
-        /// <summary>
-        /// Escapes filter metacharacters as hex in one pass. Example: "a*(b)" becomes "a\2a\28b\29".
-        /// </summary>
-        private static string EscapeFilterValue(string value) {
-            if (value == null)
-                return null;
-            var builder = new StringBuilder(value.Length);
-            foreach (char c in value) {
-                switch (c) {
-                    case '\\': builder.Append("\\5c"); break;
-                    case '*': builder.Append("\\2a"); break;
-                    case '(': builder.Append("\\28"); break;
-                    case ')': builder.Append("\\29"); break;
-                    case '\0': builder.Append("\\00"); break;
-                    default: builder.Append(c); break;
-                }
-            }
-            return builder.ToString();
         }
 
         private const string DeviceName = "cn";

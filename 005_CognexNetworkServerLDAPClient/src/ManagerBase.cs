@@ -511,7 +511,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             }
         }
 
-        private static string EscapeFilterValue(string value)
+        protected static string EscapeFilterValue(string value)
         {
             if (value == null)
                 return null;
