@@ -67,14 +67,19 @@ namespace Api.Tests
         }
 
         [Fact]
-        public async Task Users_ListedAndAdded()
+        public async Task Users_ListedAddedAndDeleted()
         {
             var users = (await Send(HttpMethod.Get, "api/Users")).AsArray();
             Assert.Contains(users, u => (string)u["login"] == "adminserver");
 
             var login = "apiuser" + Guid.NewGuid().ToString("N").Substring(0, 6);
             var after = (await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) })).AsArray();
-            Assert.Contains(after, u => (string)u["login"] == login);
+            var added = after.Single(u => (string)u["login"] == login);
+
+            // The control service answers the delete (a POST without a body) and then the list.
+            var left = (await Send(HttpMethod.Delete, "api/Users/" + (string)added["cognexUID"])).AsArray();
+            Assert.Contains(left, u => (string)u["login"] == "adminserver");
+            Assert.DoesNotContain(left, u => (string)u["login"] == login);
         }
 
         [Fact]

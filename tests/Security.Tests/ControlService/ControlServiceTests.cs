@@ -51,6 +51,35 @@ namespace Security.Tests.ControlService
             }
         }
 
+        /// <summary>
+        /// The status of a request as the user sends it, without CDSClient.
+        /// </summary>
+        private static HttpStatusCode Send(string method, string url, string contentType = null, string body = null)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            request.Credentials = new NetworkCredential("adminserver", "adminserver");
+            request.PreAuthenticate = true;
+            request.ContentType = contentType;
+            if (body != null)
+            {
+                var bytes = Encoding.UTF8.GetBytes(body);
+                request.ContentLength = bytes.Length;
+                request.GetRequestStream().Write(bytes, 0, bytes.Length);
+            }
+            try
+            {
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    return response.StatusCode;
+                }
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                return ((HttpWebResponse)e.Response).StatusCode;
+            }
+        }
+
         [Fact]
         public void Login_AdminserverGetsItsPrivileges()
         {
@@ -90,6 +119,50 @@ namespace Security.Tests.ControlService
                 _client.Users.GetUsers().Where(u => u.Login.StartsWith("u.")).ToList().ForEach(u => _client.Users.DeleteUser(u.CognexUID));
             }
             Assert.Null(_client.Users.GetUserByLogin("u.rest"));
+        }
+
+        [Fact]
+        public void Users_ReadByLoginOnTheBaseAddressWithoutItsSlash()
+        {
+            var client = new WebClient { Credentials = new NetworkCredential("adminserver", "adminserver") };
+            Assert.Contains("\"Login\":\"adminserver\"", client.DownloadString(ControlServiceFixture.Secure + "/Users?login=adminserver"));
+        }
+
+        [Fact]
+        public void Users_OwnPasswordChangedThenLoggedInWithIt_AWrongCurrentPasswordIsRefused()
+        {
+            _client.Users.AddUpdateUsers(new List<User> { new User { Login = "u.own", Surname = "Own", Password = "ownpw1" } });
+            try
+            {
+                As("u.own", "ownpw1", () => _client.Users.SetUserPassword(new UserCredentials("u.own", "ownpw1"), "ownpw2"));
+                As("u.own", "ownpw2", () =>
+                {
+                    Assert.Equal("u.own", _client.Session.GetSession("u.own").UserName);
+                    Assert.ThrowsAny<Exception>(() => _client.Users.SetUserPassword(new UserCredentials("u.own", "wrong"), "ownpw3"));
+                    Assert.Equal("u.own", _client.Session.GetSession("u.own").UserName);
+                });
+            }
+            finally
+            {
+                _client.Users.DeleteUser(_client.Users.GetUserByLogin("u.own").CognexUID);
+            }
+        }
+
+        [Fact]
+        public void Requests_AnUnreadableBodyIsRefusedAndTheServiceAnswersTheNext()
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, Send("POST", ControlServiceFixture.Secure + "/Products/", "application/json", "[{\"Name\":\"p\",\"Privileges\":[\"X\"]}]"));
+            Assert.Equal(HttpStatusCode.InternalServerError, Send("POST", ControlServiceFixture.Secure + "/Products/", "application/json", "not json"));
+            Assert.Equal(HttpStatusCode.OK, Send("GET", ControlServiceFixture.Secure + "/Products/"));
+        }
+
+        [Fact]
+        public void LocalUsers_DeletedByAPostWithoutABody()
+        {
+            _client.LocalUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "local.post", Password = "pw" } });
+            var stored = _client.LocalUsers.GetLocalUserByLogin("local.post");
+            Assert.Equal(HttpStatusCode.OK, Send("POST", ControlServiceFixture.Secure + "/LocalUsers/delete/" + stored.CognexUID, null, ""));
+            Assert.Null(_client.LocalUsers.GetLocalUserByID(stored.CognexUID));
         }
 
         [Fact]
@@ -234,6 +307,14 @@ namespace Security.Tests.ControlService
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void CertificateInstaller_DownloadedByItsEscapedName()
+        {
+            var client = new WebClient();
+            client.DownloadData("http://127.0.0.1:52445/cert-install/Cognex%20Certificate%20Authority%20Installer.exe");
+            Assert.StartsWith("attachment;filename=\"Cognex Certificate Authority Installer_", client.ResponseHeaders["content-disposition"]);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Security;
+using System.ServiceModel.Web;
 using System.Web.Security;
 
 namespace Cognex.CogNode.Services.CustomService
@@ -50,7 +51,8 @@ namespace Cognex.CogNode.Services.CustomService
         protected override void AddEndPoints()
         {
             // Node Uri plus name: ".../node" and "images" give ".../node/images".
-            var endPoint = _serviceHost.AddServiceEndpoint(_serviceInterfaceType, _binding, _cogNodeInfo.Uri + @"/" + _endPointName);
+            var binding = MonoSecurityBehavior.IsMono ? MonoWebEncodingBindingElement.Wrap(_binding) : _binding;
+            var endPoint = _serviceHost.AddServiceEndpoint(_serviceInterfaceType, binding, _cogNodeInfo.Uri + @"/" + _endPointName);
             // Under Mono the validator, the role provider and PrincipalPermission demands only work
             // through this behavior.
             if (MonoSecurityBehavior.IsMono)
@@ -58,6 +60,13 @@ namespace Cognex.CogNode.Services.CustomService
                 foreach (var operation in endPoint.Contract.Operations)
                 {
                     operation.Behaviors.Add(new MonoSecurityBehavior(_binding, _validator, _roleProvider));
+                    // Mono matches a template's literal path with the request's escaped path: a
+                    // space is matched only as %20.
+                    var get = operation.Behaviors.Find<WebGetAttribute>();
+                    if (get != null && get.UriTemplate != null)
+                    {
+                        get.UriTemplate = get.UriTemplate.Replace(" ", "%20");
+                    }
                 }
             }
             if (_customEndPointBehavior != null)

@@ -4,6 +4,8 @@ namespace ServiceBase.ConnectionLayer
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.Serialization;
+    using System.Runtime.Serialization.Json;
     using System.ServiceModel.Channels;
     using System.ServiceModel.Description;
     using System.ServiceModel.Dispatcher;
@@ -31,6 +33,54 @@ namespace ServiceBase.ConnectionLayer
         protected override WebHttpDispatchOperationSelector GetOperationSelector(ServiceEndpoint endpoint)
         {
             return new OperationSelector(endpoint);
+        }
+
+        protected override IDispatchMessageFormatter GetRequestDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)
+        {
+            var invoke = operationDescription.Behaviors.Find<WebInvokeAttribute>();
+            return invoke != null && (invoke.BodyStyle == WebMessageBodyStyle.Wrapped || invoke.BodyStyle == WebMessageBodyStyle.WrappedRequest)
+                ? new WrappedRequestFormatter(operationDescription.Messages[0])
+                : base.GetRequestDispatchFormatter(operationDescription, endpoint);
+        }
+
+        /// <summary>
+        /// Reads a wrapped request's members by parameter name, JSON or XML as the request came.
+        /// Mono's formatter reads the body once per parameter and fails on the second. The
+        /// contracts' wrapped requests take every parameter from the body.
+        /// </summary>
+        private class WrappedRequestFormatter : IDispatchMessageFormatter
+        {
+            private readonly MessageDescription _request;
+
+            public WrappedRequestFormatter(MessageDescription request)
+            {
+                _request = request;
+            }
+
+            public void DeserializeRequest(Message message, object[] parameters)
+            {
+                object format;
+                var json = message.Properties.TryGetValue(WebBodyFormatMessageProperty.Name, out format) && ((WebBodyFormatMessageProperty)format).Format == WebContentFormat.Json;
+                using (var reader = message.GetReaderAtBodyContents())
+                {
+                    reader.ReadStartElement();
+                    while (reader.IsStartElement())
+                    {
+                        var part = _request.Body.Parts.FirstOrDefault(p => p.Name == reader.LocalName);
+                        if (part == null)
+                        {
+                            reader.Skip();
+                            continue;
+                        }
+                        parameters[part.Index] = (json ? new DataContractJsonSerializer(part.Type) : (XmlObjectSerializer)new DataContractSerializer(part.Type)).ReadObject(reader, false);
+                    }
+                }
+            }
+
+            public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+            {
+                throw new NotSupportedException();
+            }
         }
 
         /// <summary>
@@ -67,6 +117,14 @@ namespace ServiceBase.ConnectionLayer
                 if (message.Headers.To == null || !message.Properties.TryGetValue(HttpRequestMessageProperty.Name, out property))
                 {
                     return base.SelectOperation(ref message, out uriMatched);
+                }
+
+                // .NET takes the base address without its trailing slash too; Mono's templates and
+                // formatters match it only with the slash.
+                var to = message.Headers.To;
+                if (to.AbsolutePath == _baseAddress.AbsolutePath.TrimEnd('/'))
+                {
+                    message.Headers.To = new UriBuilder(to) { Path = to.AbsolutePath + "/" }.Uri;
                 }
 
                 var method = ((HttpRequestMessageProperty)property).Method;
