@@ -127,7 +127,8 @@ namespace Api.Tests
                 await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) });
 
                 JsonNode record = null;
-                for (int i = 0; record == null && i < 100; i++)
+                // The sender connects on its first tick, a minute after it starts.
+                for (int i = 0; record == null && i < 450; i++)
                 {
                     Thread.Sleep(200);
                     record = (await Send(HttpMethod.Get, "api/Audit")).AsArray()

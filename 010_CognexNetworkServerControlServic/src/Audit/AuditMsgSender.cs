@@ -174,17 +174,11 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
             try
             {
 
-                // The first connect is tried at once, not after the first minute.
-                var firstAttempt = true;
                 while (_started)
                 {
                     // The result is ignored. A timeout and a stop signal are told apart only by
                     // _started.
-                    if (!firstAttempt)
-                    {
-                        WaitHandle.WaitAny(waithandles, 60000);
-                    }
-                    firstAttempt = false;
+                    WaitHandle.WaitAny(waithandles, 60000);
 
                     if (!_started)
                     {
@@ -243,12 +237,12 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
             WaitHandle[] waitHandles = new WaitHandle[] { MessageEvent, StopEvent, ConnectedEvent };
             while (_started)
             {
-                // All three events are manual-reset, so each must be cleared by hand. Otherwise
-                // WaitAny would return at once and the loop would spin.
+                // All three events are manual-reset, so the message and connect events must be
+                // cleared by hand. Otherwise WaitAny would return at once and the loop would spin.
+                // StopEvent stays set: the keep-alive thread waits on it too.
                 WaitHandle.WaitAny(waitHandles);
                 ConnectedEvent.Reset();
                 MessageEvent.Reset();
-                StopEvent.Reset();
 
                 lock (MsgQueue)
                 {

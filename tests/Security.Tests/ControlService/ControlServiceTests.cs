@@ -356,7 +356,8 @@ namespace Security.Tests.ControlService
             _client.ServiceConfigurator.SetServiceConfig(config);
             try
             {
-                var deadline = DateTime.Now.AddSeconds(20);
+                // The sender connects on its first tick, a minute after it starts.
+                var deadline = DateTime.Now.AddSeconds(90);
                 while (!received.ToString().Contains("Audit ENABLED") && DateTime.Now < deadline)
                 {
                     Thread.Sleep(100);

@@ -28,6 +28,7 @@ namespace Security.Tests.Manager
     public class ServicesTests : IDisposable
     {
         private readonly RemoteCertificateValidationCallback _validation = ServicePointManager.ServerCertificateValidationCallback;
+        private readonly ControlServiceFixture _fixture;
         private readonly Main _main;
         private readonly ServicesView _view = new ServicesView();
         private readonly ServicesPresenter _presenter;
@@ -38,6 +39,7 @@ namespace Security.Tests.Manager
             // program's data folder to.
             string link = ReadLink(CommonConfig.RootFolder);
             Environment.SetEnvironmentVariable("SECURITY_SERVICES", Path.Combine(Path.GetDirectoryName(link), "services"));
+            _fixture = fixture;
             _main = new Main();
             _presenter = new ServicesPresenter(_main, _view);
             _presenter.UpdateControls();
@@ -65,6 +67,41 @@ namespace Security.Tests.Manager
             Assert.Equal((true, false, true, true), (_view.AreServicesRunning, _view.IsStartEnabled, _view.IsStopEnabled, _view.IsSetAdminEnabled));
             Assert.Empty(_main.Messages);
             WaitForService();
+        }
+
+        [Fact]
+        public void StopProgram_WithAuditOn_EndsTheServiceAndSlapdWithinTheWait()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var original = _fixture.Client.ServiceConfigurator.GetServiceConfig();
+            var config = original.Clone();
+            config.AuditClientEnabled = true;
+            config.AuditServerHost = "127.0.0.1";
+            config.AuditServerPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            _fixture.Client.ServiceConfigurator.SetServiceConfig(config);
+            try
+            {
+                // As the monitor's Exit runs it; the manager waits up to 30 s for the service.
+                var manager = Path.Combine(_fixture.Repository, "008_CognexNetworkServerMonitor", "bin", "Debug", "Cognex Network Server Manager.exe");
+                var watch = Stopwatch.StartNew();
+                using (var process = Process.Start(new ProcessStartInfo("mono", "\"" + manager + "\" -stop") { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(manager) }))
+                {
+                    process.WaitForExit();
+                    Assert.Equal(0, process.ExitCode);
+                }
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "stopped in " + watch.Elapsed);
+                Assert.Equal(ServiceStatus.Stopped, _presenter.GetServiceState());
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", 52442).Dispose());
+            }
+            finally
+            {
+                listener.Stop();
+                _presenter.UpdateControls();
+                Click("_startButton");
+                WaitForService();
+                _fixture.Client.ServiceConfigurator.SetServiceConfig(original);
+            }
         }
 
         [Fact]
