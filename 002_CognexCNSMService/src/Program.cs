@@ -9,7 +9,6 @@ using Microsoft.Extensions.Hosting;
 using Serilog;
 using System;
 using System.IO;
-using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 
@@ -46,13 +45,9 @@ namespace Cognex.CNSM.Service
             webHost.Run();
         }
 
-        private static X509Certificate2 LoadCognexCert(string sslFolder)
+        private static X509Certificate2 LoadCognexCert()
         {
-            // The control service setup writes the certificate there; the SslFolder setting may
-            // name another folder.
-            if (string.IsNullOrEmpty(sslFolder))
-                sslFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Cognex", "Cognex Network Server", "ssl");
-
+            var sslFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Cognex", "Cognex Network Server", "ssl");
             // Waits up to 120 seconds, polling once a second, for the server certificate to
             // appear; if it never does, CreateFromPemFile below throws.
             for (int i = 0; i < 120; i++)
@@ -76,15 +71,12 @@ namespace Cognex.CNSM.Service
             .ConfigureWebHostDefaults(webBuilder =>
             {
                 webBuilder.UseStartup<Startup>();
-                webBuilder.ConfigureKestrel((context, serverOptions) =>
+                webBuilder.ConfigureKestrel(serverOptions =>
                 {
-                    // Listens on port 52447, HTTPS only: on the ListenAddress setting, or on every
-                    // interface when it is empty.
-                    var listenAddress = context.Configuration["ListenAddress"];
-                    var address = string.IsNullOrEmpty(listenAddress) ? IPAddress.Any : IPAddress.Parse(listenAddress);
-                    serverOptions.Listen(address, 52447, listenOptions =>
+                    // Listens on every interface on port 52447, HTTPS only.
+                    serverOptions.ListenAnyIP(52447, listenOptions =>
                     {
-                        listenOptions.UseHttps(httpsOptions => { httpsOptions.ServerCertificate = LoadCognexCert(context.Configuration["SslFolder"]); });
+                        listenOptions.UseHttps(httpsOptions => { httpsOptions.ServerCertificate = LoadCognexCert(); });
                     });
                 });
             })

@@ -296,13 +296,13 @@ namespace Cognex.NetworkServer.LDAP.Client
             catch (DirectoryOperationException e)
             {
                 // These exceptions come from SLAPD running the password policy
-                if (e.Response.ErrorMessage?.Contains("too young") == true)
+                if (e.Response.ErrorMessage.Contains("too young"))
                 {
                     // The two mapped cases rethrow as CDSException without raising PasswordChange.
                     // Every other failure raises it with the exception message.
                     throw new CDSException(1040);
                 }
-                if (e.Response.ErrorMessage?.Contains("in history") == true || e.Response.ErrorMessage?.Contains("not being changed") == true)
+                if (e.Response.ErrorMessage.Contains("in history") || e.Response.ErrorMessage.Contains("not being changed"))
                 {
                     throw new CDSException(1041);
                 }

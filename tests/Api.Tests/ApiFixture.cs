@@ -82,7 +82,7 @@ namespace Api.Tests
 
             // The API trusts the control service's certificate through the site CA (SSL_CERT_FILE).
             var psi = new ProcessStartInfo("dotnet") { WorkingDirectory = apiDir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in new[] { "Cognex.CNSM.Service.dll", "--SslFolder", ssl, "--ListenAddress", "127.0.0.1", "--ControlServiceAddress", "127.0.0.1" })
+            foreach (var arg in new[] { "Cognex.CNSM.Service.dll", "--ControlServiceAddress", "127.0.0.1" })
                 psi.ArgumentList.Add(arg);
             psi.Environment["ASPNETCORE_ENVIRONMENT"] = "Production";
             psi.Environment["DOTNET_ENVIRONMENT"] = "Production";

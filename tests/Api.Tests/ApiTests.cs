@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
@@ -87,7 +88,17 @@ namespace Api.Tests
         {
             Assert.Contains((await Send(HttpMethod.Get, "api/UserLevels")).AsArray(), l => (string)l["name"] == "Administrator");
             Assert.Contains((await Send(HttpMethod.Get, "api/Products")).AsArray(), p => (string)p["cognexUID"] == "CognexNetworkServer");
-            Assert.NotNull((await Send(HttpMethod.Get, "api/Devices")).AsArray());
+
+            // The API only lists and updates devices: this one is added on the control service.
+            var name = "cam-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var add = new HttpRequestMessage(HttpMethod.Post, "https://127.0.0.1:52443/ControlService/Devices/")
+            {
+                Content = new StringContent("[{\"Name\":\"" + name + "\",\"ParentCognexUID\":\"DeviceDirectory\"}]", Encoding.UTF8, "application/json")
+            };
+            add.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("adminserver:adminserver")));
+            Assert.True((await _client.SendAsync(add)).IsSuccessStatusCode);
+            Assert.Contains((await Send(HttpMethod.Get, "api/Devices")).AsArray(), d => (string)d["name"] == name);
+            Assert.Equal(name, (string)(await Send(HttpMethod.Get, "api/Devices/Device", name))["name"]);
         }
 
         [Fact]

@@ -59,10 +59,6 @@ namespace Cognex.NetworkServer.ControlService.Application.CertificateInstallatio
         {
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
             WebOperationContext.Current.OutgoingResponse.ContentType = "text/javascript";
-            if (!IsPlainName(lib) || !IsPlainName(script))
-            {
-                return null;
-            }
             return LoadFile(Path.Combine(@".\CertificateInstall\scripts\lib\",lib + @"\" + script));
         }
 
@@ -84,20 +80,7 @@ namespace Cognex.NetworkServer.ControlService.Application.CertificateInstallatio
         {
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json";
-            if (!IsPlainName(langResource))
-            {
-                return null;
-            }
             return LoadFile(Path.Combine(@".\CertificateInstall\languages\",langResource));
-        }
-
-        /// <summary>
-        /// A URL segment names a file of the folder, nothing above it: an escaped "\" would be a
-        /// path separator here (MONO_IOMAP), and this node takes no credentials.
-        /// </summary>
-        private static bool IsPlainName(string name)
-        {
-            return !string.IsNullOrEmpty(name) && name.IndexOfAny(new[] { '/', '\\' }) < 0 && name != "..";
         }
 
         private Stream LoadFile(string fileName)

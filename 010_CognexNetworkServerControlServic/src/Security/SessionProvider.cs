@@ -1,7 +1,5 @@
-using System;
 using System.Net;
 using System.ServiceModel.Web;
-using System.Threading;
 using Cognex.NetworkServer.ServiceBase.Internal;
 
 namespace Cognex.NetworkServer.ControlService.Application.Security
@@ -12,12 +10,12 @@ namespace Cognex.NetworkServer.ControlService.Application.Security
     public class SessionProvider : ISession
     {
         /// <summary>
-        /// Only the user who logged in for this request is answered; anyone else gets 403.
+        /// A user who is not logged in gets 403.
         /// </summary>
         public AuthorizedUser GetSession(string username)
         {
             var context = SessionManager.GetUserContext(username);
-            if (context == null || !string.Equals(username, Thread.CurrentPrincipal?.Identity?.Name, StringComparison.OrdinalIgnoreCase))
+            if (context == null)
             {
                 WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.Forbidden;
                 return null;

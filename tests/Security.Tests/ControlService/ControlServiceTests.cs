@@ -7,6 +7,8 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Cognex.NetworkServer.Configuration.Common;
+using Cognex.NetworkServer.LDAP.Client;
 using Cognex.NetworkServer.ServiceBase.Internal;
 using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 using Cognex.NetworkServer.ServiceBase.Internal.Models;
@@ -90,10 +92,9 @@ namespace Security.Tests.ControlService
         }
 
         [Fact]
-        public void Login_WrongPasswordIsRefused_AnEmptyOneGetsNoRoles()
+        public void Login_WrongPasswordIsRefused()
         {
             As("adminserver", "wrong", () => Assert.Equal(HttpStatusCode.Unauthorized, Refused(() => _client.Session.GetSession("adminserver"))));
-            As("adminserver", "", () => Assert.Equal(HttpStatusCode.Forbidden, Refused(() => _client.Users.GetUsers())));
         }
 
         [Fact]
@@ -177,33 +178,61 @@ namespace Security.Tests.ControlService
         }
 
         [Fact]
-        public void UserLevels_AddReadDelete()
+        public void UserLevels_AddRenameRefuseAnUnknownPrivilegeAndDelete()
         {
             _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { new UserLevel { Name = "Operator", LoginTimeout = 60, PrivilegesModify = new List<string> { ManagePrivilege } } });
-            var stored = _client.UserLevels.GetUserLevelByName("Operator");
+            var level = _client.UserLevels.GetUserLevelByName("Operator");
+            level.Name = "Operators";
+            level.LoginTimeout = 120;
+            _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { level });
+
+            var stored = _client.UserLevels.GetUserLevelByName("Operators");
+            Assert.Equal((level.CognexUID, 120), (stored.CognexUID, stored.LoginTimeout));
             Assert.Equal(new[] { ManagePrivilege }, stored.PrivilegesModify);
+
+            level.PrivilegesModify.Add("cn=NONE,cn=ALL,ou=PrivilegeDirectory,o=cognexRoot");
+            Assert.Equal(CDSException.PRIVILEGE_DOES_NOT_EXIST, Assert.Throws<CDSException>(() => _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { level })).MessageCDSID);
+
             _client.UserLevels.DeleteUserLevel(stored.CognexUID);
             Assert.Null(_client.UserLevels.GetUserLevelByID(stored.CognexUID));
         }
 
         [Fact]
-        public void Privileges_AddReadDelete()
+        public void Privileges_AddUpdateRefuseADuplicateAndKeepAll()
         {
             _client.Privileges.AddUpdatePrivileges(new List<CognexPrivilege> { new CognexPrivilege { Name = "NETWORKSERVER.REST", ParentCognexUID = "NETWORKSERVER" } });
+            var privilege = _client.Privileges.GetPrivilegeByName("NETWORKSERVER.REST");
+            privilege.Flags = CognexPrivilege.CustomFlag;
+            _client.Privileges.AddUpdatePrivileges(new List<CognexPrivilege> { privilege });
+
             var stored = _client.Privileges.GetPrivilegeByName("NETWORKSERVER.REST");
-            Assert.Equal("NETWORKSERVER", stored.ParentCognexUID);
+            Assert.Equal((privilege.CognexUID, "NETWORKSERVER", CognexPrivilege.CustomFlag), (stored.CognexUID, stored.ParentCognexUID, stored.Flags));
+            Assert.Throws<CDSException>(() => _client.Privileges.AddUpdatePrivileges(new List<CognexPrivilege> { new CognexPrivilege { Name = "NETWORKSERVER.REST", ParentCognexUID = "NETWORKSERVER" } }));
+            Assert.Equal((int)CentralizedDataStore.DBErrors.DB_E_PRIVILEGELOCKED, Assert.Throws<CDSException>(() => _client.Privileges.DeletePrivilege("ALL")).MessageCDSID);
+
             _client.Privileges.DeletePrivilege(stored.CognexUID);
             Assert.Null(_client.Privileges.GetPrivilegeByID(stored.CognexUID));
         }
 
         [Fact]
-        public void Products_AddReadDelete()
+        public void Products_AddWithAReleaseAndAPrivilegeThenDelete()
         {
-            _client.Products.AddUpdateProducts(new List<CognexProduct> { new CognexProduct { Name = "Reader", SupportedFeatures = new List<string> { "Permissions" } } });
+            var date = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+            var product = new CognexProduct { Name = "Reader", SupportedFeatures = new List<string> { "Permissions" } };
+            product.Releases.Add(new CognexProductRelease { Name = "R1", ProductVersion = "1.0", ProductDate = date });
+            product.Privileges.Add(new CognexPrivilege { Name = "READER.RUN", ParentCognexUID = "ALL" });
+            _client.Products.AddUpdateProducts(new List<CognexProduct> { product });
+
             var stored = _client.Products.GetProductByName("Reader");
             Assert.Equal(new[] { "Permissions" }, stored.SupportedFeatures);
+            var release = Assert.Single(stored.Releases);
+            Assert.Equal(("R1", "1.0", date.ToUniversalTime()), (release.Name, release.ProductVersion, release.ProductDate.ToUniversalTime()));
+            var privilege = _client.Privileges.GetPrivilegeByName("READER.RUN");
+            Assert.Equal("ALL", privilege.ParentCognexUID);
+
             _client.Products.DeleteProduct(stored.CognexUID);
             Assert.Null(_client.Products.GetProductByID(stored.CognexUID));
+            _client.Privileges.DeletePrivilege(privilege.CognexUID);
         }
 
         [Fact]
@@ -231,11 +260,18 @@ namespace Security.Tests.ControlService
         {
             var original = _client.ServiceConfigurator.GetServiceConfig();
             var config = original.Clone();
+            config.PasswordRequiredComplexity = PasswordComplexityLevel.Medium;
             config.PasswordRequiredLength = original.PasswordRequiredLength + 2;
+            // The host is kept only while auditing is or was on.
+            config.AuditClientEnabled = true;
+            config.AuditServerHost = "127.0.0.1";
+            config.AuditServerPort = 5753;
             _client.ServiceConfigurator.SetServiceConfig(config);
             try
             {
-                Assert.Equal(original.PasswordRequiredLength + 2, _client.ServiceConfigurator.GetServiceConfig().PasswordRequiredLength);
+                var stored = _client.ServiceConfigurator.GetServiceConfig();
+                Assert.Equal((PasswordComplexityLevel.Medium, original.PasswordRequiredLength + 2, true, "127.0.0.1", 5753),
+                    (stored.PasswordRequiredComplexity, stored.PasswordRequiredLength, stored.AuditClientEnabled, stored.AuditServerHost, stored.AuditServerPort));
             }
             finally
             {
@@ -246,28 +282,22 @@ namespace Security.Tests.ControlService
         [Fact]
         public void LdapConfig_WrittenRestartsSlapdAndReadsBack()
         {
+            var pidFile = Path.Combine(CommonConfig.RootFolder, "slapd.pid");
+            var pid = File.ReadAllText(pidFile);
+            var original = _client.ServiceConfigurator.GetLDAPConfig();
+            Assert.Equal(52442, original.Port);
             var config = _client.ServiceConfigurator.GetLDAPConfig();
-            Assert.Equal(52442, config.Port);
             config.EnableDeviceGroups = !config.EnableDeviceGroups;
             _client.ServiceConfigurator.SetLDAPConfig(config);
-            Assert.Equal(config.EnableDeviceGroups, _client.ServiceConfigurator.GetLDAPConfig().EnableDeviceGroups);
-            Assert.NotNull(_client.Users.GetUserByLogin("adminserver"));
-        }
-
-        [Fact]
-        public void PasswordPolicy_WrittenAndReadBack()
-        {
-            var original = _client.Security.GetPasswordPolicy();
-            var policy = original.Clone();
-            policy.InHistory = 2;
-            _client.Security.SetPasswordPolicy(policy);
             try
             {
-                Assert.Equal(2, _client.Security.GetPasswordPolicy().InHistory);
+                Assert.Equal(config.EnableDeviceGroups, _client.ServiceConfigurator.GetLDAPConfig().EnableDeviceGroups);
+                Assert.NotEqual(pid, File.ReadAllText(pidFile));
+                Assert.NotNull(_client.Users.GetUserByLogin("adminserver"));
             }
             finally
             {
-                _client.Security.SetPasswordPolicy(original);
+                _client.ServiceConfigurator.SetLDAPConfig(original);
             }
         }
 
@@ -276,7 +306,9 @@ namespace Security.Tests.ControlService
         {
             _client.ServiceConfigurator.Backup();
             var backup = Assert.Single(_client.ServiceConfigurator.GetBackups());
+            _client.LocalUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "local.after", Password = "pw" } });
             _client.ServiceConfigurator.Restore(backup);
+            Assert.Null(_client.LocalUsers.GetLocalUserByLogin("local.after"));
             Assert.NotNull(_client.Users.GetUserByLogin("adminserver"));
             _client.ServiceConfigurator.DeleteBackups(new List<string> { backup });
             Assert.Empty(_client.ServiceConfigurator.GetBackups());

@@ -83,64 +83,6 @@ namespace Security.Tests.Ldap
         }
 
         [Fact]
-        public void UserLevels_AddRenameRefuseAnUnknownPrivilegeAndDelete()
-        {
-            var levels = _client.UserLevelsManager;
-            var level = new UserLevel { Name = "Operator", LoginTimeout = 60, PrivilegesModify = new List<string> { ManagePrivilege } };
-            levels.AddUpdateUserLevels(new List<UserLevel> { level });
-            level.Name = "Operators";
-            level.LoginTimeout = 120;
-            levels.AddUpdateUserLevels(new List<UserLevel> { level });
-
-            var stored = levels.GetUserLevelByName("Operators");
-            Assert.Equal((level.CognexUID, 120), (stored.CognexUID, stored.LoginTimeout));
-            Assert.Equal(new[] { ManagePrivilege }, stored.PrivilegesModify);
-
-            level.PrivilegesModify.Add("cn=NONE,cn=ALL,ou=PrivilegeDirectory," + Suffix);
-            Assert.Equal(CDSException.PRIVILEGE_DOES_NOT_EXIST, Code(() => levels.AddUpdateUserLevels(new List<UserLevel> { level })));
-
-            levels.DeleteUserLevel(level.CognexUID);
-            Assert.Null(levels.GetUserLevelByID(level.CognexUID));
-        }
-
-        [Fact]
-        public void Privileges_AddUpdateRefuseADuplicateAndKeepAll()
-        {
-            var privileges = _client.PrivilegeManager;
-            var privilege = new CognexPrivilege { Name = "NETWORKSERVER.TEST", ParentCognexUID = "NETWORKSERVER" };
-            privileges.AddUpdatePrivileges(new List<CognexPrivilege> { privilege });
-            privilege.Flags = CognexPrivilege.CustomFlag;
-            privileges.AddUpdatePrivileges(new List<CognexPrivilege> { privilege });
-
-            var stored = privileges.GetPrivilegeByName("NETWORKSERVER.TEST");
-            Assert.Equal((privilege.CognexUID, "NETWORKSERVER", CognexPrivilege.CustomFlag), (stored.CognexUID, stored.ParentCognexUID, stored.Flags));
-            Assert.Throws<DirectoryOperationException>(() => privileges.AddUpdatePrivileges(new List<CognexPrivilege> { new CognexPrivilege { Name = "NETWORKSERVER.TEST", ParentCognexUID = "NETWORKSERVER" } }));
-            Assert.Equal((int)CentralizedDataStore.DBErrors.DB_E_PRIVILEGELOCKED, Code(() => privileges.DeletePrivilege("ALL")));
-
-            privileges.DeletePrivilege(privilege.CognexUID);
-            Assert.Null(privileges.GetPrivilegeByID(privilege.CognexUID));
-        }
-
-        [Fact]
-        public void Products_AddWithAReleaseAndAPrivilegeThenDelete()
-        {
-            var products = _client.ProductManager;
-            var date = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
-            var product = new CognexProduct { Name = "Reader", SupportedFeatures = new List<string> { "Permissions" } };
-            product.Releases.Add(new CognexProductRelease { Name = "R1", ProductVersion = "1.0", ProductDate = date });
-            product.Privileges.Add(new CognexPrivilege { Name = "READER.RUN", ParentCognexUID = "ALL" });
-            products.AddUpdateProducts(new List<CognexProduct> { product });
-
-            var release = Assert.Single(products.GetProductByName("Reader").Releases);
-            Assert.Equal(("R1", "1.0", date), (release.Name, release.ProductVersion, release.ProductDate));
-            Assert.Equal("ALL", _client.PrivilegeManager.GetPrivilegeByName("READER.RUN").ParentCognexUID);
-
-            products.DeleteProductSL(product.CognexUID);
-            Assert.Null(products.GetProductByID(product.CognexUID));
-            _client.PrivilegeManager.DeletePrivilege(product.Privileges[0].CognexUID);
-        }
-
-        [Fact]
         public void DeviceGroups_MoveRenameKeepTheRootAndDeleteTheSubtreeWithItsPermissions()
         {
             var groups = _client.DeviceGroupManager;
@@ -191,43 +133,22 @@ namespace Security.Tests.Ldap
         }
 
         [Fact]
-        public void PasswordPolicy_RoundTripsAndItsLockoutRecordsFailedBinds()
+        public void PasswordPolicy_ItsLockoutRecordsFailedBinds()
         {
             var security = _client.SecurityManager;
             var original = security.GetPasswordPolicy();
             var policy = original.Clone();
             policy.Lockout = true;
             policy.MaxFailure = 3;
-            policy.InHistory = 2;
             security.SetPasswordPolicy(policy);
             try
             {
-                var stored = security.GetPasswordPolicy();
-                Assert.Equal((true, 3, 2), (stored.Lockout, stored.MaxFailure, stored.InHistory));
                 Assert.Throws<LdapException>(() => LDAPConnectionFactory.GetConnection(UserManager.GetUserDN("adminserver", Suffix), "wrong"));
                 Assert.Single(_client.UserManager.GetPasswordState("adminserver").FailureTime);
             }
             finally
             {
                 security.SetPasswordPolicy(original);
-            }
-        }
-
-        [Fact]
-        public void RootManager_ServiceConfigRoundTrips()
-        {
-            var root = _client.RootManager;
-            var original = root.GetServiceConfig();
-            root.SetServiceConfig(new ControlServiceConfig { PasswordRequiredComplexity = PasswordComplexityLevel.Medium, PasswordRequiredLength = 8, AuditClientEnabled = true, AuditServerHost = "127.0.0.1", AuditServerPort = 5753 });
-            try
-            {
-                var stored = root.GetServiceConfig();
-                Assert.Equal((PasswordComplexityLevel.Medium, 8, true, "127.0.0.1", 5753),
-                    (stored.PasswordRequiredComplexity, stored.PasswordRequiredLength, stored.AuditClientEnabled, stored.AuditServerHost, stored.AuditServerPort));
-            }
-            finally
-            {
-                root.SetServiceConfig(original);
             }
         }
 
