@@ -338,6 +338,10 @@ namespace Cognex.NetworkServer.ControlService.Application
             ConfigurationManager.FileHost.UserContentTypes.Add("jpg", "image/jpeg");
             ConfigurationManager.FileHost.UserContentTypes.Add("png", "image/x-png");
 
+            // The administrator client: index.html of the current folder loads its .xap from there.
+            _silverlightService = new Services.SilverlightService("Administrator", "Administrator.Client.App", "Cognex.NetworkServer.Administrator.Client", ".");
+            _mainNode += _silverlightService;
+
             _help = new Services.FileService();
             // A failure to mount Help is logged and startup carries on, so the service runs
             // without help files rather than failing.

@@ -11,18 +11,13 @@ using System.Windows.Media.Animation;
 using Cognex.NetworkServer.ServiceBase.Internal;
 using Cognex.NetworkServer.ServiceBase.Internal.Models;
 using GalaSoft.MvvmLight.Threading;
-using ServerService = Cognex.NetworkServer.Administrator.Client.Service.ControlService;
 using System.Collections.ObjectModel;
 using Cognex.NetworkServer.Administrator.Client.Framework;
 using Cognex.NetworkServer.Administrator.Client.Framework.DataLayer;
 using Cognex.NetworkServer.Administrator.Client.ViewModels.ComplexData;
 using Cognex.NetworkServer.Administrator.Client.ViewModels;
-using Cognex.NetworkServer.Administrator.Client.Utility;
-using Cognex.NetworkServer.Administrator.Client.Framework.DataLayer.ServerWrappers;
-using Cognex.NetworkServer.Administrator.Client.Framework.DataLayer.Support;
 using System.Windows.Controls.Navigation;
 using System.ServiceModel.DomainServices.Client;
-using Cognex.NetworkServer.Administrator.Client.Models;
 using System.ServiceModel;
 
 namespace Cognex.NetworkServer.Administrator.Client.Service
@@ -59,67 +54,92 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
         // Views the state of the directory nodes.
         private static readonly Dictionary<string, DirectoryNodeMemento> _directoryViewState = new Dictionary<string, DirectoryNodeMemento>();
 
-        // POC objects
-        private static readonly IUsers userProxy = new Users(new UserStore());
+        // Contracts of the control service client. ConnectionManager.Default is read on the first
+        // touch of the store, so SolutionConfiguration.ServiceAddress must be set before it.
+        private static readonly IUsers userProxy = ConnectionManager.Default.Users;
 
-        private static readonly ILocalUsers localUserProxy = new LocalUsers();
+        private static readonly ILocalUsers localUserProxy = ConnectionManager.Default.LocalUsers;
 
-        private static readonly IUserLevels userLevelProxy = new UserLevels();
-        // Used by POC user levels
+        private static readonly IUserLevels userLevelProxy = ConnectionManager.Default.UserLevels;
 
-        private static readonly IPrivileges privilegeProxy = new Privileges();
-        // Used only by POC user levels
+        private static readonly IPrivileges privilegeProxy = ConnectionManager.Default.Privileges;
 
-        private static readonly IDevices deviceProxy = new Devices();
-        private static readonly IDeviceGroups deviceGroupProxy = new DeviceGroups();
-        private static readonly IProducts productProxy = new Products();
+        private static readonly IDevices deviceProxy = ConnectionManager.Default.Devices;
+        private static readonly IDeviceGroups deviceGroupProxy = ConnectionManager.Default.DeviceGroups;
+        private static readonly IProducts productProxy = ConnectionManager.Default.Products;
+        private static readonly IServiceConfigurator configuratorProxy = ConnectionManager.Default.ServiceConfigurator;
+        private static readonly ISecurity securityProxy = ConnectionManager.Default.Security;
         #endregion
 
         #region Retained Data Objects
         /// <summary>
         /// Data access helper class that holds users.
         /// </summary>
-        public static ListSynchronizer<User> Users = new ListSynchronizer<User>(userProxy);
+        public static ListSynchronizer<User> Users = new ListSynchronizer<User>(
+            userProxy.Begin_GetUsers, userProxy.End_GetUsers, userProxy.Begin_DeleteUserSL, userProxy.End_DeleteUserSL,
+            userProxy.Begin_AddUpdateUsers, userProxy.End_AddUpdateUsers, userProxy.Begin_GetUserByLogin, userProxy.End_GetUserByLogin,
+            getLastChangeBegin: userProxy.Begin_GetLastChange, getLastChangeEnd: userProxy.End_GetLastChange, comparator: UserComparator);
         /// <summary>
         /// Data access helper class that holds emergency users.
         /// </summary>
-        public static ListSynchronizer<LocalUser> EmergencyUsers = new ListSynchronizer<LocalUser>(localUserProxy);
+        public static ListSynchronizer<LocalUser> EmergencyUsers = new ListSynchronizer<LocalUser>(
+            localUserProxy.Begin_GetLocalUsers, localUserProxy.End_GetLocalUsers, localUserProxy.Begin_DeleteLocalUserSL, localUserProxy.End_DeleteLocalUserSL,
+            localUserProxy.Begin_AddUpdateLocalUsers, localUserProxy.End_AddUpdateLocalUsers, localUserProxy.Begin_GetLocalUserByLogin, localUserProxy.End_GetLocalUserByLogin,
+            getLastChangeBegin: localUserProxy.Begin_GetLastChange, getLastChangeEnd: localUserProxy.End_GetLastChange);
         /// <summary>
         /// Data access helper class that holds user permission levels.
         /// </summary>
-        public static ListSynchronizer<UserLevel> UserLevels = new ListSynchronizer<UserLevel>(userLevelProxy);
+        public static ListSynchronizer<UserLevel> UserLevels = new ListSynchronizer<UserLevel>(
+            userLevelProxy.Begin_GetUserLevels, userLevelProxy.End_GetUserLevels, userLevelProxy.Begin_DeleteUserLevelSL, userLevelProxy.End_DeleteUserLevelSL,
+            userLevelProxy.Begin_AddUpdateUserLevels, userLevelProxy.End_AddUpdateUserLevels, userLevelProxy.Begin_GetUserLevelByName, userLevelProxy.End_GetUserLevelByName,
+            getLastChangeBegin: userLevelProxy.Begin_GetLastChange, getLastChangeEnd: userLevelProxy.End_GetLastChange);
         /// <summary>
         /// Data access helper class that holds user privileges.
         /// </summary>
-        public static ListSynchronizer<CognexPrivilege> Privileges = new ListSynchronizer<CognexPrivilege>(privilegeProxy);
+        public static ListSynchronizer<CognexPrivilege> Privileges = new ListSynchronizer<CognexPrivilege>(
+            privilegeProxy.Begin_GetPrivileges, privilegeProxy.End_GetPrivileges, privilegeProxy.Begin_DeletePrivilegesSL, privilegeProxy.End_DeletePrivilegesSL,
+            privilegeProxy.Begin_AddUpdatePrivileges, privilegeProxy.End_AddUpdatePrivileges, privilegeProxy.Begin_GetPrivilegeByName, privilegeProxy.End_GetPrivilegeByName,
+            getLastChangeBegin: privilegeProxy.Begin_GetLastChange, getLastChangeEnd: privilegeProxy.End_GetLastChange);
         /// <summary>
         /// Data access helper class that holds all devices.
         /// </summary>
-        public static ListSynchronizer<CognexDevice> Devices = new ListSynchronizer<CognexDevice>(deviceProxy);
+        public static ListSynchronizer<CognexDevice> Devices = new ListSynchronizer<CognexDevice>(
+            deviceProxy.Begin_GetDevices, deviceProxy.End_GetDevices, deviceProxy.Begin_DeleteDevice, deviceProxy.End_DeleteDevice,
+            deviceProxy.Begin_AddUpdateDevices, deviceProxy.End_AddUpdateDevices, deviceProxy.Begin_GetDeviceByName, deviceProxy.End_GetDeviceByName,
+            getLastChangeBegin: deviceProxy.Begin_GetLastChange, getLastChangeEnd: deviceProxy.End_GetLastChange);
         /// <summary>
         /// Data access helper class that holds all device groups.
         /// </summary>
-        public static ListSynchronizer<CognexDeviceGroup> DeviceGroups = new ListSynchronizer<CognexDeviceGroup>(deviceGroupProxy);
+        public static ListSynchronizer<CognexDeviceGroup> DeviceGroups = new ListSynchronizer<CognexDeviceGroup>(
+            deviceGroupProxy.Begin_GetDeviceGroups, deviceGroupProxy.End_GetDeviceGroups, deviceGroupProxy.Begin_DeleteDeviceGroupSL, deviceGroupProxy.End_DeleteDeviceGroupSL,
+            deviceGroupProxy.Begin_AddUpdateDeviceGroups, deviceGroupProxy.End_AddUpdateDeviceGroups, deviceGroupProxy.Begin_GetDeviceGroupByName, deviceGroupProxy.End_GetDeviceGroupByName,
+            getLastChangeBegin: deviceGroupProxy.Begin_GetLastChange, getLastChangeEnd: deviceGroupProxy.End_GetLastChange);
         /// <summary>
         /// Data access helper class that holds all products.
         /// </summary>
-        public static ListSynchronizer<CognexProduct> Products = new ListSynchronizer<CognexProduct>(productProxy);
+        public static ListSynchronizer<CognexProduct> Products = new ListSynchronizer<CognexProduct>(
+            productProxy.Begin_GetProducts, productProxy.End_GetProducts, productProxy.Begin_DeleteProductSL, productProxy.End_DeleteProductSL,
+            productProxy.Begin_AddUpdateProducts, productProxy.End_AddUpdateProducts, productProxy.Begin_GetProductByName, productProxy.End_GetProductByName,
+            getLastChangeBegin: productProxy.Begin_GetLastChange, getLastChangeEnd: productProxy.End_GetLastChange);
         /// <summary>
         /// Data access helper class that holds all server information.
         /// </summary>
-        public static ObjectSynchronizer<ServerInformation> ServerInformation = new ObjectSynchronizer<ServerInformation>(null, false);
+        public static ObjectSynchronizer<ServerInformation> ServerInformation = new ObjectSynchronizer<ServerInformation>(configuratorProxy.Begin_GetServerInfo, configuratorProxy.End_GetServerInfo);
         /// <summary>
         /// Data access helper class that holds all password policy information.
         /// </summary>
-        public static ObjectSynchronizer<CognexPasswordPolicy> PasswordPolicy = new ObjectSynchronizer<CognexPasswordPolicy>(null);
+        public static ObjectSynchronizer<CognexPasswordPolicy> PasswordPolicy = new ObjectSynchronizer<CognexPasswordPolicy>(
+            securityProxy.Begin_GetPasswordPolicy, securityProxy.End_GetPasswordPolicy, securityProxy.Begin_SetPasswordPolicy, securityProxy.End_SetPasswordPolicy);
         /// <summary>
         /// Data access helper class that holds all LDAP configuration information.
         /// </summary>
-        public static ObjectSynchronizer<LDAPConnectionConfig> LDAPServerConfig = new ObjectSynchronizer<LDAPConnectionConfig>(null, true);
+        public static ObjectSynchronizer<LDAPConnectionConfig> LDAPServerConfig = new ObjectSynchronizer<LDAPConnectionConfig>(
+            configuratorProxy.Begin_GetLDAPConfig, configuratorProxy.End_GetLDAPConfig, configuratorProxy.Begin_SetLDAPConfig, configuratorProxy.End_SetLDAPConfig);
         /// <summary>
         /// Data access helper class that holds all service configuration information.
         /// </summary>
-        public static ObjectSynchronizer<ControlServiceConfig> ServiceConfig = new ObjectSynchronizer<ControlServiceConfig>(null, true);
+        public static ObjectSynchronizer<ControlServiceConfig> ServiceConfig = new ObjectSynchronizer<ControlServiceConfig>(
+            configuratorProxy.Begin_GetServiceConfig, configuratorProxy.End_GetServiceConfig, configuratorProxy.Begin_SetServiceConfig, configuratorProxy.End_SetServiceConfig);
         /// <summary>
         /// Data access helper class that supports backing up and restoring the CDS.
         /// </summary>

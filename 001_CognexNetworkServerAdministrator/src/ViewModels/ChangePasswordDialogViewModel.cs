@@ -3,7 +3,6 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
     using System;
     using System.ComponentModel.DataAnnotations;
     using Cognex.NetworkServer.Administrator.Client.Framework;
-    using Cognex.NetworkServer.Administrator.Client.Model;
     using Cognex.NetworkServer.Administrator.Client.Service;
     using Cognex.NetworkServer.ServiceBase.Internal;
 

@@ -3,8 +3,6 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
     using Cognex.NetworkServer.ServiceBase.Internal;
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Messaging;
-    using Cognex.NetworkServer.Administrator.Client.Framework.UI;
-    using Cognex.NetworkServer.Administrator.Client.Framework.Messaging;
 
     /// <summary>
     /// Defines what type a device type is.

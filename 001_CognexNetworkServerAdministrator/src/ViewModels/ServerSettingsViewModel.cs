@@ -4,15 +4,12 @@ using System.Collections.ObjectModel;
 using System.ServiceModel.DomainServices.Client;
 using System.Windows;
 using Administrator.Client;
-using Cognex.DataStore.Client;
 using Cognex.NetworkServer.Administrator.Client.Framework;
 using Cognex.NetworkServer.Administrator.Client.Helpers;
 using Cognex.NetworkServer.Administrator.Client.Service;
 using Cognex.NetworkServer.Administrator.Client.ViewModels.ComplexData;
-using Web;
 using Cognex.NetworkServer.ServiceBase.Internal;
 using GalaSoft.MvvmLight.Command;
-using Web.Client.Service;
 using Cognex.NetworkServer.Administrator.Client.ViewModels.Dialogs;
 using System.ComponentModel;
 

@@ -11,7 +11,6 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
     using System.Windows.Controls;
     using GalaSoft.MvvmLight.Command;
     using Cognex.NetworkServer.Administrator.Client.Framework;
-    using Cognex.NetworkServer.Administrator.Client.Model;
     using Cognex.NetworkServer.Administrator.Client.Service;
     using Cognex.NetworkServer.Administrator.Client.Views;
     using Cognex.NetworkServer.ServiceBase.Internal;

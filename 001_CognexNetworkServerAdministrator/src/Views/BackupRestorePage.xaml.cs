@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
-using Cognex.DS.ServiceBase.Proxies;
 using Cognex.NetworkServer.Administrator.Client.Service;
 using Cognex.NetworkServer.Administrator.Client.ViewModels;
 

@@ -100,7 +100,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Views
             {
                 // The installer link uses the host that served the application, on fixed port
                 // 52444. If no valid URI can be built, the link is hidden.
-                Uri installer = new Uri("http://" + Application.Current.Host.Source.Host + ":52444/Admin/Cognex.CA.Installer.exe");
+                Uri installer = new Uri("http://" + Application.Current.Host.Source.Host + ":52444/Admin/Cognex Certificate Authority Installer.exe");
                 CertificateDetectionLink.NavigateUri = installer;
                 CertificateDetectionLink.TargetName = "_blank";
             }

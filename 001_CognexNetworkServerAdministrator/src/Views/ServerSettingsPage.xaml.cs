@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Cognex.NetworkServer.Administrator.Client.Controls;
-using Cognex.NetworkServer.Administrator.Client.Resources;
 using Cognex.NetworkServer.Administrator.Client.Service;
 using Cognex.NetworkServer.Administrator.Client.ViewModels;
 using GalaSoft.MvvmLight.Messaging;

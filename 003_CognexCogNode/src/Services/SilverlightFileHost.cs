@@ -26,5 +26,13 @@ namespace Cognex.CogNode.Services
             // file is mounted.
             return GetFile("index.html");
         }
+
+        /// <summary>
+        /// Mono's selector gives the empty path to the catch-all template as well.
+        /// </summary>
+        Stream IFileHost.GetFile(string filename)
+        {
+            return string.IsNullOrEmpty(filename) ? RedirectToIndex() : GetFile(filename);
+        }
     }
 }

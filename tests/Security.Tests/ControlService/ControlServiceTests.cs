@@ -350,6 +350,14 @@ namespace Security.Tests.ControlService
         }
 
         [Fact]
+        public void AdministratorClient_ItsPageIsServedOnTheSecureNode()
+        {
+            var page = new WebClient().DownloadString(ControlServiceFixture.Secure + "/Administrator/");
+            Assert.Contains("ClientBin/Cognex.NetworkServer.Administrator.Client.xap", page);
+            Assert.Contains("address=", page);
+        }
+
+        [Fact]
         public void CertificateResponder_AnswersJsonp()
         {
             Assert.Equal("probe({result:'OK'});", new WebClient().DownloadString(ControlServiceFixture.Secure + "/CertificateResponder/?callback=probe"));

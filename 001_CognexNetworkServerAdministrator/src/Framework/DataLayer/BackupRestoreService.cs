@@ -78,6 +78,20 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             configurationClient.Begin_Restore(selectedBackup, RestoreCallback, configurationClient);
         }
 
+        private void BackupCallback(IAsyncResult result)
+        {
+            var configurationClient = (IServiceConfigurator)result.AsyncState;
+            FailSafe.Query(configurationClient.End_Backup, result, this);
+            // The list is read again on the UI thread, so it shows the new backup.
+            DispatcherHelper.InvokeAsync(Load);
+        }
+
+        private void RestoreCallback(IAsyncResult result)
+        {
+            var configurationClient = (IServiceConfigurator)result.AsyncState;
+            FailSafe.Query(configurationClient.End_Restore, result, this);
+        }
+
         public bool IsBusy
         {
             get { return _isBusy; }

@@ -10,7 +10,6 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
     using Cognex.NetworkServer.Administrator.Client.ViewModels;
     using Cognex.NetworkServer.ServiceBase.Internal;
     using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
-    using Cognex.NetworkServer.ServiceBase.Internal.Utilities;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Threading;
 
