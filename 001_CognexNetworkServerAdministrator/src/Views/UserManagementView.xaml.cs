@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 
 using Cognex.NetworkServer.Administrator.Client.ViewModels;
+using Cognex.NetworkServer.ServiceBase.Internal;
 
 namespace Cognex.NetworkServer.Administrator.Client.Views
 {
@@ -42,6 +43,22 @@ namespace Cognex.NetworkServer.Administrator.Client.Views
             // UserList is disposed whenever the page is left. A new page instance is therefore
             // needed for each visit, or the disposed control would be reused.
             UserList.Dispose();
+        }
+
+        /// <summary>
+        /// Hands the list's selection to the view model, whose edit and remove commands work on it.
+        /// </summary>
+        private void UserList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var selected = UserManagementViewModel.Instance.ListOfSelectedUsers;
+            foreach (User user in e.RemovedItems)
+            {
+                selected.Remove(user);
+            }
+            foreach (User user in e.AddedItems)
+            {
+                selected.Add(user);
+            }
         }
 
         #endregion
