@@ -67,7 +67,10 @@ namespace Security.Tests.ControlService
             {
                 var bytes = Encoding.UTF8.GetBytes(body);
                 request.ContentLength = bytes.Length;
-                request.GetRequestStream().Write(bytes, 0, bytes.Length);
+                using (var stream = request.GetRequestStream())
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                }
             }
             try
             {
