@@ -1,15 +1,12 @@
 #if !SILVERLIGHT
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel;
-using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Web;
 using System.Text;
 using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
@@ -23,7 +20,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     /// error whose status text is a CDSException's ("code;params") comes back as that
     /// CDSException; any other failure as the WebException.
     /// </summary>
-    public class CDSClient : IControlServiceClient
+    public partial class CDSClient : IControlServiceClient
     {
         public CDSClient(string address)
         {
@@ -61,7 +58,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
 
         private static T Create<T>(string address, string endpoint)
         {
-            // Under Mono an endpoint's own address is matched with its trailing slash.
+            // The templates are relative to the endpoint's address with its trailing slash.
             return (T)new RestProxy(typeof(T), address.TrimEnd('/') + "/" + endpoint + "/").GetTransparentProxy();
         }
 
@@ -98,42 +95,11 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
                     throw new NotSupportedException(method.Name + " has no synchronous REST form.");
                 }
 
-                // Parameters named in the template go into the URL, the others into the body.
-                var url = (get != null ? get.UriTemplate : invoke.UriTemplate) ?? "";
-                var converter = new QueryStringConverter();
-                var parameters = method.GetParameters();
-                var body = new List<int>();
-                for (var i = 0; i < parameters.Length; i++)
-                {
-                    var placeholder = "{" + parameters[i].Name + "}";
-                    var at = url.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase);
-                    if (at < 0)
-                    {
-                        body.Add(i);
-                        continue;
-                    }
-
-                    var value = converter.ConvertValueToString(args[i], parameters[i].ParameterType) ?? "";
-                    url = url.Substring(0, at) + Uri.EscapeDataString(value) + url.Substring(at + placeholder.Length);
-                }
-
-                var request = (HttpWebRequest)WebRequest.Create(_address + url.TrimStart('/'));
-                request.Method = get != null ? "GET" : invoke.Method ?? "POST";
-                request.Headers[HttpRequestHeader.Authorization] = "Basic " +
-                    Convert.ToBase64String(Encoding.UTF8.GetBytes(Internal.Session.UserName + ":" + Internal.Session.Password));
-                request.Headers["From"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(Internal.Session.UserName));
-                if (Internal.Session.UseCDSException)
-                {
-                    request.Headers["UseCDSException"] = "true";
-                }
-
+                string json;
+                var request = CreateRequest(_address, method, args, out json);
                 if (request.Method != "GET")
                 {
-                    var style = get != null ? get.BodyStyle : invoke.BodyStyle;
-                    var bare = body.Count == 1 && (style == WebMessageBodyStyle.Bare || style == WebMessageBodyStyle.WrappedResponse);
-                    var json = bare ? ToJson(args[body[0]], parameters[body[0]].ParameterType)
-                        : "{" + string.Join(",", body.Select(i => "\"" + parameters[i].Name + "\":" + ToJson(args[i], parameters[i].ParameterType))) + "}";
-                    var bytes = Encoding.UTF8.GetBytes(body.Count == 0 ? "" : json);
+                    var bytes = Encoding.UTF8.GetBytes(json ?? "");
                     request.ContentType = "application/json";
                     request.ContentLength = bytes.Length;
                     using (var stream = request.GetRequestStream())
@@ -149,9 +115,8 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
                     {
                         var content = new MemoryStream();
                         stream.CopyTo(content);
-                        CDSException cdsException;
-                        // Asked with UseCDSException, the server answers an error with 200 and this header.
-                        if (response.Headers["CDSException"] != null && CDSException.TryGetCDSExceptionFromMessage(response.StatusDescription, out cdsException))
+                        var cdsException = CarriedException(response);
+                        if (cdsException != null)
                         {
                             throw cdsException;
                         }
@@ -167,24 +132,13 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
                 }
                 catch (WebException e)
                 {
-                    var response = e.Response as HttpWebResponse;
-                    CDSException cdsException;
-                    if (response != null && response.StatusCode == HttpStatusCode.InternalServerError &&
-                        CDSException.TryGetCDSExceptionFromMessage(response.StatusDescription, out cdsException))
+                    var cdsException = CarriedException(e.Response as HttpWebResponse);
+                    if (cdsException != null)
                     {
                         throw cdsException;
                     }
 
                     throw;
-                }
-            }
-
-            private static string ToJson(object value, Type type)
-            {
-                using (var stream = new MemoryStream())
-                {
-                    new DataContractJsonSerializer(type).WriteObject(stream, value);
-                    return Encoding.UTF8.GetString(stream.ToArray());
                 }
             }
         }
@@ -194,13 +148,9 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
 #if SILVERLIGHT
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Net;
-using System.Net.Browser;
 using System.Runtime.Serialization.Json;
-using System.ServiceModel.Web;
 using System.Text;
 using System.Threading;
 using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
@@ -215,7 +165,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
     /// and its End_ reads the JSON reply, or throws the CDSException that the server's status text
     /// carries, or the WebException of any other failure.
     /// </summary>
-    public class CDSClient : IControlServiceClient
+    public partial class CDSClient : IControlServiceClient
     {
         public CDSClient(string address)
         {
@@ -273,47 +223,15 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
             /// </summary>
             private IAsyncResult Begin(string operation, AsyncCallback callback, object state, params object[] args)
             {
-                var method = _contract.GetMethod(operation);
-                var get = (WebGetAttribute)method.GetCustomAttributes(typeof(WebGetAttribute), false).FirstOrDefault();
-                var invoke = (WebInvokeAttribute)method.GetCustomAttributes(typeof(WebInvokeAttribute), false).FirstOrDefault();
-                var url = (get != null ? get.UriTemplate : invoke.UriTemplate) ?? "";
-                var parameters = method.GetParameters();
-                var body = new List<int>();
-                for (var i = 0; i < args.Length; i++)
-                {
-                    var placeholder = "{" + parameters[i].Name + "}";
-                    var at = url.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase);
-                    if (at < 0)
-                    {
-                        body.Add(i);
-                        continue;
-                    }
-
-                    var value = Convert.ToString(args[i], CultureInfo.InvariantCulture);
-                    url = url.Substring(0, at) + Uri.EscapeDataString(value) + url.Substring(at + placeholder.Length);
-                }
-
-                // The client stack sends DELETE and hands error statuses and headers back.
-                var request = (HttpWebRequest)WebRequestCreator.ClientHttp.Create(new Uri(_address + url.TrimStart('/')));
-                request.Method = get != null ? "GET" : invoke.Method ?? "POST";
-                request.Headers[HttpRequestHeader.Authorization] = "Basic " +
-                    Convert.ToBase64String(Encoding.UTF8.GetBytes(Internal.Session.UserName + ":" + Internal.Session.Password));
-                request.Headers["From"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(Internal.Session.UserName));
-                if (Internal.Session.UseCDSException)
-                {
-                    request.Headers["UseCDSException"] = "true";
-                }
-
+                string json;
+                var request = CreateRequest(_address, _contract.GetMethod(operation), args, out json);
                 var call = new Call(request, callback, state);
-                if (body.Count == 0)
+                if (json == null)
                 {
                     request.BeginGetResponse(call.Received, null);
                     return call;
                 }
 
-                var bare = body.Count == 1 && (invoke.BodyStyle == WebMessageBodyStyle.Bare || invoke.BodyStyle == WebMessageBodyStyle.WrappedResponse);
-                var json = bare ? ToJson(args[body[0]], parameters[body[0]].ParameterType)
-                    : "{" + string.Join(",", body.Select(i => "\"" + parameters[i].Name + "\":" + ToJson(args[i], parameters[i].ParameterType))) + "}";
                 request.ContentType = "application/json";
                 request.BeginGetRequestStream(call.Sending, Encoding.UTF8.GetBytes(json));
                 return call;
@@ -322,15 +240,6 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
             private static T End<T>(IAsyncResult asyncResult) => ((Call)asyncResult).Read<T>(true);
 
             private static void End(IAsyncResult asyncResult) => ((Call)asyncResult).Read<object>(false);
-
-            private static string ToJson(object value, Type type)
-            {
-                using (var stream = new MemoryStream())
-                {
-                    new DataContractJsonSerializer(type).WriteObject(stream, value);
-                    return Encoding.UTF8.GetString(stream.ToArray(), 0, (int)stream.Length);
-                }
-            }
 
             // ISession
             public IAsyncResult Begin_GetSession(string username, AsyncCallback callback, object state) => Begin(nameof(Begin_GetSession), callback, state, username);
@@ -539,22 +448,15 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
 
             public void Received(IAsyncResult result)
             {
-                Exception error = null;
-                CDSException cdsException;
+                Exception error;
                 try
                 {
                     _response = (HttpWebResponse)_request.EndGetResponse(result);
-                    // Asked with UseCDSException, the server answers an error with 200 and this header.
-                    if (_response.Headers["CDSException"] != null && CDSException.TryGetCDSExceptionFromMessage(_response.StatusDescription, out cdsException))
-                    {
-                        error = cdsException;
-                    }
+                    error = CarriedException(_response);
                 }
                 catch (Exception e)
                 {
-                    var response = (e as WebException)?.Response as HttpWebResponse;
-                    error = response != null && response.StatusCode == HttpStatusCode.InternalServerError &&
-                        CDSException.TryGetCDSExceptionFromMessage(response.StatusDescription, out cdsException) ? cdsException : e;
+                    error = (Exception)CarriedException((e as WebException)?.Response as HttpWebResponse) ?? e;
                 }
 
                 Complete(error);
