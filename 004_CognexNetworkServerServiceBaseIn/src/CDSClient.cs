@@ -226,14 +226,16 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
                 string json;
                 var request = CreateRequest(_address, _contract.GetMethod(operation), args, out json);
                 var call = new Call(request, callback, state);
-                if (json == null)
+                if (request.Method == "GET")
                 {
                     request.BeginGetResponse(call.Received, null);
                     return call;
                 }
 
+                // As the desktop edition: any other call has a body, empty without body parameters,
+                // since the server refuses a POST without a length (411).
                 request.ContentType = "application/json";
-                request.BeginGetRequestStream(call.Sending, Encoding.UTF8.GetBytes(json));
+                request.BeginGetRequestStream(call.Sending, Encoding.UTF8.GetBytes(json ?? ""));
                 return call;
             }
 
