@@ -56,7 +56,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework
 			// A null result leaves Value and the saved state unchanged.
 			if(current!=null)
 			{
-			   DispatcherHelper.InvokeAsync(() =>
+			   DispatcherHelper.RunAsync(() =>
 					{
 						// Runs on the UI thread. The freshly loaded value becomes the rollback
 						// point.
@@ -80,11 +80,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework
                 // CDSException escapes, the error is shown and Value reverts to the last saved
                 // state.
                 FailSafe.Query(_setEnd, result, this);
-				DispatcherHelper.InvokeAsync(SaveState);
+				DispatcherHelper.RunAsync(SaveState);
             }
             catch (CDSException ex)
             {
-				DispatcherHelper.InvokeAsync(()=>
+				DispatcherHelper.RunAsync(()=>
 					{
 						App.ShowError(ex);
 						RollBack();

@@ -502,7 +502,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
                 _oldIsBusy = IsBusy;
                 if (DataStoreIsBusyChanged != null)
                 {
-                    DispatcherHelper.InvokeAsync(() => { DataStoreIsBusyChanged(); });
+                    DispatcherHelper.RunAsync(() => { DataStoreIsBusyChanged(); });
                 }
             }
         }
@@ -520,11 +520,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
                 _oldDirectoryIsBusy = DirectoryIsBusy;
                 if (DirectoryIsBusyChanged != null)
                 {
-                    DispatcherHelper.InvokeAsync(DirectoryIsBusyChanged);
+                    DispatcherHelper.RunAsync(DirectoryIsBusyChanged);
                 }
                 if (!DirectoryIsBusy)
                 {
-                    DispatcherHelper.InvokeAsync(BuildDirectoryTree);
+                    DispatcherHelper.RunAsync(BuildDirectoryTree);
                 }
             }
         }
@@ -541,7 +541,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
                 _oldPrivilegesIsBusy = Privileges.IsBusy;
                 if (!Privileges.IsBusy)
                 {
-                    DispatcherHelper.InvokeAsync(BuildPrivilegeHierarchy);
+                    DispatcherHelper.RunAsync(BuildPrivilegeHierarchy);
                 }
             }
         }
@@ -557,11 +557,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
                 _oldLevelsIsBusy = LevelsIsBusy;
                 if (LevelsIsBusyChanged != null)
                 {
-                    DispatcherHelper.InvokeAsync(LevelsIsBusyChanged);
+                    DispatcherHelper.RunAsync(LevelsIsBusyChanged);
                 }
                 if (!LevelsIsBusy)
                 {
-                    DispatcherHelper.InvokeAsync(BuildPrivilegeHierarchy);
+                    DispatcherHelper.RunAsync(BuildPrivilegeHierarchy);
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
              { 
                  // Sent to the UI thread asynchronously, so the getter can still return the old
                  // value right after setting.
-                 DispatcherHelper.InvokeAsync(()=>
+                 DispatcherHelper.RunAsync(()=>
                                                   {
                                                       _isBusy = value; 
                                                       RaisePropertyChanged("IsBusy");
@@ -95,7 +95,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
             LoadOperation = Observable.FromAsyncPattern(loadBegin, loadEnd);
             // The service removes by identifier, so only the item's CognexUID is sent.
             RemoveOperation =
-                Observable.FromAsyncPattern(
+                Observable.FromAsyncPattern<T>(
                     (item, ac, r) => removeBegin.Invoke(item.CognexUID, ac, r), removeEnd);
             AddUpdateOperation = Observable.FromAsyncPattern(addUpdateBegin, addUpdateEnd);
             GetIDOperation = Observable.FromAsyncPattern<string, T>(getIDBegin, getIDEnd);

@@ -462,7 +462,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                 Name = EditedName;
                 // Deferred on the dispatcher so the backend update runs after the dialog has
                 // finished closing.
-                DispatcherHelper.InvokeAsync(UpdateDeviceGroupOnBackend);
+                DispatcherHelper.RunAsync(UpdateDeviceGroupOnBackend);
             }
         }
 

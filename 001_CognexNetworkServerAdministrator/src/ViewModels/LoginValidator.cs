@@ -54,7 +54,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
             try
             {
                 ConnectionManager.Default.Users.End_SetPassword(ar);
-                DispatcherHelper.InvokeAsync(() =>
+                DispatcherHelper.RunAsync(() =>
                                              {
                                                  Session.Password = credentials.Password;
                                                  ((App) Application.Current).ShowAuthenticatedUI();

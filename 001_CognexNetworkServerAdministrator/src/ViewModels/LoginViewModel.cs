@@ -207,7 +207,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                 {
                     // UI-bound state is changed on the dispatcher; LoggedOut becomes false even
                     // after a refused login, and listeners check CurrentUser.
-                    DispatcherHelper.InvokeAsync(() =>
+                    DispatcherHelper.RunAsync(() =>
                     {
                         LoggedOut = false;
                         if (null != LoginFinished)

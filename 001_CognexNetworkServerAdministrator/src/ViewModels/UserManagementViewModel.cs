@@ -359,7 +359,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
       // authenticate. The write is sent to the UI thread.
       if (Session.CurrentUser.UserName == credentials.Login)
       {           
-          DispatcherHelper.InvokeAsync(() =>
+          DispatcherHelper.RunAsync(() =>
           {
               Session.Password = credentials.Password;
           });

@@ -67,7 +67,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Views
         {
             // LoginFinished may arrive off the UI thread, so validation, and any exception it
             // raises, is marshalled to the dispatcher.
-            DispatcherHelper.InvokeAsync(() =>
+            DispatcherHelper.RunAsync(() =>
             {
                 loginForm.ValidateItem();
             });

@@ -7,7 +7,9 @@ namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
     /// Error carrying a numeric code and string parameters that the formatter turns into readable
     /// text; -1 marks an error that carries only free text.
     /// </summary>
+#if !SILVERLIGHT
     [Serializable]
+#endif
     public class CDSException : Exception
     {
         private int messageCDSID;

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using System.ServiceModel.DomainServices.Client.ApplicationServices;
 using System.Net.Browser;
 using Cognex.NetworkServer.Administrator.Client.Controls;
@@ -113,7 +114,7 @@ namespace Administrator.Client
             Exception ex = UnwindException(e.ExceptionObject);
 
             // since the .ShowDialog() only works from the UI thread, guarantee that it runs in the UI thread
-            DispatcherHelper.InvokeAsync(() => { ShowError(ex); });
+            DispatcherHelper.RunAsync(() => { ShowError(ex); });
             // Marking the error handled keeps the application running instead of tearing down the
             // plugin.
             e.Handled = true;

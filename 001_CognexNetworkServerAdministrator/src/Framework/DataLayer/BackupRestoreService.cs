@@ -49,7 +49,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             {
                 // The callback runs on a service thread, so the collection and its bindings are
                 // changed only on the UI thread.
-                DispatcherHelper.InvokeAsync(() =>
+                DispatcherHelper.RunAsync(() =>
                 {
                     // Assigning a new instance raises BackupItems changed, so bindings switch to
                     // it before the items are added.
@@ -83,7 +83,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             var configurationClient = (IServiceConfigurator)result.AsyncState;
             FailSafe.Query(configurationClient.End_Backup, result, this);
             // The list is read again on the UI thread, so it shows the new backup.
-            DispatcherHelper.InvokeAsync(Load);
+            DispatcherHelper.RunAsync(Load);
         }
 
         private void RestoreCallback(IAsyncResult result)

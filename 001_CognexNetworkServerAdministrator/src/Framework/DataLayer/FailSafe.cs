@@ -33,7 +33,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             finally
             {
                 // Queued to the dispatcher because the End call may complete on a worker thread.
-                DispatcherHelper.InvokeAsync(() => subject.IsBusy = false);
+                DispatcherHelper.RunAsync(() => subject.IsBusy = false);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             }
             finally
             {
-                DispatcherHelper.InvokeAsync(() => subject.IsBusy = false);
+                DispatcherHelper.RunAsync(() => subject.IsBusy = false);
             }
 
             // Reached only when a non-CDS, non-protocol exception was swallowed, so callers get

@@ -53,7 +53,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
 
             // The proxy is passed as async state so the callback can call the matching End method
             // on it.
-            proxy.Begin_GetUsersPageCount(config, result => DispatcherHelper.InvokeAsync(() => this.GetUsersPageCountCallBack(result, config)), proxy);
+            proxy.Begin_GetUsersPageCount(config, result => DispatcherHelper.RunAsync(() => this.GetUsersPageCountCallBack(result, config)), proxy);
             // Set after the Begin call, so a failing Begin leaves the flag unchanged.
             this.IsBusy = true;
         }
@@ -91,7 +91,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             var proxy = Service.ConnectionManager.Default.UserImporter;
             // With no proxy the chain stops here and IsBusy stays true.
             if (proxy != null)
-                proxy.Begin_GetUsersPage(config, i, result => DispatcherHelper.InvokeAsync(()=> this.LoadPagesCallBackDelegate(result, i, config)), proxy);
+                proxy.Begin_GetUsersPage(config, i, result => DispatcherHelper.RunAsync(()=> this.LoadPagesCallBackDelegate(result, i, config)), proxy);
         }
 
         private void LoadPagesCallBackDelegate(IAsyncResult result, int i, UserImportConnectionConfig config)
