@@ -75,12 +75,12 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                 // to the current item and searches the next parent node until the tree structure is completely rebuilt.
                 else
                 {
-                    // The parent must be found in the same input, or CreateChainUntilRoot throws;
-                    // the root must already be set before a chain is attached to it.
+                    // The parent must be found in the same input, or CreateChainUntilRoot throws. A
+                    // chain that reaches a root not yet in the tree returns that root's new node.
                     PrivilegeHierarchyItem firstNodeInChain = CreateChainUntilRoot(privileges, privilege);
                     if (firstNodeInChain != null)
                     {
-                        this._root.Privileges.Add(firstNodeInChain);
+                        this._root = firstNodeInChain;
                         _privilegeInTree.Add(firstNodeInChain.Id, new TreeMapItem(true, firstNodeInChain));
                     }
                 }
@@ -138,9 +138,11 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
             // queried.
             foreach (var p in deleteItems.ToArray())
             {
-                // The parent entry must still be in the map; removing parent and child in the same
-                // pass depends on enumeration order.
-                _privilegeInTree[p.Value.Item.ParentId].Item.Privileges.Remove(p.Value.Item);
+                // The parent entry may be gone already (removed in this pass, or the root, whose
+                // parent id is empty); the node then leaves the tree with it.
+                TreeMapItem parentEntry;
+                if (_privilegeInTree.TryGetValue(p.Value.Item.ParentId, out parentEntry))
+                    parentEntry.Item.Privileges.Remove(p.Value.Item);
                 _privilegeInTree.Remove(p.Key);
             }
         }
@@ -150,8 +152,9 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         /// </summary>
         /// <param name="privileges">All privileges.</param>
         /// <param name="currentItem">Privilege to link into the tree.</param>
-        /// <returns>The topmost newly created node, or null if the privilege was attached to an existing node.</returns>
-        private PrivilegeHierarchyItem CreateChainUntilRoot(IEnumerable<CognexPrivilege> privileges, CognexPrivilege currentItem)
+        /// <param name="currentNode">Node already created for currentItem further down the chain, if any.</param>
+        /// <returns>The new root node if the chain reached a root not yet in the tree, or null if the privilege was attached to an existing node.</returns>
+        private PrivilegeHierarchyItem CreateChainUntilRoot(IEnumerable<CognexPrivilege> privileges, CognexPrivilege currentItem, PrivilegeHierarchyItem currentNode = null)
         {
             // Linear search over the whole input on each level, so deep chains cost one scan per
             // level.
@@ -160,7 +163,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
             if (parentPrivilege == null)
                 throw new CDSException("Data corruption detected!");
 
-            PrivilegeHierarchyItem current = new PrivilegeHierarchyItem(currentItem,false,this);
+            PrivilegeHierarchyItem current = currentNode ?? new PrivilegeHierarchyItem(currentItem,false,this);
 
             // If the parent is already in the tree, the node is attached there, and null tells the
             // caller nothing more is needed.
@@ -177,12 +180,12 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                 newParent.Privileges.Add(current);
                 _privilegeInTree.Add(current.Id, new TreeMapItem(true, current));
 
-                // A new parent directly under the root is returned for the caller to attach to
-                // _root and record in the map.
+                // A new parent that is the root is returned for the caller to make _root and record
+                // in the map; any other new parent is linked in by the next step, holding its child.
                 if (parentPrivilege.ParentCognexUID == string.Empty)
                     return newParent;
                 else
-                    return CreateChainUntilRoot(privileges, parentPrivilege);
+                    return CreateChainUntilRoot(privileges, parentPrivilege, newParent);
             }
         }
 

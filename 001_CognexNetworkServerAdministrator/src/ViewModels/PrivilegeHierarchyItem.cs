@@ -177,6 +177,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         {
             _owned = ownedPrivileges.Contains(Privilege.FullName);
             RaisePropertyChanged("Owned");
+            // A node starts as not inherited; it is marked again below if its parent owns it.
+            Propagated = false;
             if (!_owned)
             {
                 //Check active parent
@@ -189,7 +191,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                         RaisePropertyChanged("Owned");
                         // Marks the node as inherited, so PropagateDown can clear it again when
                         // the parent loses ownership.
-                        _propagated = true;
+                        Propagated = true;
                     }
                 }
             }
