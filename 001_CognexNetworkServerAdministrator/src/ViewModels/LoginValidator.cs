@@ -47,7 +47,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
 
         /// <summary>
         /// Session.Password and the UI are updated on the dispatcher thread, since the callback may
-        /// arrive on another thread. Any failure is swallowed, leaving the main UI hidden.
+        /// arrive on another thread. A failure is shown to the user there, and the main UI stays
+        /// hidden.
         /// </summary>
         private static void SetPasswordSuccessfull(IAsyncResult ar, UserCredentials credentials)
         {
@@ -60,7 +61,10 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                                                  ((App) Application.Current).ShowAuthenticatedUI();
                                              });
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                DispatcherHelper.RunAsync(() => App.ShowError(ex));
+            }
         } 
         #endregion
     }

@@ -113,17 +113,13 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
       get { return _currentUser; }
       set
       {
-        // Setting null stores the value but raises no notifications and does not refresh the
-        // commands, so bound displays keep showing the previous user.
+        // Null (a cleared selection) is announced too, so the details and commands follow it.
         _currentUser = value;
-        if (_currentUser != null)
-        {
-          RaisePropertyChanged("CurrentUser");
-          RaisePropertyChanged("IsLoggedInUserSelected");
-          RaisePropertyChanged("CurrentUserAccountStatus");
-          RaisePropertyChanged("CurrentUserRemoteInformation");
-          RefreshUserCommands();
-        }
+        RaisePropertyChanged("CurrentUser");
+        RaisePropertyChanged("IsLoggedInUserSelected");
+        RaisePropertyChanged("CurrentUserAccountStatus");
+        RaisePropertyChanged("CurrentUserRemoteInformation");
+        RefreshUserCommands();
       }
     }
 
@@ -352,8 +348,17 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
     /// <param name="credentials">The user credentials.</param>
     internal void ChangePasswordSuccessfull(IAsyncResult ar, UserCredentials credentials)
     {
-      // Any server failure is raised here on the callback thread, and nothing catches it here.
-      ConnectionManager.Default.Users.End_SetPassword(ar);
+      // A server failure is shown to the user on the UI thread, and the session keeps its
+      // password.
+      try
+      {
+        ConnectionManager.Default.Users.End_SetPassword(ar);
+      }
+      catch (Exception ex)
+      {
+        DispatcherHelper.RunAsync(() => App.ShowError(ex));
+        return;
+      }
       
       // If the user changed their own password, the session keeps the new one so later calls still
       // authenticate. The write is sent to the UI thread.

@@ -9,6 +9,7 @@ using Cognex.NetworkServer.Administrator.Client.ViewModels.Dialogs;
 using Cognex.NetworkServer.ServiceBase.Internal;
 using Cognex.NetworkServer.ServiceBase.Internal.Models;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Threading;
 
 namespace Cognex.NetworkServer.Administrator.Client.ViewModels.Pages
 {
@@ -74,15 +75,10 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels.Pages
             set
             {
                 _currentEmergencyUser = value;
-                // Setting null does not raise change notifications or refresh the commands, so the
-                // view keeps its last selection state.
-                if (_currentEmergencyUser != null)
-                {
+                // Null (a cleared selection) refreshes the commands too, so they need a user again.
+                RefreshEmergencyUserCommands();
 
-                    RefreshEmergencyUserCommands();
-
-                    RaisePropertyChanged("CurrentEmergencyUser");
-                }
+                RaisePropertyChanged("CurrentEmergencyUser");
             }
 
         }
@@ -172,7 +168,15 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels.Pages
 
         internal void ChangePasswordSuccessfull(IAsyncResult ar, UserCredentials credentials)
         {
-            ConnectionManager.Default.LocalUsers.End_SetPassword(ar);
+            // A server failure is shown to the user on the UI thread.
+            try
+            {
+                ConnectionManager.Default.LocalUsers.End_SetPassword(ar);
+            }
+            catch (Exception ex)
+            {
+                DispatcherHelper.RunAsync(() => App.ShowError(ex));
+            }
         }
 
         internal void RemoveEmergencyUser(LocalUser emergencyUser)
