@@ -125,9 +125,9 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         {
             get
             {
-                // Unlike the two rule properties above, this has no null fallback, so it needs the
-                // service config to be loaded already.
-                switch (DataStore.ServiceConfig.Value.PasswordRequiredComplexity)
+                // Like ComplexityLevel above, this falls back to "Low" while the service config is
+                // not loaded.
+                switch (DataStore.ServiceConfig.Value == null ? PasswordComplexityLevel.Low : DataStore.ServiceConfig.Value.PasswordRequiredComplexity)
                 {
                     case PasswordComplexityLevel.Low:
                         return global::Administrator.Client.ApplicationStrings.Password_Complexity_Low;

@@ -294,6 +294,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         void ServiceSettings_ConfigChanged()
         {
             RaisePropertyChanged("PasswordComplexity");
+            RaisePropertyChanged("PasswordComplexityHint");
             RaisePropertyChanged("AuditSettings");
         }
 

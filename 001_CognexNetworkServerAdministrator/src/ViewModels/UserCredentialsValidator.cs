@@ -10,7 +10,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
     {
         /// <summary>
         /// Password1 must be 1..30 characters long, match Password2, and then pass the
-        /// server-configured complexity and length rules. Password1 must not be null.
+        /// server-configured complexity and length rules (Low and no length while they are not
+        /// loaded). Password1 must not be null.
         /// </summary>
         public static ValidationResult ValidateUserCredentials(ChangePasswordDialogViewModel userCredentialsToValidate)
         {
@@ -27,8 +28,10 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
             try
             {
                 // A CDSException thrown here means the complexity rules failed.
+                // Without a loaded service config the dialog shows "Low" and no length, and so
+                // checks those; the server applies its own rules when the password is set.
                 ControlServicePasswords.PasswordMeetsComplexityLevel(userCredentialsToValidate.Password1,
-                    DataStore.ServiceConfig.Value.PasswordRequiredComplexity, DataStore.ServiceConfig.Value.PasswordRequiredLength);
+                    DataStore.ServiceConfig.Value?.PasswordRequiredComplexity ?? PasswordComplexityLevel.Low, DataStore.ServiceConfig.Value?.PasswordRequiredLength ?? 0);
             }
             catch(CDSException)
             {

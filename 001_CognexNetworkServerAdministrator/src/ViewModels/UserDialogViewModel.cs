@@ -197,9 +197,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         {
             get
             {
-                // Unlike ComplexityLevel, this reads the configuration without a null check, so it
-                // requires ServiceConfig to be loaded.
-                switch (DataStore.ServiceConfig.Value.PasswordRequiredComplexity)
+                // Like ComplexityLevel, this falls back to "Low" while ServiceConfig is not loaded.
+                switch (DataStore.ServiceConfig.Value == null ? PasswordComplexityLevel.Low : DataStore.ServiceConfig.Value.PasswordRequiredComplexity)
                 {
                     case PasswordComplexityLevel.Low:
                         return ApplicationStrings.Password_Complexity_Low;

@@ -39,8 +39,9 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
 
                 try
                 {
+                    // Low and no length while the service config is not loaded, as the dialog shows.
                     ControlServicePasswords.PasswordMeetsComplexityLevel(userToValidate.Password1,
-                        DataStore.ServiceConfig.Value.PasswordRequiredComplexity, DataStore.ServiceConfig.Value.PasswordRequiredLength);
+                        DataStore.ServiceConfig.Value?.PasswordRequiredComplexity ?? PasswordComplexityLevel.Low, DataStore.ServiceConfig.Value?.PasswordRequiredLength ?? 0);
                 }
                 catch (CDSException)
                 {

@@ -44,8 +44,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels.Validators
                 try
                 {
                     // Reports failure by throwing CDSException, which becomes a single generic
-                    // complexity message.
-                    ControlServicePasswords.PasswordMeetsComplexityLevel(userToValidate.Password1, DataStore.ServiceConfig.Value.PasswordRequiredComplexity, DataStore.ServiceConfig.Value.PasswordRequiredLength);
+                    // complexity message. Low and no length while the service config is not loaded.
+                    ControlServicePasswords.PasswordMeetsComplexityLevel(userToValidate.Password1, DataStore.ServiceConfig.Value?.PasswordRequiredComplexity ?? PasswordComplexityLevel.Low, DataStore.ServiceConfig.Value?.PasswordRequiredLength ?? 0);
                 }
                 catch (CDSException)
                 {
