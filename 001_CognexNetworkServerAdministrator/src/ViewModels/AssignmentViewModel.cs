@@ -274,6 +274,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
 
                         // If a permission refers to a level that is not in the target list,
                         // nothing is selected. Only the first permission for the device is read.
+                        _selectedUserLevel = null;
+                        RaisePropertyChanged("SelectedUserLevel");
                         return;
                     }
                 }
@@ -354,10 +356,11 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         {
             RaisePropertyChanged("IsUserLevelListBusy");
             // The targets are rebuilt only once the user level load has finished, so they reflect
-            // the full collection.
+            // the full collection; the selection is then read again from the new targets.
             if (!IsUserLevelListBusy)
             {
                 BuildAssignmentTargets();
+                LoadAssignment();
                 RaisePropertyChanged("UserLevelTargets");
             }
         }

@@ -188,9 +188,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
                 if (_visible != value)
                 {
                     _visible = value;
-                    // Raises "Visible", not "AlwaysVisible", so bindings to AlwaysVisible are not
-                    // told of the change.
-                    RaisePropertyChanged("Visible");
+                    RaisePropertyChanged("AlwaysVisible");
                 }
             }
         }
@@ -525,8 +523,9 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
             if (IsDeviceGroup == false)
                 return false;
 
-            // Check this node
-            if (string.Equals(Name.ToUpper(), dg.EditedName.ToUpper()))
+            // Check this node, unless it is the edited group itself (the tree may have been
+            // rebuilt, so it is matched by Id)
+            if (Id != dg.Id && string.Equals(Name.ToUpper(), dg.EditedName.ToUpper()))
                 return true;
 
             // Return true if recursion has found something

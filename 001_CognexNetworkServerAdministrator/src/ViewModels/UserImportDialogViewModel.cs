@@ -80,7 +80,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
 
         void Importer_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            RaisePropertyChanged("IsBusy");
+            // The setter raises IsBusy.
+            IsBusy = DataStore.Importer.IsBusy;
 
             // The user list is only re-read once the importer is no longer busy, so the grid is
             // not refreshed mid-load.

@@ -243,8 +243,8 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
       List<UserLevel> userLevelsToModify = new List<UserLevel>();
 
       // Only the selected level's edits are still held in the tree, so its privileges are
-      // collected first. This assumes a level is selected; if none is, the call fails on null.
-      if (SelectedUserLevel.IsDirty)
+      // collected first. With no level selected, only the dirty levels below are sent.
+      if (SelectedUserLevel != null && SelectedUserLevel.IsDirty)
       {
         List<string> privsList = new List<string>();
         Privileges[0].FillListWithOwnedPrivileges(privsList);
