@@ -41,7 +41,6 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
 
         private int _pageCount;
         private long _lastRefresh;
-        private int _nrOfItemsRemoved;
 #pragma warning disable 649
         /// <summary>
         /// Shared by all instances. Each subscription gets its own timer, whose first tick comes
@@ -70,7 +69,6 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
 
         public  FilteredObservableCollection<T> FilteredCollection { get; private set; }
         private readonly object _lockobject = new object();
-        private List<IDisposable> _disposeList = new List<IDisposable>();
 
         public ListSynchronizer(
             Func<AsyncCallback, object, IAsyncResult> loadBegin,
@@ -214,12 +212,16 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
                                }, HandleErrors,
                            () =>
                                {
-                                   // The list is cleared only when the server reports at least one
-                                   // page. With zero pages the current list is left as it is.
+                                   // The list is cleared for any count. With zero pages it stays
+                                   // empty and the busy state ends here.
+                                   Collection.Clear();
                                    if (_pageCount > 0)
                                    {
-                                       Collection.Clear();
                                        LoadPages(0);
+                                   }
+                                   else
+                                   {
+                                       IsBusy = false;
                                    }
                                });
         }
@@ -296,31 +298,32 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
         public void Remove(List<T> items)
         {
             IsBusy = true;
-            _disposeList.Clear();
-            _nrOfItemsRemoved = 0;
+            // Each call keeps its own subscriptions and count, so a call made while an earlier
+            // one's removals are still in flight leaves their indices and count alone.
+            var disposeList = new List<IDisposable>();
+            var nrOfItemsRemoved = 0;
 
             var nrItemsToRemove = items.Count;
             // One request per item, all in flight together. currentIndex is taken before adding,
-            // so each completion disposes its own subscription.
+            // so each completion disposes its own subscription. Busy ends when the completions
+            // match the number of items asked for.
             items.ToObservable().ForEach(item =>
                                        {
-                                           int currentIndex = _disposeList.Count();
-                                           _disposeList.Add(
+                                           int currentIndex = disposeList.Count();
+                                           disposeList.Add(
                                                RemoveOperation(item)
                                                 .ObserveOnDispatcher()
                                                 .Subscribe(d => { },
                                                            HandleErrors,
-                                                           () => RemoveSuccessfullAndDispose(item, currentIndex, nrItemsToRemove)));
+                                                           () => RemoveSuccessfullAndDispose(item, disposeList[currentIndex], ++nrOfItemsRemoved == nrItemsToRemove)));
                                        });
         }
 
-        private void RemoveSuccessfullAndDispose(T item, int i,int nrItemsToRemove)
+        private void RemoveSuccessfullAndDispose(T item, IDisposable subscription, bool isLast)
         {
             RemoveAn(item);
-            _nrOfItemsRemoved ++;
-            _disposeList[i].Dispose();
-            // Busy ends when the completions match the number of items asked for.
-            if (_nrOfItemsRemoved == nrItemsToRemove)
+            subscription.Dispose();
+            if (isLast)
             {
                 IsBusy = false;
             }

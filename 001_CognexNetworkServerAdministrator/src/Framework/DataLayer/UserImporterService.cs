@@ -68,14 +68,18 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
                 {
                     this._pageCount = users.End_GetUsersPageCount(result);
 
-                    // A count of zero keeps the previous ADUsers list and never resets IsBusy,
+                    // A count of zero leaves the new list empty and ends the busy state here,
                     // since no page is requested.
+                    ADUsers = new ObservableCollection<UserImportItem>();
                     if (_pageCount > 0)
                     {
-                        ADUsers = new ObservableCollection<UserImportItem>();
                         // Pages are fetched one after another, each request issued from the
                         // previous page's callback, so users arrive in page order.
                         LoadPages(0, config);
+                    }
+                    else
+                    {
+                        IsBusy = false;
                     }
                 }
                 catch (Exception e)
