@@ -19,13 +19,13 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             }
             catch (Exception e)
             {
-                // Only ProtocolException and CDSException propagate; any other exception is
-                // swallowed, leaving the caller with no result.
+                // A ProtocolException propagates as CDSException 1032; any other exception, such as
+                // a failed or timed-out connection, propagates as it is.
                 if (e is ProtocolException)
                 {
                     throw new CDSException(1032);
                 }
-                else if (e is CDSException)
+                else
                 {
                     throw;
                 }
