@@ -26,12 +26,13 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
             }
             set
             {
-                // A longer filter can only narrow the list, so only the shown items are re-tested.
-                // A shorter or equal one rebuilds from the base. Example: "ab" to "abc" filters
-                // down, and "abc" to "ab" refills.
+                // A longer filter that extends the old one can only narrow the list, so only the
+                // shown items are re-tested. Any other one rebuilds from the base. Example: "ab"
+                // to "abc" filters down, and "abc" to "ab" or "ab" to "xyz" refills.
                 _oldLength = _filter != null ? _filter.Length : 0;
+                var oldFilter = _filter ?? string.Empty;
                 _filter = value;
-                if (_oldLength < _filter.Length)
+                if (_oldLength < _filter.Length && _filter.StartsWith(oldFilter, StringComparison.Ordinal))
                 {
                     FilterDownCollection();
                 }else
@@ -83,12 +84,14 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
                     newArgs = new NotifyCollectionChangedEventArgs(e.Action, e.OldItems[0], indexInCurrentCollectionRemove);
                     break;
                 case NotifyCollectionChangedAction.Replace:
-                    int indexInCurrentCollectionReplace = GetIndexInCurrentCollection(e.NewItems[0] as T);
+                    // The replaced item is looked up, since the new one may carry another CognexUID.
+                    // One not shown here is passed on as Reset.
+                    int indexInCurrentCollectionReplace = GetIndexInCurrentCollection(e.OldItems[0] as T);
                     if (indexInCurrentCollectionReplace >= 0)
                     {
                         Items[indexInCurrentCollectionReplace] = e.NewItems[0] as T;
+                        newArgs = new NotifyCollectionChangedEventArgs(e.Action, e.NewItems[0], e.OldItems[0], indexInCurrentCollectionReplace);
                     }
-                    newArgs = new NotifyCollectionChangedEventArgs(e.Action, e.NewItems[0], e.OldItems[0], indexInCurrentCollectionReplace);
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     Items.Clear();
