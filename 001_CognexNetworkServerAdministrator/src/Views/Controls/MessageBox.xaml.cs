@@ -6,7 +6,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Views.Controls
 {
     /// <summary>
     /// A control to display a message within the ChildWindow, emulating WPF MessageBox.
-    /// Dialog's Result is set to the button selected by the user. 
+    /// Dialog's Result is set to the button selected by the user, and the dialog closes.
     /// </summary>
     public partial class MessageBox : ChildWindow
     {
@@ -16,21 +16,24 @@ namespace Cognex.NetworkServer.Administrator.Client.Views.Controls
         }
 
         /// <summary>
-        /// OK button event handler. Sets dialog result.
+        /// OK button event handler. Sets dialog result and closes the dialog.
         /// </summary>
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            // Only Result is set here. The caller reads it to learn which button was chosen.
+            // Result is set before DialogResult closes the window, so the caller reads it in
+            // Closed to learn which button was chosen.
             Result = MessageBoxResult.OK;
+            this.DialogResult = true;
         }
 
         /// <summary>
-        /// Cancel button event handler. Sets dialog result.
+        /// Cancel button event handler. Sets dialog result and closes the dialog.
         /// </summary>
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             // Escape also routes here, so closing by keyboard reports Cancel.
             Result = MessageBoxResult.Cancel;
+            this.DialogResult = false;
         }
 
         /// <summary>
@@ -59,16 +62,17 @@ namespace Cognex.NetworkServer.Administrator.Client.Views.Controls
         /// <summary>
         /// Shows dialog with OK button only.
         /// </summary>
-        public static MessageBoxResult Show(string messageBoxText)
+        public static MessageBox Show(string messageBoxText)
         {
             // Shows an OK-only box with an empty caption.
             return Show(messageBoxText, string.Empty, MessageBoxButton.OK);
         }
 
         /// <summary>
-        /// Shows dialog with given button combination.
+        /// Shows dialog with given button combination. Show does not wait for the user, so the
+        /// shown dialog is returned: its Result holds the chosen button once Closed is raised.
         /// </summary>
-        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
+        public static MessageBox Show(string messageBoxText, string caption, MessageBoxButton button)
         {
             MessageBox msg = new MessageBox();
             msg.Title = caption;
@@ -88,8 +92,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Views.Controls
             }
 
             msg.Show();
-            // Returns whatever Result holds at this moment.
-            return msg.Result;
+            return msg;
         }
     }
 }
