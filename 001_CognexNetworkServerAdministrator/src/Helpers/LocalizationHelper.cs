@@ -186,6 +186,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Helpers
 		public static void SubscribeToLanguageChangedEvent(Action callBack)
 		{
 			// we need to keep a weak reference here. If we don't do this, the object where the callback is in will not get garbage collected
+			// Entries whose target was collected are dropped first, so the list does not grow with them.
+			foreach (var collected in _subscribers.Keys.Where(k => k.Target == null).ToList())
+			{
+				_subscribers.Remove(collected);
+			}
 			_subscribers.Add(new WeakReference(callBack.Target), callBack.Method);
 		}
 

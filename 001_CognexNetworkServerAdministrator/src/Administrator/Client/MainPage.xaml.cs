@@ -38,8 +38,9 @@ namespace Administrator.Client {
             this._backgroundImage = new ImageBrush();
             // Stretch to tile so that the background image has the same look & feel as the logon dialog
             this._backgroundImage.Stretch = System.Windows.Media.Stretch.None;
-            // The brush has no ImageSource assigned here, so _backgroundPath is not loaded by this
-            // constructor.
+            // The leading slash takes the path from the root of this assembly, where the image is
+            // embedded, rather than from the folder of this page.
+            this._backgroundImage.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("/" + _backgroundPath, UriKind.Relative));
             this.LayoutRoot.Background = _backgroundImage;
 
             // PopulateLanguages runs before ShowLogonUI, while the selector still has its markup

@@ -52,9 +52,9 @@ namespace Administrator.Client.LoginUI
 
         public void LoggedIn()
         {
-            // The user name is passed as the format string, so braces in a name would be read as
-            // format items. A null name shows as empty text.
-            this.welcomeText.Text = String.Format(CultureInfo.CurrentUICulture, Session.CurrentUser.UserName ?? "", new object[0]);
+            // The user name is passed as an argument, so braces in a name are shown as they are.
+            // A null name shows as empty text.
+            this.welcomeText.Text = String.Format(CultureInfo.CurrentUICulture, "{0}", Session.CurrentUser.UserName ?? "");
             VisualStateManager.GoToState(this, "loggedIn", true);
         }
 
