@@ -74,8 +74,10 @@ namespace Cognex.CogNode.Services
             }
 
             WebOperationContext.OutgoingResponseStatusCode = HttpStatusCode.OK;
-            // Throws for an unknown extension before the file is opened.
+            // An unknown extension sets 415 before the file is opened, and nothing is returned.
             SetContentType(filename);
+            if (WebOperationContext.OutgoingResponseStatusCode == HttpStatusCode.UnsupportedMediaType)
+                return null;
             return new FileStream(filename, FileMode.Open, FileAccess.Read);
         }
 
@@ -84,8 +86,8 @@ namespace Cognex.CogNode.Services
             // Matches the requested name against mounted file entries.
             if (_fileList.Contains(filename))
                 return true;
-            // For a request like "www/sub/a.html" the root folder is "www", and that must be a
-            // mounted directory.
+            // For a request like "www/sub/a.html" the root folder is the innermost of "www/sub",
+            // "www" and "." that is a mounted directory.
             var rootFolder = GetRootFolder(filename);
             // The full-path prefix check keeps a name like "www/../x" from passing because its
             // first segment is mounted.
@@ -105,7 +107,8 @@ namespace Cognex.CogNode.Services
         }
 
         /// <summary>
-        /// Walks up to the outermost directory of the path; a bare file name gives ".".
+        /// Walks up the path's directories to the first mounted one; a bare file name, or a path
+        /// with no mounted directory, gives ".".
         /// </summary>
         private string GetRootFolder(string path)
         {
@@ -113,11 +116,11 @@ namespace Cognex.CogNode.Services
             if (string.IsNullOrEmpty(folder))
                 return ".";
         
-            while (true)
+            while (!_directoryList.Contains(folder))
             {
                 var parent = Path.GetDirectoryName(folder);
                 if (string.IsNullOrEmpty(parent))
-                    break;                
+                    return ".";                
                 folder = parent;
             }
             return folder;
@@ -175,9 +178,10 @@ namespace Cognex.CogNode.Services
 
             if (type == null)
             {
-                // The status is 415 before throwing, so the client sees Unsupported Media Type.
+                // The status is 415 and GetFile returns no file, so the client sees Unsupported
+                // Media Type; a thrown exception would turn it into a 500 fault.
                 WebOperationContext.OutgoingResponseStatusCode = HttpStatusCode.UnsupportedMediaType;
-                throw new ApplicationException("File type not supported");
+                return;
             }
             WebOperationContext.OutgoingResponseContentType = type;
         }

@@ -42,12 +42,16 @@ namespace Security.Tests.Node
         {
             System.IO.Directory.CreateDirectory(Path.Combine(_dir, "www"));
             File.WriteAllText(Path.Combine(_dir, "www", "a.html"), "<p>served</p>");
+            File.WriteAllText(Path.Combine(_dir, "www", "a.zzz"), "no type");
+            System.IO.Directory.CreateDirectory(Path.Combine(_dir, "docs", "en"));
+            File.WriteAllText(Path.Combine(_dir, "docs", "en", "b.html"), "<p>nested</p>");
             File.WriteAllText(Path.Combine(_dir, "secret.html"), "secret");
             Environment.CurrentDirectory = _dir;
 
             _node = new CogNode("Node", new Version(1, 0, 0), "test node", (ushort)_port, "127.0.0.1", false, true);
             var files = new FileService();
             files.Mount("www");
+            files.Mount(Path.Combine("docs", "en"));
             _node += files;
             _node += new CustomWebService<IGreeter>(new Greeter(), typeof(IGreeter), new WebHttpBinding(), "Greeter");
             _node.Start();
@@ -66,6 +70,7 @@ namespace Security.Tests.Node
             using (var web = new WebClient())
             {
                 Assert.Equal("<p>served</p>", web.DownloadString($"http://127.0.0.1:{_port}/www/a.html"));
+                Assert.Equal("<p>nested</p>", web.DownloadString($"http://127.0.0.1:{_port}/docs/en/b.html"));
                 Assert.Contains("hi bob", web.DownloadString($"http://127.0.0.1:{_port}/Node/Greeter/hello/bob"));
             }
 
@@ -73,6 +78,7 @@ namespace Security.Tests.Node
             var reply = RawGet("/www/../secret.html");
             Assert.DoesNotContain("secret", reply.Substring(reply.IndexOf("\r\n\r\n", StringComparison.Ordinal)));
             Assert.StartsWith("HTTP/1.1 404", reply);
+            Assert.StartsWith("HTTP/1.1 415", RawGet("/www/a.zzz"));
         }
 
         private string RawGet(string path)
