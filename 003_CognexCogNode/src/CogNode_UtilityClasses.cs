@@ -37,12 +37,12 @@ namespace Cognex.CogNode
             }
 
             /// <summary>
-            /// Reads a run of contenttype elements; an empty usercontenttypes element leaves the
-            /// dictionary unchanged.
+            /// Reads a run of contenttype elements and the wrapper's end tag; an empty
+            /// usercontenttypes element is stepped over and leaves the dictionary unchanged.
             /// </summary>
             public void ReadXml(System.Xml.XmlReader reader)
             {
-                if (reader.IsEmptyElement) return;
+                if (reader.IsEmptyElement) { reader.Read(); return; }
 
                 // Steps past the wrapper start element onto its first child.
                 reader.Read();
@@ -61,9 +61,10 @@ namespace Cognex.CogNode
 
                     // Moves past the current element, then skips whitespace to the next content
                     // node.
-                    reader.Read();
+                    reader.Skip();
                     reader.MoveToContent();
                 }
+                reader.ReadEndElement();
             }
 
             /// <summary>

@@ -93,7 +93,7 @@ namespace Cognex.CogNode.Configuration
             FileStream reader = null;
             try
             {
-                reader = new FileStream(ConfigFileName, FileMode.Open);
+                reader = new FileStream(ConfigFileName, FileMode.Open, FileAccess.Read);
                 var xs = new XmlSerializer(typeof(ConfigurationManager));
                 // Deserializing can run the CAPConfiguration setters, which throw when a
                 // referenced file does not exist.

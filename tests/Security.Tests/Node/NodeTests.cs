@@ -6,6 +6,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
 using Cognex.CogNode;
+using Cognex.CogNode.Configuration;
 using Cognex.CogNode.Services;
 using Xunit;
 
@@ -79,6 +80,30 @@ namespace Security.Tests.Node
             Assert.DoesNotContain("secret", reply.Substring(reply.IndexOf("\r\n\r\n", StringComparison.Ordinal)));
             Assert.StartsWith("HTTP/1.1 404", reply);
             Assert.StartsWith("HTTP/1.1 415", RawGet("/www/a.zzz"));
+        }
+
+        [Fact]
+        public void ReadsSettingsFile()
+        {
+            const string rest = "</fileservice><discovery><timeout>2000</timeout></discovery></cognex.services>";
+            try
+            {
+                File.WriteAllText("cognex.services.xml", "<cognex.services><fileservice><usercontenttypes>" +
+                    "<contenttype extension=\"mov\" type=\"video/quicktime\"></contenttype>" +
+                    "<contenttype extension=\"ogg\" type=\"audio/ogg\" /></usercontenttypes>" + rest);
+                ConfigurationManager.Read();
+                Assert.Equal("audio/ogg", ConfigurationManager.FileHost.UserContentTypes["ogg"]);
+                Assert.Equal(2000, ConfigurationManager.Discovery.Timeout);
+
+                File.WriteAllText("cognex.services.xml", "<cognex.services><fileservice><usercontenttypes />" + rest);
+                ConfigurationManager.Read();
+                Assert.Equal(2000, ConfigurationManager.Discovery.Timeout);
+            }
+            finally
+            {
+                File.Delete("cognex.services.xml");
+                ConfigurationManager.Read();
+            }
         }
 
         private string RawGet(string path)
