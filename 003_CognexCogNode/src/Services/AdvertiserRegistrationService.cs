@@ -8,10 +8,10 @@ namespace Cognex.CogNode.Services
     internal class AdvertiserRegistrationService : IService
     {
         /// <summary>
-        /// Static, so every instance shares one value; the constructor and Info of any instance
-        /// change what all of them register and remove.
+        /// Each instance keeps its own node's info; the constructor and Info set what it registers
+        /// and removes.
         /// </summary>
-        static CogNodeInfo _info;
+        CogNodeInfo _info;
 
         /// <summary>
         /// Stays false unless AddCogNode accepted the node, so Stop sends no removal after a failed
