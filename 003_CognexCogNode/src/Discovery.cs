@@ -51,19 +51,21 @@ namespace Cognex.CogNode
         }
 
         /// <summary>
-        /// Only subscribes to change notifications; no search happens until RefreshHosts is called.
+        /// Only subscribes to change notifications and clears an earlier Stop; no search happens
+        /// until RefreshHosts is called.
         /// </summary>
         public void Start()
         {
             _listener.HostsChanged += _listener_HostsChanged;
+            _threadStoppingEvt.Reset();
 
             Trace.TraceInformation("Started");
         }
 
         /// <summary>
         /// Setting the stop event ends a running checker at its next wait. The event is
-        /// manual-reset and is never reset in this class, so after Stop any later checker thread
-        /// exits after a single check.
+        /// manual-reset and only Start resets it, so until then any later checker thread exits
+        /// after a single check.
         /// </summary>
         public void Stop()
         {
