@@ -6,6 +6,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
 using Cognex.CogNode;
+using Cognex.CogNode.Configuration;
 using Cognex.CogNode.Services;
 using Xunit;
 
@@ -42,12 +43,16 @@ namespace Security.Tests.Node
         {
             System.IO.Directory.CreateDirectory(Path.Combine(_dir, "www"));
             File.WriteAllText(Path.Combine(_dir, "www", "a.html"), "<p>served</p>");
+            File.WriteAllText(Path.Combine(_dir, "www", "a.zzz"), "no type");
+            System.IO.Directory.CreateDirectory(Path.Combine(_dir, "docs", "en"));
+            File.WriteAllText(Path.Combine(_dir, "docs", "en", "b.html"), "<p>nested</p>");
             File.WriteAllText(Path.Combine(_dir, "secret.html"), "secret");
             Environment.CurrentDirectory = _dir;
 
             _node = new CogNode("Node", new Version(1, 0, 0), "test node", (ushort)_port, "127.0.0.1", false, true);
             var files = new FileService();
             files.Mount("www");
+            files.Mount(Path.Combine("docs", "en"));
             _node += files;
             _node += new CustomWebService<IGreeter>(new Greeter(), typeof(IGreeter), new WebHttpBinding(), "Greeter");
             _node.Start();
@@ -66,6 +71,7 @@ namespace Security.Tests.Node
             using (var web = new WebClient())
             {
                 Assert.Equal("<p>served</p>", web.DownloadString($"http://127.0.0.1:{_port}/www/a.html"));
+                Assert.Equal("<p>nested</p>", web.DownloadString($"http://127.0.0.1:{_port}/docs/en/b.html"));
                 Assert.Contains("hi bob", web.DownloadString($"http://127.0.0.1:{_port}/Node/Greeter/hello/bob"));
             }
 
@@ -73,6 +79,31 @@ namespace Security.Tests.Node
             var reply = RawGet("/www/../secret.html");
             Assert.DoesNotContain("secret", reply.Substring(reply.IndexOf("\r\n\r\n", StringComparison.Ordinal)));
             Assert.StartsWith("HTTP/1.1 404", reply);
+            Assert.StartsWith("HTTP/1.1 415", RawGet("/www/a.zzz"));
+        }
+
+        [Fact]
+        public void ReadsSettingsFile()
+        {
+            const string rest = "</fileservice><discovery><timeout>2000</timeout></discovery></cognex.services>";
+            try
+            {
+                File.WriteAllText("cognex.services.xml", "<cognex.services><fileservice><usercontenttypes>" +
+                    "<contenttype extension=\"mov\" type=\"video/quicktime\"></contenttype>" +
+                    "<contenttype extension=\"ogg\" type=\"audio/ogg\" /></usercontenttypes>" + rest);
+                ConfigurationManager.Read();
+                Assert.Equal("audio/ogg", ConfigurationManager.FileHost.UserContentTypes["ogg"]);
+                Assert.Equal(2000, ConfigurationManager.Discovery.Timeout);
+
+                File.WriteAllText("cognex.services.xml", "<cognex.services><fileservice><usercontenttypes />" + rest);
+                ConfigurationManager.Read();
+                Assert.Equal(2000, ConfigurationManager.Discovery.Timeout);
+            }
+            finally
+            {
+                File.Delete("cognex.services.xml");
+                ConfigurationManager.Read();
+            }
         }
 
         private string RawGet(string path)
