@@ -263,7 +263,8 @@ namespace Cognex.NetworkServer.LDAP.Client
                 {
                     dirModifs.Add(GetDirectoryAttributeModification(PrivilegeFlagsAttribute, privilege.Flags.ToString(), DirectoryAttributeOperation.Replace));
                 }
-                if (!privilege.PrivilegeNames.SequenceEqual(theOldPrivilege.PrivilegeNames))
+                // A null list counts as empty; the stored lists are never null.
+                if (!(privilege.PrivilegeNames ?? new List<String>()).SequenceEqual(theOldPrivilege.PrivilegeNames))
                 {
                     if (privilege.PrivilegeNames != null && privilege.PrivilegeNames.Count > 0)
                     {
@@ -276,7 +277,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         dirModifs.Add(GetDirectoryAttributeModification(PrivilegeNameAttribute, string.Empty, DirectoryAttributeOperation.Delete));
                     }
                 }
-                if (!privilege.PrivilegeDescriptions.SequenceEqual(theOldPrivilege.PrivilegeDescriptions))
+                if (!(privilege.PrivilegeDescriptions ?? new List<String>()).SequenceEqual(theOldPrivilege.PrivilegeDescriptions))
                 {
                     if (privilege.PrivilegeDescriptions != null && privilege.PrivilegeDescriptions.Count > 0)
                     {

@@ -94,7 +94,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 // Privileges and releases come after the product entry. Release DNs sit under the
                 // product DN, so the parent entry must already exist.
                 PrivilegeManager mgr = new PrivilegeManager();
-                mgr.AddUpdatePrivileges(product.Privileges);
+                mgr.AddUpdatePrivileges(product.Privileges ?? new List<Cognex.NetworkServer.ServiceBase.Internal.CognexPrivilege>());
 
                 if (product.Releases != null)
                 {
@@ -159,8 +159,8 @@ namespace Cognex.NetworkServer.LDAP.Client
 
                     // SequenceEqual is order-sensitive: the same features in another order still
                     // cause a Replace. A missing stored attribute reads back as an empty list, not
-                    // null.
-                    if (!product.SupportedFeatures.SequenceEqual(oldProduct.SupportedFeatures))
+                    // null, and a null given list counts as empty.
+                    if (!(product.SupportedFeatures ?? new List<string>()).SequenceEqual(oldProduct.SupportedFeatures))
                     {
                         if (product.SupportedFeatures != null && product.SupportedFeatures.Count > 0)
                         {
@@ -188,8 +188,8 @@ namespace Cognex.NetworkServer.LDAP.Client
 
                     // Releases are matched by CognexUID. Unlike AddProductRelease, an update
                     // rejects a release without a UID. Stored releases missing from
-                    // product.Releases are left in place.
-                    foreach (Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease release in product.Releases)
+                    // product.Releases (or all of them, when it is null) are left in place.
+                    foreach (Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease release in product.Releases ?? new List<Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease>())
                     {
                         if (string.IsNullOrEmpty(release.CognexUID))
                         {
@@ -203,16 +203,22 @@ namespace Cognex.NetworkServer.LDAP.Client
                         else
                         {
                             // The release is rewritten only when name, date or version differs
-                            // from what is stored.
+                            // from what is stored. A new name is first given to the entry's RDN,
+                            // since the modify below addresses the release by its new name.
                             if (!release.Name.Equals(oldRelease.Name) || !release.ProductDate.Equals(oldRelease.ProductDate) || !release.ProductVersion.Equals(oldRelease.ProductVersion))
                             {
+                                if (!release.Name.Equals(oldRelease.Name))
+                                {
+                                    string oldReleaseDn = GetProductReleaseDN(product.Name, oldRelease, conn);
+                                    SendModifyDNRequest(new ModifyDNRequest(oldReleaseDn, GetParentDN(oldReleaseDn), Name + "=" + release.Name), conn);
+                                }
                                 ModifyProductRelease(product.Name, release, conn);
                             }
                         }
                     }
 
                     PrivilegeManager mgr = new PrivilegeManager();
-                    mgr.AddUpdatePrivileges(product.Privileges);
+                    mgr.AddUpdatePrivileges(product.Privileges ?? new List<Cognex.NetworkServer.ServiceBase.Internal.CognexPrivilege>());
 
                     DoProductChange(oldProduct, product, StatusOK);
                 }
@@ -284,6 +290,10 @@ namespace Cognex.NetworkServer.LDAP.Client
                     try
                     {
                         oldProduct = SearchSingleProductByID(id, conn);
+                        if (oldProduct == null)
+                        {
+                            throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1001);
+                        }
                         string dn = GetProductDN(oldProduct.Name, conn);
                         DeleteEntryAndRelatedPermissions(dn, oldProduct.CognexUID, conn);
                     }

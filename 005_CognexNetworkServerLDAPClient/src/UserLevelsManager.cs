@@ -57,6 +57,10 @@ namespace Cognex.NetworkServer.LDAP.Client
                     {
                         string filter = "cognexUID=" + EscapeFilterValue(id);
                         ul = SearchSingleUserLevel(filter, conn);
+                        if (ul == null)
+                        {
+                            throw new CDSException(1001);
+                        }
                         var dn = GetUserLevelDN(ul, conn);
                         DeleteEntryAndRelatedPermissions(dn, ul.CognexUID, conn);
                     }
@@ -215,7 +219,8 @@ namespace Cognex.NetworkServer.LDAP.Client
                     attrMods.Add(GetDirectoryAttributeModification(CognexLoginTimeoutAttribute, userLevel.LoginTimeout.ToString(), DirectoryAttributeOperation.Replace));
                 }
 
-                if (!userLevel.PrivilegesModify.SequenceEqual(oldUserLevel.PrivilegesModify))
+                // A null list counts as empty, as in AddUserLevel.
+                if (!(userLevel.PrivilegesModify ?? new List<string>()).SequenceEqual(oldUserLevel.PrivilegesModify))
                 {
                     if (userLevel.PrivilegesModify != null && userLevel.PrivilegesModify.Count > 0)
                     {
@@ -227,7 +232,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         attrMods.Add(GetDirectoryAttributeModification(PrivilegePathModifyAttribute, string.Empty, DirectoryAttributeOperation.Delete));
                     }                    
                 }
-                if (!userLevel.PrivilegesVisible.SequenceEqual(oldUserLevel.PrivilegesVisible))
+                if (!(userLevel.PrivilegesVisible ?? new List<string>()).SequenceEqual(oldUserLevel.PrivilegesVisible))
                 {
                     if(userLevel.PrivilegesVisible != null && userLevel.PrivilegesVisible.Count > 0)
                     {
@@ -382,7 +387,8 @@ namespace Cognex.NetworkServer.LDAP.Client
 
         private void CheckUserLevelPrivileges(List<string> privileges, LDAPConnection conn)
         {
-            foreach (var privilege in privileges)
+            // A null list names no path.
+            foreach (var privilege in privileges ?? new List<string>())
             {
                 // Every path must name an existing directory entry; the first one that does not
                 // exist aborts with 1014 before anything is written.

@@ -183,21 +183,25 @@ namespace Security.Tests.ControlService
         [Fact]
         public void UserLevels_AddRenameRefuseAnUnknownPrivilegeAndDelete()
         {
-            _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { new UserLevel { Name = "Operator", LoginTimeout = 60, PrivilegesModify = new List<string> { ManagePrivilege } } });
+            // A null privilege list counts as empty, on the add and on the update.
+            _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { new UserLevel { Name = "Operator", LoginTimeout = 60, PrivilegesModify = new List<string> { ManagePrivilege }, PrivilegesVisible = null } });
             var level = _client.UserLevels.GetUserLevelByName("Operator");
             level.Name = "Operators";
             level.LoginTimeout = 120;
+            level.PrivilegesVisible = null;
             _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { level });
 
             var stored = _client.UserLevels.GetUserLevelByName("Operators");
             Assert.Equal((level.CognexUID, 120), (stored.CognexUID, stored.LoginTimeout));
             Assert.Equal(new[] { ManagePrivilege }, stored.PrivilegesModify);
+            Assert.Empty(stored.PrivilegesVisible);
 
             level.PrivilegesModify.Add("cn=NONE,cn=ALL,ou=PrivilegeDirectory,o=cognexRoot");
             Assert.Equal(CDSException.PRIVILEGE_DOES_NOT_EXIST, Assert.Throws<CDSException>(() => _client.UserLevels.AddUpdateUserLevels(new List<UserLevel> { level })).MessageCDSID);
 
             _client.UserLevels.DeleteUserLevel(stored.CognexUID);
             Assert.Null(_client.UserLevels.GetUserLevelByID(stored.CognexUID));
+            Assert.Equal(CDSException.ENTRY_TO_DELETE_NOT_FOUND, Assert.Throws<CDSException>(() => _client.UserLevels.DeleteUserLevel(stored.CognexUID)).MessageCDSID);
         }
 
         [Fact]
@@ -206,6 +210,7 @@ namespace Security.Tests.ControlService
             _client.Privileges.AddUpdatePrivileges(new List<CognexPrivilege> { new CognexPrivilege { Name = "NETWORKSERVER.REST", ParentCognexUID = "NETWORKSERVER" } });
             var privilege = _client.Privileges.GetPrivilegeByName("NETWORKSERVER.REST");
             privilege.Flags = CognexPrivilege.CustomFlag;
+            privilege.PrivilegeNames = privilege.PrivilegeDescriptions = null;
             _client.Privileges.AddUpdatePrivileges(new List<CognexPrivilege> { privilege });
 
             var stored = _client.Privileges.GetPrivilegeByName("NETWORKSERVER.REST");
@@ -233,8 +238,22 @@ namespace Security.Tests.ControlService
             var privilege = _client.Privileges.GetPrivilegeByName("READER.RUN");
             Assert.Equal("ALL", privilege.ParentCognexUID);
 
+            // Null lists leave releases and privileges as they are and remove the features; a
+            // renamed release keeps its UID.
+            stored.SupportedFeatures = null;
+            stored.Releases = null;
+            stored.Privileges = null;
+            _client.Products.AddUpdateProducts(new List<CognexProduct> { stored });
+            var updated = _client.Products.GetProductByName("Reader");
+            Assert.Empty(updated.SupportedFeatures);
+            updated.Releases[0].Name = "R2";
+            _client.Products.AddUpdateProducts(new List<CognexProduct> { updated });
+            var renamed = Assert.Single(_client.Products.GetProductByName("Reader").Releases);
+            Assert.Equal(("R2", release.CognexUID), (renamed.Name, renamed.CognexUID));
+
             _client.Products.DeleteProduct(stored.CognexUID);
             Assert.Null(_client.Products.GetProductByID(stored.CognexUID));
+            Assert.Equal(CDSException.ENTRY_TO_DELETE_NOT_FOUND, Assert.Throws<CDSException>(() => _client.Products.DeleteProduct(stored.CognexUID)).MessageCDSID);
             _client.Privileges.DeletePrivilege(privilege.CognexUID);
         }
 
