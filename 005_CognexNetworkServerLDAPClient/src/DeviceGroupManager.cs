@@ -45,6 +45,9 @@ namespace Cognex.NetworkServer.LDAP.Client {
                 using (var conn = LDAPConnectionFactory.GetRootConnection()) {
                     try {
                         deviceGroup = SearchSingleDeviceGroupByID(id, conn);
+                        if (deviceGroup == null) {
+                            throw new CDSException((int)LdapResponseStatus.NoDevicesFound);
+                        }
                         string dn = GetDNForCognexUID(id, ManagerBase.DevicesOU, conn);
                         // Exact, case-sensitive comparison against the root DN.
                         if(dn.Equals("ou=DeviceDirectory," + conn.Suffix)) {
@@ -146,6 +149,9 @@ namespace Cognex.NetworkServer.LDAP.Client {
                     throw new CDSException((int)LdapResponseStatus.CannotModifyNodeMissingCognexUID);
                 }
                 oldDeviceGroup = GetDeviceGroupByID(deviceGroup.CognexUID);
+                if (oldDeviceGroup == null) {
+                    throw new CDSException((int)LdapResponseStatus.CannotModifyNodeMissingCognexUID);
+                }
 
                 // The order of the following two modifications must be preserved.
                 // Both of the operations as well as the name attribute modification are optional,
@@ -181,7 +187,8 @@ namespace Cognex.NetworkServer.LDAP.Client {
                 SendModifyRequest(modifyRequest, conn);
                 DoDeviceGroupChange(oldDeviceGroup, deviceGroup, StatusOK);
             } catch (Exception ex) {
-                // oldDeviceGroup is null when the UID check failed before the lookup.
+                // oldDeviceGroup is null when the UID check failed before the lookup or the
+                // lookup found nothing.
                 DoDeviceGroupChange(oldDeviceGroup, deviceGroup, ex.Message);
                 throw;
             } finally {

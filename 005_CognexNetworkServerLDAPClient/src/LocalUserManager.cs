@@ -184,6 +184,10 @@ namespace Cognex.NetworkServer.LDAP.Client
                     {
                         string filter = "cognexUID=" + EscapeFilterValue(id);
                         localUserToRemove = SearchSingleLocalUser(filter, conn);
+                        if (localUserToRemove == null)
+                        {
+                            throw new CDSException(1001);
+                        }
 
                         DeleteRequest req =
                             new DeleteRequest(
@@ -306,14 +310,18 @@ namespace Cognex.NetworkServer.LDAP.Client
 
             try
             {
-                // An update needs the existing UID to find the stored user; without it, 1015 is
-                // thrown.
+                // An update needs the existing UID to find the stored user; without it, or when no
+                // user has it, 1015 is thrown.
                 if (string.IsNullOrEmpty(localUser.CognexUID))
                 {
                     throw new CDSException(1015);
                 }
 
                 originalLocalUser = GetLocalUserByID(localUser.CognexUID);
+                if (originalLocalUser == null)
+                {
+                    throw new CDSException(1015);
+                }
 
                 // The rename is sent first because every later request in this method builds the
                 // DN from the new login. originalLocalUser was read before the rename, so it still
@@ -378,7 +386,12 @@ namespace Cognex.NetworkServer.LDAP.Client
 
                 // A stored permission is removed when no permission in the new list has its
                 // CognexUID. New permissions have no CognexUID yet, so they never match a stored
-                // one. Removals are sent before any adds or updates.
+                // one. Removals are sent before any adds or updates. A null list counts as empty,
+                // as in AddLocalUser.
+                if (localUser.Permissions == null)
+                {
+                    localUser.Permissions = new List<CognexPermission>();
+                }
                 List<CognexPermission> permissionsToRemove =
                     originalLocalUser.Permissions.FindAll(
                         originalPermission => localUser.Permissions.FindIndex(

@@ -210,6 +210,10 @@ namespace Cognex.NetworkServer.LDAP.Client
                         // 1. Find the user by ID so we can take the login for deleting the entry's DN
                         var idFilter = "cognexUID=" + EscapeFilterValue(id);
                         user = SearchSingleUser(idFilter, conn);
+                        if (user == null)
+                        {
+                            throw new CDSException(1001);
+                        }
 
                         string dn = GetUserDN(user.Login, conn.Suffix);
                         var request = new DeleteRequest(dn);
@@ -226,7 +230,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             }
             catch (Exception e)
             {
-                // user is still null here if the lookup threw before assignment.
+                // user is still null here if the lookup threw before assignment or found nothing.
                 DoUserRemove(user, e.Message);
                 throw;
             }
@@ -538,13 +542,18 @@ namespace Cognex.NetworkServer.LDAP.Client
             User oldUser = null;
             try
             {
-                // An update needs the stored ID to find the old entry. Without one it throws 1015.
+                // An update needs the stored ID to find the old entry. Without one, or when no user
+                // has it, it throws 1015.
                 if (string.IsNullOrEmpty(user.CognexUID))
                 {
                     throw new CDSException(1015);
                 }
 
                 oldUser = GetUserByID(user.CognexUID);
+                if (oldUser == null)
+                {
+                    throw new CDSException(1015);
+                }
 
                 // Modify the DN for the user login (cn= value) if it has changed.
                 if (!Equals(user.Login, oldUser.Login))
@@ -608,7 +617,11 @@ namespace Cognex.NetworkServer.LDAP.Client
                     SendModifyRequest(request, conn);
                 }
                 
-                // remove old permissions
+                // remove old permissions; a null list counts as empty, as in AddUser
+                if (user.Permissions == null)
+                {
+                    user.Permissions = new List<CognexPermission>();
+                }
                 var permissionsToRemove = oldUser.Permissions.FindAll(p => user.Permissions.FindIndex(x => Equals(p.CognexUID, x.CognexUID)) == -1);
                 foreach (var permission in permissionsToRemove)
                 {

@@ -55,8 +55,15 @@ namespace Security.Tests.Ldap
             LDAPConnectionFactory.GetConnection(UserManager.GetUserDN("u.one", Suffix), "third3").Dispose();
             Assert.Equal(DateTime.UtcNow.Date, users.GetPasswordState("u.one").ChangedTime.Date);
 
+            // A null permission list on an update counts as empty; an unknown UID is refused.
+            user.Permissions = null;
+            users.AddUpdateUsers(new List<User> { user });
+            Assert.Empty(users.GetUserByLogin("u.one").Permissions);
+            Assert.Equal(CDSException.USER_HAS_NO_VALID_UID, Code(() => users.AddUpdateUsers(new List<User> { new User { CognexUID = "no-such-user", Login = "u.none" } })));
+
             users.DeleteUser(user.CognexUID);
             Assert.Null(users.GetUserByLogin("u.one"));
+            Assert.Equal(CDSException.ENTRY_TO_DELETE_NOT_FOUND, Code(() => users.DeleteUser(user.CognexUID)));
         }
 
         [Fact]
@@ -75,6 +82,13 @@ namespace Security.Tests.Ldap
                 Assert.Single(localUsers.GetLocalUserByLogin("local0").Permissions);
                 Assert.Equal(CDSException.LOCAL_USER_MAX_COUNT_EXCEEDED, Code(() => localUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "local9" } })));
                 Assert.Equal(CDSException.USER_WITH_THAT_NAME_EXISTS, Code(() => localUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { Login = "adminserver" } })));
+
+                // A null permission list on an update counts as empty; unknown UIDs are refused.
+                batch[0].Permissions = null;
+                localUsers.AddUpdateLocalUsers(new List<LocalUser> { batch[0] });
+                Assert.Empty(localUsers.GetLocalUserByLogin("local0").Permissions);
+                Assert.Equal(CDSException.USER_HAS_NO_VALID_UID, Code(() => localUsers.AddUpdateLocalUsers(new List<LocalUser> { new LocalUser { CognexUID = "no-such-user", Login = "local.none" } })));
+                Assert.Equal(CDSException.ENTRY_TO_DELETE_NOT_FOUND, Code(() => localUsers.DeleteLocalUser("no-such-user")));
             }
             finally
             {
@@ -96,6 +110,7 @@ namespace Security.Tests.Ldap
             var moved = groups.GetDeviceGroupByName("Line 1");
             Assert.Equal((line.CognexUID, hall.CognexUID), (moved.CognexUID, moved.ParentCognexUID));
             Assert.Equal(CDSException.ROOT_DEVICE_DIRECTORY_CAN_NOT_BE_DELETED, Code(() => groups.DeleteDeviceGroup(groups.GetRootDeviceGroup().CognexUID)));
+            Assert.Equal(CDSException.DEVICE_GROUP_HAS_NO_VALID_UID, Code(() => groups.AddUpdateDeviceGroups(new List<CognexDeviceGroup> { new CognexDeviceGroup { CognexUID = "no-such-group", Name = "Yard", ParentCognexUID = "DeviceDirectory" } })));
 
             var device = new CognexDevice { Name = "cam-a", ParentCognexUID = line.CognexUID };
             _client.DeviceManager.AddUpdateDevices(new List<CognexDevice> { device });
@@ -105,6 +120,7 @@ namespace Security.Tests.Ldap
 
             groups.DeleteDeviceGroup(hall.CognexUID);
             Assert.Null(groups.GetDeviceGroupByID(line.CognexUID));
+            Assert.Equal(CDSException.ENTRY_TO_DELETE_NOT_FOUND, Code(() => groups.DeleteDeviceGroup(hall.CognexUID)));
             Assert.Null(_client.DeviceManager.GetDeviceByID(device.CognexUID));
             Assert.Empty(_client.UserManager.GetUserByLogin("u.devices").Permissions);
             _client.UserManager.DeleteUser(user.CognexUID);
