@@ -57,7 +57,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
         /// <summary>
         /// Tries a single tree delete of the suffix first. If the server rejects it, each entry is
         /// deleted individually instead, including the suffix itself. If that fallback search
-        /// fails, nothing is deleted and no error is raised.
+        /// finds no suffix, the directory is already empty; any other failure of it is thrown.
         /// </summary>
         public void EmptyDirectory() {
             using (var conn = LDAPConnectionFactory.GetRootConnection()) {
@@ -70,7 +70,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
                     try {
                         var searchRequest = new SearchRequest(conn.Suffix, "objectClass=*", SearchScope.Subtree, new string[] { "*" });
                         searchResponse = (SearchResponse)conn.Connection.SendRequest(searchRequest);
-                    } catch(Exception ex2) {
+                    } catch(DirectoryOperationException ex2) when (ex2.Response.ResultCode == ResultCode.NoSuchObject) {
                         return;
                     }
                     if(searchResponse == null)
@@ -105,7 +105,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
                             if (!line.TrimStart().StartsWith("#")) {
                                 string[] assignment = line.Split(_delim, 2);
                                 if ("dn".Equals(assignment[0])) {
-                                    dn = assignment[1];
+                                    dn = assignment[1].TrimStart();
                                 } else {
                                     List<string> existing;
                                     if (vals.TryGetValue(assignment[0], out existing) == false) {
