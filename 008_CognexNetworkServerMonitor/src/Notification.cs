@@ -23,6 +23,8 @@ namespace Cognex.NetworkServer.Monitor
 
         private bool _isCloseButtonHighlighted;
 
+        private MouseMoveMessageFilter _messageFilter;
+
         public static IEnumerable<Notification> CurrentNotifications { get => OpenNotifications.AsReadOnly(); }
 
         public Notification()
@@ -75,7 +77,7 @@ namespace Cognex.NetworkServer.Monitor
 
             Cursor = Cursors.Hand;
 
-            Application.AddMessageFilter(new MouseMoveMessageFilter { Notification = this });
+            Application.AddMessageFilter(_messageFilter = new MouseMoveMessageFilter { Notification = this });
 
             // Places the form in the bottom-right corner. On a 1920x1040 working area, a 365x100
             // form lands at (1535, 920).
@@ -95,6 +97,8 @@ namespace Cognex.NetworkServer.Monitor
         protected override void OnClosed(System.EventArgs e)
         {
             base.OnClosed(e);
+
+            Application.RemoveMessageFilter(_messageFilter);
 
             // Only notifications opened before this one drop back down. The loop stops at this
             // one, so newer notifications keep their place.

@@ -72,6 +72,7 @@ namespace Security.Tests.Monitor
         {
             string serverCert = Path.Combine(CommonConfig.RootFolder, "ssl", "servercert.cer");
             byte[] original = File.ReadAllBytes(serverCert);
+            int filters = MessageFilters.Count;
             try
             {
                 MakeServerCertificate(serverCert, "localhost", new List<string> { "localhost" }, new List<string> { "127.0.0.1" });
@@ -81,6 +82,7 @@ namespace Security.Tests.Monitor
                 Assert.Contains("• Host name: " + Environment.MachineName, notice);
                 Assert.NotEmpty(Notification.CurrentNotifications);
                 CloseNotifications();
+                Assert.Equal(filters, MessageFilters.Count);
 
                 var hostNames = new List<string> { Dns.GetHostEntry(Dns.GetHostName()).HostName, Environment.MachineName };
                 MakeServerCertificate(serverCert, Dns.GetHostName(), hostNames, _view.GetAllIPAddresses());
@@ -97,6 +99,14 @@ namespace Security.Tests.Monitor
         private string NotifyIconText
         {
             get { return ((NotifyIcon)Field("_notifyIcon")).Text; }
+        }
+
+        /// <summary>
+        /// Mono's list of the application's message filters.
+        /// </summary>
+        private static System.Collections.ArrayList MessageFilters
+        {
+            get { return (System.Collections.ArrayList)typeof(Application).GetField("message_filters", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
         }
 
         private string CertErrorMsg
