@@ -300,7 +300,7 @@ namespace Cognex.NetworkServer.Manager {
     }
 
     public void MoveSSLCert(string rootFolder, string fromFolder, string serverfolder, bool moveCA) {
-      var path = Path.Combine(rootFolder, string.IsNullOrWhiteSpace(serverfolder) ? SSLFolder : serverfolder);
+      var path = StorageFolder(rootFolder);
       if (moveCA && Directory.Exists(path)) {
         Directory.Delete(path, true);
       }
@@ -508,14 +508,17 @@ namespace Cognex.NetworkServer.Manager {
         proc.StandardInput.WriteLine("y");
         proc.StandardInput.WriteLine("y");
 
-        proc.WaitForExit();
+        // Both pipes are read before the wait, as in RunProcess.
+        var errorRead = proc.StandardError.ReadToEndAsync();
         using (var stdOut = proc.StandardOutput) {
           output = stdOut.ReadToEnd();
         }
 
         using (var stdError = proc.StandardError) {
-          errput = stdError.ReadToEnd();
+          errput = errorRead.Result;
         }
+
+        proc.WaitForExit();
 
         if (proc.ExitCode != 0) {
           EventLog.WriteEntry(_evtLogSource,
@@ -529,8 +532,8 @@ namespace Cognex.NetworkServer.Manager {
 
     // Illogically, OpenSSL makes the merge CAKey/Cert file but not CA key files.
     public bool GetKeyFromCert(string certFile, string destKeyFile) {
-      const string keyStart = @"-----BEGIN CERTIFICATE-----";
-      const string keyEnd = @"-----END CERTIFICATE-----";
+      const string keyStart = @"-----BEGIN PRIVATE KEY-----";
+      const string keyEnd = @"-----END PRIVATE KEY-----";
 
       var allText = File.ReadAllText(certFile);
       var posStart = allText.IndexOf(keyStart, StringComparison.Ordinal);

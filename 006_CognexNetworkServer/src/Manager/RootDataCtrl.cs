@@ -162,11 +162,11 @@ namespace Cognex.NetworkServer.Manager
             bool is64bOS = Environment.Is64BitOperatingSystem;
 
             // not possible OpenLDAP exist in registry for wrong config
-            if (is64bProcess && is64bOS || (!is64bProcess && !is64bOS))
+            if (is64bProcess && !is64bOS || (!is64bProcess && !is64bOS))
                 throw new Exception("OpenLDAP registry keys could not be found on the system");
 
             // check registry hive in 32bit view of a 64bit OS. 
-            if (is64bProcess && !is64bOS)
+            if (is64bProcess && is64bOS)
             { 
                 using (RegistryKey localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
                 {
@@ -211,15 +211,17 @@ namespace Cognex.NetworkServer.Manager
             {
                 using (Process process = Process.Start(startInfo))
                 {
-                    process.WaitForExit();
+                    // Both pipes are read before the wait: a child that fills one would wait on it for ever.
+                    System.Threading.Tasks.Task<string> errorRead = process.StandardError.ReadToEndAsync();
                     using (StreamReader reader = process.StandardOutput)
                     {
                         result = reader.ReadToEnd();
                     }
                     using (StreamReader errorReader = process.StandardError)
                     {
-                        error = errorReader.ReadToEnd();
+                        error = errorRead.Result;
                     }
+                    process.WaitForExit();
 
                     if (process.ExitCode != 0)
                     {

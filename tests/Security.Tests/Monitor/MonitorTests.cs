@@ -89,6 +89,25 @@ namespace Security.Tests.Monitor
                 Call("CheckCertificate");
                 Assert.Null(CertErrorMsg);
                 Assert.Empty(Notification.CurrentNotifications);
+
+                // A server certificate for these names signed by the site CA, its key taken from a
+                // combined key and certificate file, into a folder of its own while ssl holds the CA.
+                string root = Path.Combine(Path.GetTempPath(), "security-tests-monitor-" + Guid.NewGuid().ToString("N"));
+                try
+                {
+                    var ctrl = new CertificateDataCtrl();
+                    var sslConfig = CertificateDataCtrl.CreateSslConfig(Dns.GetHostName(), CertificateDataCtrl.GetSubjectAlternativeNames(hostNames, null));
+                    ctrl.ConfigureDefaultCertificates(root, sslConfig, CertificateDataCtrl.GetSSLCACertTemplate(), CertificateDataCtrl.GetSSLServerCertTemplate());
+                    string combined = Path.Combine(root, "ca.pem"), key = Path.Combine(root, "cakey.pem");
+                    File.WriteAllText(combined, File.ReadAllText(CertificateDataCtrl.CAPath(root)) + File.ReadAllText(CertificateDataCtrl.CAKeyPath(root)));
+                    Assert.True(ctrl.GetKeyFromCert(combined, key));
+                    Assert.True(ctrl.CreateServerKeyFromCA(root, key, CertificateDataCtrl.CAPath(root), sslConfig, "server", true, CertificateDataCtrl.GetSSLServerCertTemplate()));
+                    Assert.True(File.Exists(CertificateDataCtrl.CACerPath(root)) && File.Exists(CertificateDataCtrl.ServerCerCertPath(root, "server")));
+                }
+                finally
+                {
+                    Directory.Delete(root, true);
+                }
             }
             finally
             {
