@@ -109,7 +109,7 @@ namespace Cognex.NetworkServer.Manager
 			}
 
 			// default the service view checkbox state to the current configuration
-			_view.AutoServicesStart = Configuration.AutoStart;
+			_view.AutoServicesStart = Configuration?.AutoStart == true;
 		}
 
 		public void WriteConfig()
@@ -615,8 +615,8 @@ namespace Cognex.NetworkServer.Manager
 
 				if(!RootDataCtrl.TryGetDataCtrl(out LdapDataCtrl ldapCtrl))
 				{
-					_main.ShowMessageBox(errMessage, Resources.Error, MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-					return;
+					// Shown by the catch below, which goes on to the restart and the cursor.
+					throw new MsgException(errMessage, Resources.Error, MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
 				}
 
 				// do reset
