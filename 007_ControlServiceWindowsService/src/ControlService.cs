@@ -39,6 +39,7 @@ namespace ControlService.WindowsService
                 // ServiceBase.Stop asks the service manager to stop the service, which then calls
                 // OnStop.
                 Stop();
+                return;
             }
 
             EventLog.WriteEntry(Product, "Cognex Network Server has been Started!",
