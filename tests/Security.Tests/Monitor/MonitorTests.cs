@@ -72,6 +72,7 @@ namespace Security.Tests.Monitor
         {
             string serverCert = Path.Combine(CommonConfig.RootFolder, "ssl", "servercert.cer");
             byte[] original = File.ReadAllBytes(serverCert);
+            int filters = MessageFilters.Count;
             try
             {
                 MakeServerCertificate(serverCert, "localhost", new List<string> { "localhost" }, new List<string> { "127.0.0.1" });
@@ -81,12 +82,32 @@ namespace Security.Tests.Monitor
                 Assert.Contains("• Host name: " + Environment.MachineName, notice);
                 Assert.NotEmpty(Notification.CurrentNotifications);
                 CloseNotifications();
+                Assert.Equal(filters, MessageFilters.Count);
 
                 var hostNames = new List<string> { Dns.GetHostEntry(Dns.GetHostName()).HostName, Environment.MachineName };
                 MakeServerCertificate(serverCert, Dns.GetHostName(), hostNames, _view.GetAllIPAddresses());
                 Call("CheckCertificate");
                 Assert.Null(CertErrorMsg);
                 Assert.Empty(Notification.CurrentNotifications);
+
+                // A server certificate for these names signed by the site CA, its key taken from a
+                // combined key and certificate file, into a folder of its own while ssl holds the CA.
+                string root = Path.Combine(Path.GetTempPath(), "security-tests-monitor-" + Guid.NewGuid().ToString("N"));
+                try
+                {
+                    var ctrl = new CertificateDataCtrl();
+                    var sslConfig = CertificateDataCtrl.CreateSslConfig(Dns.GetHostName(), CertificateDataCtrl.GetSubjectAlternativeNames(hostNames, null));
+                    ctrl.ConfigureDefaultCertificates(root, sslConfig, CertificateDataCtrl.GetSSLCACertTemplate(), CertificateDataCtrl.GetSSLServerCertTemplate());
+                    string combined = Path.Combine(root, "ca.pem"), key = Path.Combine(root, "cakey.pem");
+                    File.WriteAllText(combined, File.ReadAllText(CertificateDataCtrl.CAPath(root)) + File.ReadAllText(CertificateDataCtrl.CAKeyPath(root)));
+                    Assert.True(ctrl.GetKeyFromCert(combined, key));
+                    Assert.True(ctrl.CreateServerKeyFromCA(root, key, CertificateDataCtrl.CAPath(root), sslConfig, "server", true, CertificateDataCtrl.GetSSLServerCertTemplate()));
+                    Assert.True(File.Exists(CertificateDataCtrl.CACerPath(root)) && File.Exists(CertificateDataCtrl.ServerCerCertPath(root, "server")));
+                }
+                finally
+                {
+                    Directory.Delete(root, true);
+                }
             }
             finally
             {
@@ -97,6 +118,14 @@ namespace Security.Tests.Monitor
         private string NotifyIconText
         {
             get { return ((NotifyIcon)Field("_notifyIcon")).Text; }
+        }
+
+        /// <summary>
+        /// Mono's list of the application's message filters.
+        /// </summary>
+        private static System.Collections.ArrayList MessageFilters
+        {
+            get { return (System.Collections.ArrayList)typeof(Application).GetField("message_filters", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
         }
 
         private string CertErrorMsg
