@@ -59,7 +59,7 @@ namespace Cognex.NetworkServer.ControlService.Application.CertificateInstallatio
         {
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
             WebOperationContext.Current.OutgoingResponse.ContentType = "text/javascript";
-            return LoadFile(Path.Combine(@".\CertificateInstall\scripts\lib\",lib + @"\" + script));
+            return LoadFile(Path.Combine(@".\CertificateInstall\scripts\lib\",lib + @"\" + script), @".\CertificateInstall\scripts\lib\");
         }
 
         public Stream GetLogoImage()
@@ -80,13 +80,18 @@ namespace Cognex.NetworkServer.ControlService.Application.CertificateInstallatio
         {
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json";
-            return LoadFile(Path.Combine(@".\CertificateInstall\languages\",langResource));
+            return LoadFile(Path.Combine(@".\CertificateInstall\languages\",langResource), @".\CertificateInstall\languages\");
         }
 
-        private Stream LoadFile(string fileName)
+        private Stream LoadFile(string fileName, string folder = null)
         {
             try
             {
+                // A name taken from the request is served only from inside its folder.
+                if (folder != null && !Path.GetFullPath(fileName).StartsWith(Path.GetFullPath(folder), StringComparison.Ordinal))
+                {
+                    return null;
+                }
                 return File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             }
             catch (Exception)
