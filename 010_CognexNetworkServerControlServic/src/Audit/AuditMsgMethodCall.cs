@@ -48,6 +48,7 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
             }
 
             writer.WriteEndElement();
+            writer.WriteElementString("status", Status);
             writer.WriteEndElement();
             writer.Flush();
         }

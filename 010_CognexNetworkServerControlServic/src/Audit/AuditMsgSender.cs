@@ -190,12 +190,16 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
                         try
                         {
                             // A new socket is made on each attempt, because a socket whose connect
-                            // failed is not reused here. A failed Connect leaves the loop through
-                            // the catch and is retried on the next tick.
+                            // failed is not reused here; the old one is closed first. A failed
+                            // Connect leaves the loop through the catch and is retried on the next
+                            // tick. A server that does not answer a record within the receive
+                            // timeout fails its send.
                             while (!_socket.Connected)
                             {
+                                _socket.Close();
                                 _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream,
                                     ProtocolType.Tcp);
+                                _socket.ReceiveTimeout = 10000;
                                 _socket.Connect(_ipEndPoint);
                                 _networkStream = new NetworkStream(_socket);
                                 // Wakes the sender so records queued while disconnected go out
@@ -275,8 +279,10 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
                         }
                         catch (Exception)
                         {
-                            // On a send or receive error the record stays queued. Sending resumes
-                            // when the keep-alive thread sets ConnectedEvent again.
+                            // On a send or receive error, or no reply in time, the record stays
+                            // queued and the connection is closed. Sending resumes when the
+                            // keep-alive thread connects again and sets ConnectedEvent.
+                            _socket.Close();
                             ConnectedEvent.Reset();
                             break;
                         }

@@ -372,7 +372,8 @@ namespace Security.Tests.ControlService
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var received = new StringBuilder();
-            // The sender drops a message from its queue once the server answers a byte.
+            // The sender drops a message from its queue once the server answers a byte; after
+            // "Audit ENABLED" this server stops answering, as one stuck on its database would.
             var server = Task.Run(() =>
             {
                 using (var connection = listener.AcceptTcpClient())
@@ -386,7 +387,10 @@ namespace Security.Tests.ControlService
                         {
                             received.Append(Encoding.UTF8.GetString(buffer, 0, count));
                         }
-                        stream.WriteByte(1);
+                        if (!received.ToString().Contains("Audit ENABLED"))
+                        {
+                            stream.WriteByte(1);
+                        }
                     }
                 }
             });
@@ -409,6 +413,9 @@ namespace Security.Tests.ControlService
                 Assert.Contains("<AuditMessage", text);
                 Assert.Contains("Audit ENABLED", text);
                 Assert.Contains("user=\"adminserver\"", text);
+                Assert.Contains("<status>OK</status>", text);
+                // The unanswered record holds the sender only until its receive times out.
+                _client.ServiceConfigurator.SetServiceConfig(original);
             }
             finally
             {
