@@ -123,7 +123,7 @@ namespace Cognex.NetworkServer.ControlService.Application
         public static DateTime StartTime { get; private set; } = DateTime.MinValue;
 
         /// <summary>
-        /// The LDAP configuration, or null, if there is no configuration.
+        /// The LDAP configuration; a default one if there is no configuration.
         /// </summary>
         public static LDAPConnectionConfig Config => _serviceFactory.Configurator.GetLDAPConfig();
 
