@@ -73,9 +73,9 @@ namespace Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling
                         }
                         else if (tokens.Length > 1)
                         {
-                            // Text holding ';' is cut at the first ';', since only the second
-                            // token is returned.
-                            return tokens[1];
+                            // The text is all that follows the first ';', so text holding ';'
+                            // comes back whole.
+                            return httpStatusMessage.Substring(tokens[0].Length + 1);
                         }
                     }
 
