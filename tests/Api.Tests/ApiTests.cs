@@ -62,6 +62,11 @@ namespace Api.Tests
             Assert.Equal(HttpStatusCode.OK, login.StatusCode);
             await Send(HttpMethod.Get, "api/Account/TestToken");
 
+            // The token's claims don't show the password (the calls above still pass it on).
+            var payload = JsonNode.Parse(await login.Content.ReadAsStringAsync())["message"].GetValue<string>().Split('.')[1].Replace('-', '+').Replace('_', '/');
+            payload = Encoding.UTF8.GetString(Convert.FromBase64String(payload.PadRight((payload.Length + 3) / 4 * 4, '=')));
+            Assert.DoesNotContain(Convert.ToBase64String(Encoding.UTF8.GetBytes("adminserver:adminserver")), payload);
+
             var wrong = await Login("adminserver", "not-the-password");
             Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, (await _client.GetAsync("api/Users")).StatusCode);

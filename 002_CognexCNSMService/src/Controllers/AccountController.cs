@@ -3,6 +3,7 @@ using Cognex.CNSM.Service.Models;
 using Cognex.CNSM.Service.Repos;
 using Cognex.CNSM.Service.Services;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.JsonWebTokens;
@@ -23,10 +24,12 @@ namespace Cognex.CNSM.Service.Controllers
     {
         private readonly IAuthService mAuthService;
         private readonly IConfiguration mConfiguration;
-        public AccountController(IAuthService authService, IConfiguration configuration)
+        private readonly IDataProtector mProtector;
+        public AccountController(IAuthService authService, IConfiguration configuration, IDataProtectionProvider dataProtection)
         {
             mConfiguration = configuration;
             mAuthService = authService;
+            mProtector = dataProtection.CreateProtector("cns");
         }
 
         [HttpPost]
@@ -47,7 +50,9 @@ namespace Cognex.CNSM.Service.Controllers
                     var claims = new List<Claim>()
                 {
                     new Claim("unique_name", user.UserName),
-                    new Claim("cns", credentials)
+                    // The credentials go into the token encrypted: only this service reads them back
+                    // (CnsHttpService), to pass them on to the control service.
+                    new Claim("cns", mProtector.Protect(credentials))
                 };
                     user.Privileges.ForEach(privilege =>
                     {

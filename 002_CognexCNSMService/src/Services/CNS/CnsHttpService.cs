@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using System;
@@ -21,7 +22,8 @@ namespace Cognex.CNSM.Service.Services.CNS
         /// <param name="httpClient"></param>
         /// <param name="httpContextAccessor"></param>
         /// <param name="configuration"></param>
-        public CnsHttpService(HttpClient httpClient, IHttpContextAccessor httpContextAccessor, IConfiguration configuration)
+        /// <param name="dataProtection">Decrypts the credentials that AccountController put into the token.</param>
+        public CnsHttpService(HttpClient httpClient, IHttpContextAccessor httpContextAccessor, IConfiguration configuration, IDataProtectionProvider dataProtection)
         {
             Client = httpClient;
             // Resolved on each construction, so every instance does a DNS lookup of its own host.
@@ -30,9 +32,9 @@ namespace Cognex.CNSM.Service.Services.CNS
             // pass-through user credentials to CNS
             if (httpContextAccessor.HttpContext.User.Claims.Any(claim => claim.Type == "cns")) 
             {
-                // The "cns" claim value becomes the Authorization header exactly as stored, so it
-                // must already include its scheme.
-                Client.DefaultRequestHeaders.Add("Authorization", httpContextAccessor.HttpContext.User.Claims.First(claim => claim.Type == "cns").Value);
+                // The decrypted "cns" claim value becomes the Authorization header, so it must
+                // already include its scheme.
+                Client.DefaultRequestHeaders.Add("Authorization", dataProtection.CreateProtector("cns").Unprotect(httpContextAccessor.HttpContext.User.Claims.First(claim => claim.Type == "cns").Value));
             }
 
             // parse username from authorization header of calling client to the describe the source of specific user events (login, logout, etc)
