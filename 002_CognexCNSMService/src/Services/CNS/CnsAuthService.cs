@@ -41,10 +41,17 @@ namespace Cognex.CNSM.Service.Services.CNS
             // The credentials string is sent exactly as received, as the full header value.
             mCnsHttpService.Client.DefaultRequestHeaders.Add("Authorization", credentials);
             
+            // The name goes in as one escaped path segment. "." and ".." stay dot segments however
+            // escaped (the URI resolves them away from the session endpoint), so they are refused.
+            if (user == "." || user == "..")
+            {
+                return new Result<AuthenticationResponse, Tuple<int, string>>.Failure(new Tuple<int, string>(401, "Incorrect username or password!"));
+            }
+
             try
             {
                 // call CNS
-                var response = await mCnsHttpService.Client.GetAsync($@"ControlService/Session/{user}");
+                var response = await mCnsHttpService.Client.GetAsync($@"ControlService/Session/{Uri.EscapeDataString(user)}");
 
                 if (response.IsSuccessStatusCode)
                 {
