@@ -81,6 +81,7 @@ namespace Api.Tests
             var login = "apiuser" + Guid.NewGuid().ToString("N").Substring(0, 6);
             var after = (await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) })).AsArray();
             var added = after.Single(u => (string)u["login"] == login);
+            Assert.Equal(login, (string)(await Send(HttpMethod.Get, "api/Users/user?cognexUID=" + (string)added["cognexUID"]))["login"]);
 
             // The control service answers the delete (a POST without a body) and then the list.
             var left = (await Send(HttpMethod.Delete, "api/Users/" + (string)added["cognexUID"])).AsArray();
@@ -104,6 +105,7 @@ namespace Api.Tests
             Assert.True((await _client.SendAsync(add)).IsSuccessStatusCode);
             Assert.Contains((await Send(HttpMethod.Get, "api/Devices")).AsArray(), d => (string)d["name"] == name);
             Assert.Equal(name, (string)(await Send(HttpMethod.Get, "api/Devices/Device", name))["name"]);
+            Assert.Equal(name, (string)(await Send(HttpMethod.Get, "api/Devices/Device?name=" + name))["name"]);
         }
 
         [Fact]

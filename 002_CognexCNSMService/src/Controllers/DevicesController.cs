@@ -2,6 +2,7 @@ using Cognex.CNSM.Service.Models;
 using Cognex.CNSM.Service.Repos;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -39,10 +40,11 @@ namespace Cognex.CNSM.Service.Controllers
             return devices;
         }
 
+        // The name comes in the query (?name=); a client that sends it as the body still may.
         [HttpGet("Device")]
-        public async Task<Device> GetDevice([FromBody]string name)
+        public async Task<Device> GetDevice([FromQuery]string name, [FromBody(EmptyBodyBehavior = EmptyBodyBehavior.Allow)]string body = null)
         {
-            var response = await mDeviceRepo.GetDevice(name);
+            var response = await mDeviceRepo.GetDevice(name ?? body);
 
             return response;
         }

@@ -2,6 +2,7 @@ using Cognex.CNSM.Service.Models;
 using Cognex.CNSM.Service.Repos;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -43,10 +44,11 @@ namespace Cognex.CNSM.Service.Controllers
             await mUserRepo.SetPassword(userCredentials);
         }
 
+        // The id comes in the query (?cognexUID=); a client that sends it as the body still may.
         [HttpGet("user")]
-        public async Task<User> GetUser([FromBody] string cognexUID)
+        public async Task<User> GetUser([FromQuery] string cognexUID, [FromBody(EmptyBodyBehavior = EmptyBodyBehavior.Allow)] string body = null)
         {
-            var user = await mUserRepo.GetUser(cognexUID); 
+            var user = await mUserRepo.GetUser(cognexUID ?? body); 
 
             return user;
         }
