@@ -82,11 +82,19 @@ namespace Api.Tests
             var after = (await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) })).AsArray();
             var added = after.Single(u => (string)u["login"] == login);
             Assert.Equal(login, (string)(await Send(HttpMethod.Get, "api/Users/user?cognexUID=" + (string)added["cognexUID"]))["login"]);
+            // The directory matches a login in any case.
+            await Send(HttpMethod.Post, "api/Users/password", new { Login = login.ToUpperInvariant(), Password = "Api-New-" + login });
 
             // The control service answers the delete (a POST without a body) and then the list.
             var left = (await Send(HttpMethod.Delete, "api/Users/" + (string)added["cognexUID"])).AsArray();
             Assert.Contains(left, u => (string)u["login"] == "adminserver");
             Assert.DoesNotContain(left, u => (string)u["login"] == login);
+
+            // An emergency account is deleted where it is kept, the local users.
+            var emergency = "apiemerg" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var withEmergency = (await Send(HttpMethod.Post, "api/Users", new[] { new { Login = emergency, GivenName = "Api", Surname = "Test", Password = "Api-Test-" + emergency, CognexUID = "", IsEmergency = true, Permissions = new object[0] } })).AsArray();
+            var emergencyUID = (string)withEmergency.Single(u => (string)u["login"] == emergency)["cognexUID"];
+            Assert.DoesNotContain((await Send(HttpMethod.Delete, "api/Users/" + emergencyUID)).AsArray(), u => (string)u["login"] == emergency);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace Cognex.CNSM.Service.Controllers
@@ -54,17 +55,21 @@ namespace Cognex.CNSM.Service.Controllers
         }
 
         [HttpDelete("{cognexUID}")]
-        public async Task<IEnumerable<User>> DeleteUser(string cognexUID)
+        public async Task<ActionResult<IEnumerable<User>>> DeleteUser(string cognexUID)
         {
             try
             {
                 await mUserRepo.DeleteUser(cognexUID);
             }
-            catch { }
+            catch (HttpRequestException e)
+            {
+                // The control service refused the delete: the caller gets its answer, not the list.
+                return StatusCode(500, e.Message);
+            }
 
             var users = await mUserRepo.GetUsers();
 
-            return users;
+            return Ok(users);
         }
     }
 }

@@ -49,8 +49,10 @@ namespace Cognex.CNSM.Service.Repos.CNS
                 {
                     await mEmergencyUsers.DeleteUser(id);
                 }
-                // This runs for emergency users as well, so both endpoints get a delete for them.
-                await mClassicUsers.DeleteUser(id);
+                else
+                {
+                    await mClassicUsers.DeleteUser(id);
+                }
             }
         }
 
@@ -77,14 +79,14 @@ namespace Cognex.CNSM.Service.Repos.CNS
         }
 
         /// <summary>
-        /// Finds the account by Login to choose the endpoint. An unknown login leaves user null,
-        /// and reading IsEmergency then throws.
+        /// Finds the account by Login to choose the endpoint. A login found in neither list (or
+        /// written in another case) goes to the classic endpoint, which answers for it.
         /// </summary>
         public async Task SetPassword(UserCredentials creds)
         {
             var users = await GetUsers();
             var user = users.FirstOrDefault(user => user.Login == creds.Login);
-            if(user.IsEmergency)
+            if(user != null && user.IsEmergency)
             {
                 await mEmergencyUsers.SetPassword(creds);
             }
