@@ -3,7 +3,7 @@
 // and kept in a file in the user's profile (~/.dpapi-stub/<scope>.key, readable by its owner only);
 // the optional entropy is bound in as associated data. Output: nonce (12) | tag (16) | length (4,
 // little-endian) | cipher text. Like a DPAPI blob it carries its own length, so bytes after it are
-// ignored (002 hands in a base64 decode buffer with trailing zeros).
+// ignored.
 using System.Buffers.Binary;
 using System.IO;
 

@@ -27,6 +27,9 @@ namespace Api.Tests
 
         public HttpClient Client { get; }
 
+        /// <summary>The folder the API runs from, with the appsettings.json it writes.</summary>
+        public string ApiFolder => Path.Combine(_dir, "api");
+
         public ApiFixture()
         {
             _repo = AppContext.BaseDirectory;

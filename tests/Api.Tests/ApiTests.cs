@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -17,10 +18,12 @@ namespace Api.Tests
     public class ApiTests : IClassFixture<ApiFixture>
     {
         readonly HttpClient _client;
+        readonly ApiFixture _fixture;
 
         public ApiTests(ApiFixture fixture)
         {
             _client = fixture.Client;
+            _fixture = fixture;
         }
 
         Task<HttpResponseMessage> Login(string user, string password)
@@ -141,6 +144,18 @@ namespace Api.Tests
         [Fact]
         public async Task Audit_ControlServiceMessageStoredAndListed()
         {
+            // The settings tested are the ones sent: the local database here, while the saved choice is the remote one.
+            var settings = await Send(HttpMethod.Get, "api/AuditService");
+            var trial = settings.DeepClone();
+            trial["useLocal"] = true;
+            trial["localConnectionString"] = "Server=127.0.0.1,5432;Database=CognexAudit;User Id=postgres;";
+            trial["database"]["port"] = "1";
+            Assert.True((bool)await Send(HttpMethod.Post, "api/AuditService", trial));
+            // Settings without a password (the database trusts loopback) are saved.
+            settings["database"]["password"] = null;
+            await Send(HttpMethod.Put, "api/AuditService", settings);
+            Assert.Null((string)JsonNode.Parse(File.ReadAllText(Path.Combine(_fixture.ApiFolder, "appsettings.json")))["AuditServiceConfig"]["Database"]["Password"]);
+
             // Auditing on in the control service: its AuditMsgSender sends to the API's listener.
             var config = await Send(HttpMethod.Get, "api/Services/config");
             config["auditClientEnabled"] = true;

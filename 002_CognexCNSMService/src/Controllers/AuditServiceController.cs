@@ -134,7 +134,7 @@ namespace Cognex.CNSM.Service.Controllers
             var options = new DbContextOptionsBuilder<AuditContext>()
                 .UseSqlServer(auditServer.LocalConnectionString)
                 .Options;
-            if (!_auditService.AuditSettings.UseLocal) {
+            if (!auditServer.UseLocal) {
                 options = new DbContextOptionsBuilder<AuditContext>()
                     .UseSqlServer(auditServer.Database.ToServerConnectionString())
                     .Options;
@@ -142,7 +142,7 @@ namespace Cognex.CNSM.Service.Controllers
        
             using (var context = new AuditContext(options))
             {
-                if (_auditService.AuditSettings.UseLocal) {
+                if (auditServer.UseLocal) {
                      context.Database.EnsureCreated();
                 }
                 bool canConnect = await context.Database.CanConnectAsync();

@@ -101,9 +101,9 @@ namespace Cognex.CNSM.Service.Models
                 : 4), '=');
             var result = new Span<byte>(new byte[data.Length]);
 
-            if (Convert.TryFromBase64String(data, result, out _))
+            if (Convert.TryFromBase64String(data, result, out int length))
             {
-                var decoded = Unprotect(result.ToArray());
+                var decoded = Unprotect(result.Slice(0, length).ToArray());
 
                 // If the data is valid Base64 but not DPAPI output, the original string is used as
                 // plain text.

@@ -18,8 +18,8 @@ namespace Cognex.CNSM.Service.Repos
         /// <param name="value">Has to be serializable.  Not inclusive of formatting.</param>
         public static void AddOrUpdateAppSetting<T>(string sectionPathKey, T value)
         {
-            // Every failure, including a missing file, a bad path or bad JSON, is only logged, so
-            // callers cannot tell whether the write happened.
+            // Every failure, including a missing file, a bad path or bad JSON, is logged and thrown
+            // on, so callers know that nothing was written.
             try
             {
                 string filePath = Path.Combine(AppContext.BaseDirectory, "appsettings.json");
@@ -38,6 +38,7 @@ namespace Cognex.CNSM.Service.Repos
             catch (Exception ex)
             {
                 Console.WriteLine("Error writing app settings | {0}", ex.Message);
+                throw;
             }
         }
 

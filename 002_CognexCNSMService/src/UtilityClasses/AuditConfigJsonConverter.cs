@@ -20,13 +20,14 @@ namespace Cognex.CNSM.Service.UtilityClasses
             JObject jo = (JObject)jObject;
             JToken token = jo.SelectToken("Database.Password");
 
-            string password = token.Value<string>();
+            string password = token?.Value<string>();
 
             var decrypted = AuditServiceDatabaseConfig.Unprotect(password);
 
             // If the password already unprotects to something different, it is taken as already
-            // encrypted and written unchanged, so it is never encrypted twice.
-            if ((decrypted is not null) && !(decrypted.Equals(password)))
+            // encrypted and written unchanged, so it is never encrypted twice. No password (or no
+            // database) is written unchanged too.
+            if (password is null || ((decrypted is not null) && !(decrypted.Equals(password))))
             {
                 jo.WriteTo(writer);
                 return;

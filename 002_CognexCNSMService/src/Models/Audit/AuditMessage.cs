@@ -81,8 +81,7 @@ namespace Cognex.CNSM.Service.Models.Audit
         public string Method { get; set; }
 
 
-        [XmlArray("params")]
-        [XmlArrayItem("")]
+        [XmlElement("params")]
         public ChangeParameter  ChangeParameter { get; set; }
     }
 

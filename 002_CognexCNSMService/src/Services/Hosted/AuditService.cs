@@ -198,6 +198,9 @@ namespace Cognex.CNSM.Service.Services.Hosted
             catch(Exception e)
             {
                 Console.WriteLine($"Audit message deserialization error: {e.Message}");
+                // A record whose save failed leaves the shared context, else every later save would
+                // send it again and fail with it.
+                _context.ChangeTracker.Clear();
             }
         }
 
