@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -17,10 +18,12 @@ namespace Api.Tests
     public class ApiTests : IClassFixture<ApiFixture>
     {
         readonly HttpClient _client;
+        readonly ApiFixture _fixture;
 
         public ApiTests(ApiFixture fixture)
         {
             _client = fixture.Client;
+            _fixture = fixture;
         }
 
         Task<HttpResponseMessage> Login(string user, string password)
@@ -62,6 +65,11 @@ namespace Api.Tests
             Assert.Equal(HttpStatusCode.OK, login.StatusCode);
             await Send(HttpMethod.Get, "api/Account/TestToken");
 
+            // The token's claims don't show the password (the calls above still pass it on).
+            var payload = JsonNode.Parse(await login.Content.ReadAsStringAsync())["message"].GetValue<string>().Split('.')[1].Replace('-', '+').Replace('_', '/');
+            payload = Encoding.UTF8.GetString(Convert.FromBase64String(payload.PadRight((payload.Length + 3) / 4 * 4, '=')));
+            Assert.DoesNotContain(Convert.ToBase64String(Encoding.UTF8.GetBytes("adminserver:adminserver")), payload);
+
             var wrong = await Login("adminserver", "not-the-password");
             Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, (await _client.GetAsync("api/Users")).StatusCode);
@@ -76,11 +84,20 @@ namespace Api.Tests
             var login = "apiuser" + Guid.NewGuid().ToString("N").Substring(0, 6);
             var after = (await Send(HttpMethod.Post, "api/Users", new[] { NewUser(login) })).AsArray();
             var added = after.Single(u => (string)u["login"] == login);
+            Assert.Equal(login, (string)(await Send(HttpMethod.Get, "api/Users/user?cognexUID=" + (string)added["cognexUID"]))["login"]);
+            // The directory matches a login in any case.
+            await Send(HttpMethod.Post, "api/Users/password", new { Login = login.ToUpperInvariant(), Password = "Api-New-" + login });
 
             // The control service answers the delete (a POST without a body) and then the list.
             var left = (await Send(HttpMethod.Delete, "api/Users/" + (string)added["cognexUID"])).AsArray();
             Assert.Contains(left, u => (string)u["login"] == "adminserver");
             Assert.DoesNotContain(left, u => (string)u["login"] == login);
+
+            // An emergency account is deleted where it is kept, the local users.
+            var emergency = "apiemerg" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var withEmergency = (await Send(HttpMethod.Post, "api/Users", new[] { new { Login = emergency, GivenName = "Api", Surname = "Test", Password = "Api-Test-" + emergency, CognexUID = "", IsEmergency = true, Permissions = new object[0] } })).AsArray();
+            var emergencyUID = (string)withEmergency.Single(u => (string)u["login"] == emergency)["cognexUID"];
+            Assert.DoesNotContain((await Send(HttpMethod.Delete, "api/Users/" + emergencyUID)).AsArray(), u => (string)u["login"] == emergency);
         }
 
         [Fact]
@@ -99,6 +116,7 @@ namespace Api.Tests
             Assert.True((await _client.SendAsync(add)).IsSuccessStatusCode);
             Assert.Contains((await Send(HttpMethod.Get, "api/Devices")).AsArray(), d => (string)d["name"] == name);
             Assert.Equal(name, (string)(await Send(HttpMethod.Get, "api/Devices/Device", name))["name"]);
+            Assert.Equal(name, (string)(await Send(HttpMethod.Get, "api/Devices/Device?name=" + name))["name"]);
         }
 
         [Fact]
@@ -126,6 +144,18 @@ namespace Api.Tests
         [Fact]
         public async Task Audit_ControlServiceMessageStoredAndListed()
         {
+            // The settings tested are the ones sent: the local database here, while the saved choice is the remote one.
+            var settings = await Send(HttpMethod.Get, "api/AuditService");
+            var trial = settings.DeepClone();
+            trial["useLocal"] = true;
+            trial["localConnectionString"] = "Server=127.0.0.1,5432;Database=CognexAudit;User Id=postgres;";
+            trial["database"]["port"] = "1";
+            Assert.True((bool)await Send(HttpMethod.Post, "api/AuditService", trial));
+            // Settings without a password (the database trusts loopback) are saved.
+            settings["database"]["password"] = null;
+            await Send(HttpMethod.Put, "api/AuditService", settings);
+            Assert.Null((string)JsonNode.Parse(File.ReadAllText(Path.Combine(_fixture.ApiFolder, "appsettings.json")))["AuditServiceConfig"]["Database"]["Password"]);
+
             // Auditing on in the control service: its AuditMsgSender sends to the API's listener.
             var config = await Send(HttpMethod.Get, "api/Services/config");
             config["auditClientEnabled"] = true;

@@ -2,7 +2,9 @@ using Cognex.CNSM.Service.Models;
 using Cognex.CNSM.Service.Repos;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace Cognex.CNSM.Service.Controllers
@@ -43,26 +45,31 @@ namespace Cognex.CNSM.Service.Controllers
             await mUserRepo.SetPassword(userCredentials);
         }
 
+        // The id comes in the query (?cognexUID=); a client that sends it as the body still may.
         [HttpGet("user")]
-        public async Task<User> GetUser([FromBody] string cognexUID)
+        public async Task<User> GetUser([FromQuery] string cognexUID, [FromBody(EmptyBodyBehavior = EmptyBodyBehavior.Allow)] string body = null)
         {
-            var user = await mUserRepo.GetUser(cognexUID); 
+            var user = await mUserRepo.GetUser(cognexUID ?? body); 
 
             return user;
         }
 
         [HttpDelete("{cognexUID}")]
-        public async Task<IEnumerable<User>> DeleteUser(string cognexUID)
+        public async Task<ActionResult<IEnumerable<User>>> DeleteUser(string cognexUID)
         {
             try
             {
                 await mUserRepo.DeleteUser(cognexUID);
             }
-            catch { }
+            catch (HttpRequestException e)
+            {
+                // The control service refused the delete: the caller gets its answer, not the list.
+                return StatusCode(500, e.Message);
+            }
 
             var users = await mUserRepo.GetUsers();
 
-            return users;
+            return Ok(users);
         }
     }
 }
