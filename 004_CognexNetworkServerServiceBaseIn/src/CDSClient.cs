@@ -458,7 +458,7 @@ namespace Cognex.NetworkServer.ServiceBase.Internal
                 }
                 catch (Exception e)
                 {
-                    error = (Exception)CarriedException((e as WebException)?.Response as HttpWebResponse) ?? e;
+                    error = CarriedException((e as WebException)?.Response as HttpWebResponse) ?? e;
                 }
 
                 Complete(error);
