@@ -133,7 +133,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                     // This check runs before deciding whether to add or update.
                     if (logins.IndexOf(user.Login) > -1)
                     {
-                        throw new CDSException(1033);
+                        throw new CDSException(CDSException.USER_WITH_THAT_NAME_EXISTS);
                     }
                     if (string.IsNullOrEmpty(user.CognexUID))
                     {
@@ -142,7 +142,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         // reaches MAX_LOCAL_USER_COUNT; users already handled stay written.
                         if (localUserLogins.Count == SolutionConfigurationLib.MAX_LOCAL_USER_COUNT)
                         {
-                            throw new CDSException(1035);
+                            throw new CDSException(CDSException.LOCAL_USER_MAX_COUNT_EXCEEDED);
                         }
 
                         AddLocalUser(user, conn);
@@ -186,7 +186,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         localUserToRemove = SearchSingleLocalUser(filter, conn);
                         if (localUserToRemove == null)
                         {
-                            throw new CDSException(1001);
+                            throw new CDSException(CDSException.ENTRY_TO_DELETE_NOT_FOUND);
                         }
 
                         DeleteRequest req =
@@ -314,13 +314,13 @@ namespace Cognex.NetworkServer.LDAP.Client
                 // user has it, 1015 is thrown.
                 if (string.IsNullOrEmpty(localUser.CognexUID))
                 {
-                    throw new CDSException(1015);
+                    throw new CDSException(CDSException.USER_HAS_NO_VALID_UID);
                 }
 
                 originalLocalUser = GetLocalUserByID(localUser.CognexUID);
                 if (originalLocalUser == null)
                 {
-                    throw new CDSException(1015);
+                    throw new CDSException(CDSException.USER_HAS_NO_VALID_UID);
                 }
 
                 // The rename is sent first because every later request in this method builds the
@@ -426,7 +426,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             // is thrown before anything is written.
             if (permissions.GroupBy(p => p.EntityRef).SelectMany(grp => grp.Skip(1)).Count() > 0)
             {
-                throw new CDSException(1016);
+                throw new CDSException(CDSException.DUPLICATE_ENTITY_REFERENCES);
             }
 
             foreach (CognexPermission permission in permissions)
@@ -470,7 +470,7 @@ namespace Cognex.NetworkServer.LDAP.Client
         {
             if (string.IsNullOrEmpty(permission.CognexUID))
             {
-                throw new CDSException(1017);
+                throw new CDSException(CDSException.PERMISSION_HAS_NO_VALID_UID);
             }
 
             CognexPermission oldPermission =
@@ -478,7 +478,7 @@ namespace Cognex.NetworkServer.LDAP.Client
 
             if (oldPermission == null)
             {
-                throw new CDSException(1018);
+                throw new CDSException(CDSException.PERMISSION_NOT_FOUND);
             }
 
             List<DirectoryAttributeModification> updateAttributes = new List<DirectoryAttributeModification>();
@@ -548,7 +548,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             }
             else if (users.Count > 1)
             {
-                throw new CDSException(1005);
+                throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
             else
             {
@@ -588,7 +588,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             }
             else if (permissions.Count > 1)
             {
-                throw new CDSException(1005);
+                throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
             else
             {
@@ -673,7 +673,7 @@ namespace Cognex.NetworkServer.LDAP.Client
         {
             if (GetDNForCognexUID(userLevelRef, UserLevelsOU, conn) == null)
             {
-                throw new CDSException(1019);
+                throw new CDSException(CDSException.INVALID_USER_LEVEL_REFERENCE);
             }
         }
 
@@ -689,7 +689,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 &&
                 GetDNForCognexUIDFiltered(entityRef, ProductsOU, productsFilter, conn) == null)
             {
-                throw new CDSException(1020);
+                throw new CDSException(CDSException.INVALID_ENTITY_REFERENCE);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.Linq;
 using System.Text;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.LDAP.Client
 {
@@ -133,7 +134,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             {
                 if (string.IsNullOrEmpty(product.CognexUID))
                 {
-                    throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1010);
+                    throw new CDSException(CDSException.PRODUCT_HAS_NO_VALID_UID);
                 }
                 // Opens its own connection for the lookup.
                 oldProduct = GetProductByID(product.CognexUID);
@@ -193,7 +194,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                     {
                         if (string.IsNullOrEmpty(release.CognexUID))
                         {
-                            throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1023);
+                            throw new CDSException(CDSException.ERROR_ADDING);
                         }
                         Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease oldRelease = oldProduct.Releases.Find(x => release.CognexUID.Equals(x.CognexUID));
                         if (oldRelease == null)
@@ -292,7 +293,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         oldProduct = SearchSingleProductByID(id, conn);
                         if (oldProduct == null)
                         {
-                            throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1001);
+                            throw new CDSException(CDSException.ENTRY_TO_DELETE_NOT_FOUND);
                         }
                         string dn = GetProductDN(oldProduct.Name, conn);
                         DeleteEntryAndRelatedPermissions(dn, oldProduct.CognexUID, conn);
@@ -371,7 +372,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 case 1:
                     return products[0];
                 default:
-                    throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1005);
+                    throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
         }
 

@@ -59,7 +59,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         ul = SearchSingleUserLevel(filter, conn);
                         if (ul == null)
                         {
-                            throw new CDSException(1001);
+                            throw new CDSException(CDSException.ENTRY_TO_DELETE_NOT_FOUND);
                         }
                         var dn = GetUserLevelDN(ul, conn);
                         DeleteEntryAndRelatedPermissions(dn, ul.CognexUID, conn);
@@ -185,7 +185,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 // sends empty ids to AddUserLevel.
                 if (string.IsNullOrEmpty(userLevel.CognexUID))
                 {
-                    throw new CDSException(1013);
+                    throw new CDSException(CDSException.USER_LEVEL_HAS_NO_VALID_UID);
                 }
 
                 CheckUserLevelPrivileges(userLevel.PrivilegesVisible, conn);
@@ -281,7 +281,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             }
             if (uls.Count > 1)
             {
-                throw new CDSException(1005);
+                throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
             return uls[0];
         }
@@ -394,7 +394,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 // exist aborts with 1014 before anything is written.
                 if (!CheckObjectExistsByDN(privilege, conn))
                 {
-                    throw new CDSException(1014);
+                    throw new CDSException(CDSException.PRIVILEGE_DOES_NOT_EXIST);
                 }
             }
         }

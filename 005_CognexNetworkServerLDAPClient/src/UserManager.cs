@@ -179,7 +179,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 {
                     if (existingLogins.IndexOf(user.Login) > -1)
                     {
-                        throw new CDSException(1034);
+                        throw new CDSException(CDSException.LOCAL_USER_WITH_THAT_NAME_EXISTS);
                     }
 
                     // An empty CognexUID marks a new user, and AddUser assigns its ID.
@@ -212,7 +212,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         user = SearchSingleUser(idFilter, conn);
                         if (user == null)
                         {
-                            throw new CDSException(1001);
+                            throw new CDSException(CDSException.ENTRY_TO_DELETE_NOT_FOUND);
                         }
 
                         string dn = GetUserDN(user.Login, conn.Suffix);
@@ -304,11 +304,11 @@ namespace Cognex.NetworkServer.LDAP.Client
                 {
                     // The two mapped cases rethrow as CDSException without raising PasswordChange.
                     // Every other failure raises it with the exception message.
-                    throw new CDSException(1040);
+                    throw new CDSException(CDSException.PASSWORD_TOO_YOUNG);
                 }
                 if (e.Response.ErrorMessage.Contains("in history") || e.Response.ErrorMessage.Contains("not being changed"))
                 {
-                    throw new CDSException(1041);
+                    throw new CDSException(CDSException.PASSWORD_IN_HISTORY);
                 }
                 
                 DoPasswordChange(userCredentials.Login, e.Message);
@@ -546,13 +546,13 @@ namespace Cognex.NetworkServer.LDAP.Client
                 // has it, it throws 1015.
                 if (string.IsNullOrEmpty(user.CognexUID))
                 {
-                    throw new CDSException(1015);
+                    throw new CDSException(CDSException.USER_HAS_NO_VALID_UID);
                 }
 
                 oldUser = GetUserByID(user.CognexUID);
                 if (oldUser == null)
                 {
-                    throw new CDSException(1015);
+                    throw new CDSException(CDSException.USER_HAS_NO_VALID_UID);
                 }
 
                 // Modify the DN for the user login (cn= value) if it has changed.
@@ -653,7 +653,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             // Check for dups in the new list
             if (permissions.GroupBy(p => p.EntityRef).SelectMany(grp => grp.Skip(1)).Count() > 0)
             {
-                throw new CDSException(1016);
+                throw new CDSException(CDSException.DUPLICATE_ENTITY_REFERENCES);
             }
 
             foreach (var permission in permissions)
@@ -693,7 +693,7 @@ namespace Cognex.NetworkServer.LDAP.Client
         {
             if (string.IsNullOrEmpty(permission.CognexUID))
             {
-                throw new CDSException(1017);
+                throw new CDSException(CDSException.PERMISSION_HAS_NO_VALID_UID);
             }
 
             // The lookup is scoped to this user's entry. A UID belonging to another user's
@@ -701,7 +701,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             var oldPermission = GetPermissionByCognexUID(userLogin, permission.CognexUID, conn);
             if (oldPermission == null)
             {
-                throw new CDSException(1018);
+                throw new CDSException(CDSException.PERMISSION_NOT_FOUND);
             }
 
             var mods = new List<DirectoryAttributeModification>();
@@ -762,7 +762,7 @@ namespace Cognex.NetworkServer.LDAP.Client
 
             if (users.Count > 1)
             {
-                throw new CDSException(1005);
+                throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
 
             return users[0];
@@ -828,7 +828,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             
             if (permissions.Count > 1)
             {
-                throw new CDSException(1005);
+                throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
             
             return permissions[0];
@@ -916,7 +916,7 @@ namespace Cognex.NetworkServer.LDAP.Client
         {
             if (GetDNForCognexUID(userLevelRef, UserLevelsOU, conn) == null)
             {
-                throw new CDSException(1019);
+                throw new CDSException(CDSException.INVALID_USER_LEVEL_REFERENCE);
             }
         }
 
@@ -929,7 +929,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             if (GetDNForCognexUID(entityRef, DevicesOU, conn) == null &&
                 GetDNForCognexUIDFiltered(entityRef, ProductsOU, productsFilter, conn) == null)
             {
-                throw new CDSException(1020);
+                throw new CDSException(CDSException.INVALID_ENTITY_REFERENCE);
             }
         }
 
