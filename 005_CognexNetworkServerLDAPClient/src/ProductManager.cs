@@ -385,14 +385,14 @@ namespace Cognex.NetworkServer.LDAP.Client
             var request = new SearchRequest("ou=ProductDirectory," + conn.Suffix, filter, System.DirectoryServices.Protocols.SearchScope.OneLevel, AllAttributes);
             SearchResponse response = SendSearchRequest(request, conn);
 
-            List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct> productReleases = new List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct>();
+            List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct> products = new List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct>();
             foreach (SearchResultEntry entry in response.Entries)
             {
                 Cognex.NetworkServer.ServiceBase.Internal.CognexProduct product = LDAPEntryToProduct(entry);
                 product.Releases = GetProductReleases(product, conn);
-                productReleases.Add(product);
+                products.Add(product);
             }
-            return productReleases;
+            return products;
         }
 
         private List<Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease> SearchProductReleases(string filter, string productName, LDAPConnection conn)

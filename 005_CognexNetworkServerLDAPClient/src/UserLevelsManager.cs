@@ -205,10 +205,10 @@ namespace Cognex.NetworkServer.LDAP.Client
                     // Rename before the attribute changes, because the modify request below is
                     // addressed by the new name's DN; in the other order it would target an entry
                     // that no longer exists under that DN.
-                    var rdn = GetUserLevelDN(oldUserLevel, conn);
-                    var parentDn = GetParentDN(rdn);
-                    var newDn = Name + "=" + EscapeDNValue(userLevel.Name);
-                    var req = new ModifyDNRequest(rdn, parentDn, newDn);
+                    var oldDn = GetUserLevelDN(oldUserLevel, conn);
+                    var parentDn = GetParentDN(oldDn);
+                    var newRdn = Name + "=" + EscapeDNValue(userLevel.Name);
+                    var req = new ModifyDNRequest(oldDn, parentDn, newRdn);
                     SendModifyDNRequest(req, conn);
                 }
 

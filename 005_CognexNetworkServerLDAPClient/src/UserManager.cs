@@ -561,9 +561,9 @@ namespace Cognex.NetworkServer.LDAP.Client
                     var fromDN = GetUserDN(oldUser.Login, conn.Suffix);
                     var parentDN = "ou=UserDirectory," + conn.Suffix;
                     // The parent stays ou=UserDirectory, so only the cn value changes.
-                    var fromRDN = "cn=" + EscapeDNValue(user.Login);
+                    var newRDN = "cn=" + EscapeDNValue(user.Login);
 
-                    var modDNRequest = new ModifyDNRequest(fromDN, parentDN, fromRDN);
+                    var modDNRequest = new ModifyDNRequest(fromDN, parentDN, newRDN);
                     SendModifyDNRequest(modDNRequest, conn);
                 }
 
