@@ -205,12 +205,12 @@ namespace Cognex.NetworkServer.LDAP.Client {
         /// Returns null when nothing matches and throws when more than one group matches.
         /// </summary>
         private CognexDeviceGroup SearchSingleDeviceGroup(string filter, LDAPConnection conn) {
-            var deviceGroths = SearchDeviceGroups(filter, conn);
-            if (deviceGroths.Count == 0) // No results were found for the given SearchFilter
+            var deviceGroups = SearchDeviceGroups(filter, conn);
+            if (deviceGroups.Count == 0) // No results were found for the given SearchFilter
                 return null;
-            if (deviceGroths.Count > 1)  // More them 1 result were found: ouch!
+            if (deviceGroups.Count > 1)  // More them 1 result were found: ouch!
                 throw new CDSException((int)LdapResponseStatus.GroupNotFoundbyName);
-            return deviceGroths[0];
+            return deviceGroups[0];
         }
 
         /// <summary>

@@ -395,9 +395,9 @@ namespace Cognex.NetworkServer.LDAP.Client
                 List<CognexPermission> permissionsToRemove =
                     originalLocalUser.Permissions.FindAll(
                         originalPermission => localUser.Permissions.FindIndex(
-                            newPermisssion => Equals(
+                            newPermission => Equals(
                                 originalPermission.CognexUID,
-                                newPermisssion.CognexUID)) == -1);
+                                newPermission.CognexUID)) == -1);
 
                 foreach (CognexPermission permission in permissionsToRemove)
                 {

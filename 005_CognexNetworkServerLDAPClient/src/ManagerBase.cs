@@ -174,10 +174,10 @@ namespace Cognex.NetworkServer.LDAP.Client
                 catch (Exception)
                 {
                     // If tree control didn't work delete sub-nodes one by one
-                    SearchRequest rootSearhcRequest = new SearchRequest(deleteRequest.DistinguishedName, DefaultFilter, SearchScope.Subtree);
+                    SearchRequest rootSearchRequest = new SearchRequest(deleteRequest.DistinguishedName, DefaultFilter, SearchScope.Subtree);
                     // A subtree search includes the base entry itself, so the root is among the
                     // entries deleted one by one.
-                    var rootSearchResponse = (SearchResponse)conn.Connection.SendRequest(rootSearhcRequest);
+                    var rootSearchResponse = (SearchResponse)conn.Connection.SendRequest(rootSearchRequest);
 
                     if (rootSearchResponse == null)
                         throw new CDSException((int)ErrorCode.CvsDatabaseNullEntry);

@@ -354,12 +354,12 @@ namespace Cognex.NetworkServer.LDAP.Client
                 string pwdExpirationWarned = GetAttributeFirstValue(entry.Attributes[PwdExpirationWarnedAttribute]);
                 DateTime expirationWarnedTime = pwdExpirationWarned != null ? DateTime.ParseExact(pwdExpirationWarned, GeneralizedTimeFormat, CultureInfo.InvariantCulture) : defaultDateTime;
 
-                List<string> pwdFailureTimesTimesString = GetAttributeValues(entry.Attributes[PwdFailureTimeAttribute]);
+                List<string> pwdFailureTimeStrings = GetAttributeValues(entry.Attributes[PwdFailureTimeAttribute]);
                 List<DateTime> pwdFailureTime = null;
-                if (pwdFailureTimesTimesString != null)
+                if (pwdFailureTimeStrings != null)
                 {
                     pwdFailureTime = new List<DateTime>();
-                    pwdFailureTimesTimesString.ForEach((value) =>
+                    pwdFailureTimeStrings.ForEach((value) =>
                     {
                         pwdFailureTime.Add(DateTime.ParseExact(value, new[] { GeneralizedTimeFormat, "yyyyMMddHHmmss.ffffff'Z'" }, CultureInfo.InvariantCulture, DateTimeStyles.None));
                     });
@@ -871,7 +871,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             // Lock state is the mere presence of pwdAccountLockedTime, with any value, not only
             // PwdAccountLocked. A value set by the server's password policy also reads as locked.
             bool accountLocked = GetAttributeFirstValue(entry.Attributes[PwdAccountLockedTimeAttribute]) != null;
-            string accoutLockedTime = accountLocked ? GetAttributeFirstValue(entry.Attributes[PwdAccountLockedTimeAttribute]) : string.Empty;
+            string accountLockedTime = accountLocked ? GetAttributeFirstValue(entry.Attributes[PwdAccountLockedTimeAttribute]) : string.Empty;
 
             return new User
             {
@@ -882,7 +882,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 CognexUID = uid,
                 RequirePasswordReset = requiredChange,
                 AccountLocked = accountLocked,
-                AccountLockedTime = accoutLockedTime,
+                AccountLockedTime = accountLockedTime,
                 RemoteAuthDomain = domain,
                 RemoteAuthUser = remoteAuthUser,
             };
