@@ -85,8 +85,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             using (LDAPConnection conn =
                 LDAPConnectionFactory.GetRootConnection(false))
             {
-                LocalUser result = SearchSingleLocalUser(filter, conn);
-                return result;
+                return SearchSingleLocalUser(filter, conn);
             }
         }
 
@@ -531,8 +530,7 @@ namespace Cognex.NetworkServer.LDAP.Client
         private List<CognexPermission> GetPermissions(LocalUser localUser, LDAPConnection conn)
         {
             string filter = "cognexUID=*";
-            List<CognexPermission> result = SearchPermissions(filter, localUser.Login, conn);
-            return result;
+            return SearchPermissions(filter, localUser.Login, conn);
         }
 
         /// <summary>

@@ -260,7 +260,6 @@ namespace Cognex.NetworkServer.LDAP.Client
         /// </summary>
         private void ModifyProductRelease(string productName, Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease release, LDAPConnection conn)
         {
-            release.CognexUID = release.CognexUID;
             var modifyRequest = new ModifyRequest(GetProductReleaseDN(productName, release, conn));
             modifyRequest.Modifications.Add(GetDirectoryAttributeModification(Name, release.Name, DirectoryAttributeOperation.Replace));
             modifyRequest.Modifications.Add(GetDirectoryAttributeModification(CognexUIDAttribute, release.CognexUID, DirectoryAttributeOperation.Replace));
