@@ -18,7 +18,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
                 // A parent DN is a strict suffix of its child's DN, so it is always shorter.
                 // Sorting by length therefore writes parents before children, which Restore needs
                 // because it adds entries in file order.
-                IOrderedEnumerable<SearchResultEntry> orderedEntries = ((SearchResponse)conn.Connection.SendRequest(new SearchRequest(conn.Suffix, "objectClass=*", SearchScope.Subtree))).Entries.Cast<SearchResultEntry>().OrderBy<SearchResultEntry,int>(y => y.DistinguishedName.Length);
+                IOrderedEnumerable<SearchResultEntry> orderedEntries = ((SearchResponse)conn.Connection.SendRequest(new SearchRequest(conn.Suffix, "objectClass=*", SearchScope.Subtree))).Entries.Cast<SearchResultEntry>().OrderBy(y => y.DistinguishedName.Length);
                 using (var writer = new StreamWriter(target)) {
                     // The header starts with "#", so Restore skips it. Its block has no dn, so no
                     // entry is added for it.
@@ -79,7 +79,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
                     // We build the delete backwards until we get something that is a not a valid response. That is the
                     // Entries are sorted by the shortest to the longest and by processing them backwards we should
                     // get rid of the children first then the parents.
-                    foreach (var entry in searchResponse.Entries.Cast<SearchResultEntry>().OrderByDescending<SearchResultEntry, int>(y => y.DistinguishedName.Length)) {
+                    foreach (var entry in searchResponse.Entries.Cast<SearchResultEntry>().OrderByDescending(y => y.DistinguishedName.Length)) {
                         // Any single failed delete throws and stops the remaining deletes.
                         conn.Connection.SendRequest(new DeleteRequest(entry.DistinguishedName));
                     }

@@ -64,7 +64,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
                         // We build the delete backwards until we get something that is a not a valid response. That is the
                         // Entries are sorted by the shortest to the longest and by processing them backwards we should
                         // get rid of the children first then the parents.
-                        var entries = searchResponse.Entries.Cast<SearchResultEntry>().OrderByDescending<SearchResultEntry, int>(y => y.DistinguishedName.Length);
+                        var entries = searchResponse.Entries.Cast<SearchResultEntry>().OrderByDescending(y => y.DistinguishedName.Length);
                         // Longest DN first removes children before their parents, because a child
                         // DN always contains its parent's DN.
                         foreach (var entry in entries) {
