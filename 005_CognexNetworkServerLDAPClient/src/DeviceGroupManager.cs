@@ -64,7 +64,7 @@ namespace Cognex.NetworkServer.LDAP.Client {
                         // We build the delete backwards until we get something that is a not a valid response. That is the
                         // Entries are sorted by the shortest to the longest and by processing them backwards we should
                         // get rid of the children first then the parents.
-                        var entries = searchResponse.Entries.Cast<SearchResultEntry>().OrderByDescending<SearchResultEntry, int>(y => y.DistinguishedName.Length);
+                        var entries = searchResponse.Entries.Cast<SearchResultEntry>().OrderByDescending(y => y.DistinguishedName.Length);
                         // Longest DN first removes children before their parents, because a child
                         // DN always contains its parent's DN.
                         foreach (var entry in entries) {
@@ -205,12 +205,12 @@ namespace Cognex.NetworkServer.LDAP.Client {
         /// Returns null when nothing matches and throws when more than one group matches.
         /// </summary>
         private CognexDeviceGroup SearchSingleDeviceGroup(string filter, LDAPConnection conn) {
-            var deviceGroths = SearchDeviceGroups(filter, conn);
-            if (deviceGroths.Count == 0) // No results were found for the given SearchFilter
+            var deviceGroups = SearchDeviceGroups(filter, conn);
+            if (deviceGroups.Count == 0) // No results were found for the given SearchFilter
                 return null;
-            if (deviceGroths.Count > 1)  // More them 1 result were found: ouch!
+            if (deviceGroups.Count > 1)  // More them 1 result were found: ouch!
                 throw new CDSException((int)LdapResponseStatus.GroupNotFoundbyName);
-            return deviceGroths[0];
+            return deviceGroups[0];
         }
 
         /// <summary>

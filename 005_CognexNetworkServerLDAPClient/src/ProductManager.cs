@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.Linq;
 using System.Text;
+using Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling;
 
 namespace Cognex.NetworkServer.LDAP.Client
 {
@@ -133,7 +134,7 @@ namespace Cognex.NetworkServer.LDAP.Client
             {
                 if (string.IsNullOrEmpty(product.CognexUID))
                 {
-                    throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1010);
+                    throw new CDSException(CDSException.PRODUCT_HAS_NO_VALID_UID);
                 }
                 // Opens its own connection for the lookup.
                 oldProduct = GetProductByID(product.CognexUID);
@@ -193,7 +194,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                     {
                         if (string.IsNullOrEmpty(release.CognexUID))
                         {
-                            throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1023);
+                            throw new CDSException(CDSException.ERROR_ADDING);
                         }
                         Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease oldRelease = oldProduct.Releases.Find(x => release.CognexUID.Equals(x.CognexUID));
                         if (oldRelease == null)
@@ -259,7 +260,6 @@ namespace Cognex.NetworkServer.LDAP.Client
         /// </summary>
         private void ModifyProductRelease(string productName, Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease release, LDAPConnection conn)
         {
-            release.CognexUID = release.CognexUID;
             var modifyRequest = new ModifyRequest(GetProductReleaseDN(productName, release, conn));
             modifyRequest.Modifications.Add(GetDirectoryAttributeModification(Name, release.Name, DirectoryAttributeOperation.Replace));
             modifyRequest.Modifications.Add(GetDirectoryAttributeModification(CognexUIDAttribute, release.CognexUID, DirectoryAttributeOperation.Replace));
@@ -292,7 +292,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                         oldProduct = SearchSingleProductByID(id, conn);
                         if (oldProduct == null)
                         {
-                            throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1001);
+                            throw new CDSException(CDSException.ENTRY_TO_DELETE_NOT_FOUND);
                         }
                         string dn = GetProductDN(oldProduct.Name, conn);
                         DeleteEntryAndRelatedPermissions(dn, oldProduct.CognexUID, conn);
@@ -371,7 +371,7 @@ namespace Cognex.NetworkServer.LDAP.Client
                 case 1:
                     return products[0];
                 default:
-                    throw new Cognex.NetworkServer.ServiceBase.Internal.ExceptionHandling.CDSException(1005);
+                    throw new CDSException(CDSException.TOO_MANY_RESULTS);
             }
         }
 
@@ -384,14 +384,14 @@ namespace Cognex.NetworkServer.LDAP.Client
             var request = new SearchRequest("ou=ProductDirectory," + conn.Suffix, filter, System.DirectoryServices.Protocols.SearchScope.OneLevel, AllAttributes);
             SearchResponse response = SendSearchRequest(request, conn);
 
-            List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct> productReleases = new List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct>();
+            List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct> products = new List<Cognex.NetworkServer.ServiceBase.Internal.CognexProduct>();
             foreach (SearchResultEntry entry in response.Entries)
             {
                 Cognex.NetworkServer.ServiceBase.Internal.CognexProduct product = LDAPEntryToProduct(entry);
                 product.Releases = GetProductReleases(product, conn);
-                productReleases.Add(product);
+                products.Add(product);
             }
-            return productReleases;
+            return products;
         }
 
         private List<Cognex.NetworkServer.ServiceBase.Internal.CognexProductRelease> SearchProductReleases(string filter, string productName, LDAPConnection conn)
