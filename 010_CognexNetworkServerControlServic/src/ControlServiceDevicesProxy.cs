@@ -21,7 +21,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             _rwLock.EnterReadLock();
             try
             {
-                return ((IDevices)_devicesImplementerSecure).GetLastChange();
+                return _devicesImplementerSecure.GetLastChange();
             }
             catch (Exception e)
             {
@@ -60,7 +60,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             _rwLock.EnterReadLock();
             try
             {
-                ((IDevices)_devicesImplementerSecure).UpdateDevice(device);
+                _devicesImplementerSecure.UpdateDevice(device);
             }
             catch (Exception e)
             {
@@ -96,7 +96,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             _rwLock.EnterReadLock();
             try
             {
-                return ((IDevices)_devicesImplementerSecure).GetDeviceByID(id);
+                return _devicesImplementerSecure.GetDeviceByID(id);
             }
             catch (Exception e)
             {
@@ -116,7 +116,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             _rwLock.EnterReadLock();
             try
             {
-                return ((IDevices)_devicesImplementerSecure).GetDeviceByName(name);
+                return _devicesImplementerSecure.GetDeviceByName(name);
             }
             catch (Exception e)
             {
@@ -137,7 +137,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             try
             {
                 Console.WriteLine(@"<------------AUDIT: " + SessionManager.CurrentSession);
-                return ((IDevices)_devicesImplementerSecure).GetDevices();
+                return _devicesImplementerSecure.GetDevices();
             }
             catch (Exception e)
             {

@@ -170,7 +170,7 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
         /// </summary>
         protected static void KeepConnectionAliveMethod()
         {
-            WaitHandle[] waithandles = new WaitHandle[1] { (WaitHandle)StopEvent };
+            WaitHandle[] waithandles = new WaitHandle[1] { StopEvent };
             try
             {
 
