@@ -25,7 +25,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             // to the generic "-1;" form.
             if (ex is CDSException) { InternalSetReponseStatus((ex as CDSException).ToHTTPStatusMessage()); return; }
             // A security failure is reported as the bare code 1000 with no message text.
-            if (ex is SecurityException) { SetReponseStatus(1000); return; }
+            if (ex is SecurityException) { SetReponseStatus(CDSException.OPERATION_NOT_PERMITTED); return; }
 
             SetReponseStatus(ex.Message);
         }

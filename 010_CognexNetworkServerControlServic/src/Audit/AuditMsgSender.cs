@@ -72,12 +72,12 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
                 {
                     // Resolution errors and hosts with no IPv4 address both surface as the same
                     // CDSException code.
-                    throw new CDSException(1009);
+                    throw new CDSException(CDSException.CAN_NOT_CONNECT_TO_AUDIT_SERVER);
                 }
 
                 if (ipAddr == null)
                 {
-                    throw new CDSException(1009);
+                    throw new CDSException(CDSException.CAN_NOT_CONNECT_TO_AUDIT_SERVER);
                 }
 
                 _ipEndPoint = new IPEndPoint(ipAddr, port);
