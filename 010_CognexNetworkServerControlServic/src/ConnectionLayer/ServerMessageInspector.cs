@@ -15,12 +15,12 @@ namespace Cognex.NetworkServer.ControlService.Application.ConnectionLayer
         private static readonly object LockObject = new object();
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
-            var oCtx = OperationContext.Current;
+            var operationContext = OperationContext.Current;
 
-            var reqProp = oCtx.IncomingMessageProperties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
+            var remoteEndpoint = operationContext.IncomingMessageProperties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
 
             object httpProp;
-            var mid = string.Empty;
+            var sessionId = string.Empty;
 
             if (OperationContext.Current.IncomingMessageProperties.TryGetValue(HttpRequestMessageProperty.Name, out httpProp))
             {
@@ -31,37 +31,37 @@ namespace Cognex.NetworkServer.ControlService.Application.ConnectionLayer
 
                 var username = from != null ? Encoding.UTF8.GetString(Convert.FromBase64String(from)) : "browser";
 
-                var host = reqProp != null ? reqProp.Address : "unknown host";
+                var host = remoteEndpoint != null ? remoteEndpoint.Address : "unknown host";
 
-                var operation = oCtx.IncomingMessageHeaders.To.ToString();
+                var operation = operationContext.IncomingMessageHeaders.To.ToString();
 
                 lock (LockObject)
                 {
-                    mid = SessionManager.CreateNewSession();
-                    httpRequestProperty.Headers["SESSIONID"] = mid;
-                    SessionManager.SetSessionAudit(mid,
+                    sessionId = SessionManager.CreateNewSession();
+                    httpRequestProperty.Headers["SESSIONID"] = sessionId;
+                    SessionManager.SetSessionAudit(sessionId,
                         new SessionRecord(DateTime.Now, username, operation, host, useCdsException));
                 }
             }
             else
             {
-                return mid;
+                return sessionId;
             }
 
-            return mid;
+            return sessionId;
         }
 
         public void BeforeSendReply(ref Message reply, object correlationState)
         {
-            var mid = correlationState as string;
+            var sessionId = correlationState as string;
 
-            if (!string.IsNullOrEmpty(mid))
+            if (!string.IsNullOrEmpty(sessionId))
             {
-                if (SessionManager.GetSession(mid).UseCDSException)
+                if (SessionManager.GetSession(sessionId).UseCDSException)
                 {
                     PackException(reply);
                 }
-                SessionManager.RemoveSession(mid);
+                SessionManager.RemoveSession(sessionId);
             }
         }
 
