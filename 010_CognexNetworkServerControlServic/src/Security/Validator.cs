@@ -19,23 +19,23 @@ namespace Cognex.NetworkServer.ControlService.Application.Security
             var usernameBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(username);
             var passwordBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(password);
 
-            var u = Encoding.UTF8.GetString(usernameBytes);
-            var p = Encoding.UTF8.GetString(passwordBytes);
+            var decodedUsername = Encoding.UTF8.GetString(usernameBytes);
+            var decodedPassword = Encoding.UTF8.GetString(passwordBytes);
 
-            var t = Environment.TickCount;
+            var startTicks = Environment.TickCount;
 
-            Console.WriteLine("Authenticating username at the service : " + u);
+            Console.WriteLine("Authenticating username at the service : " + decodedUsername);
 
-            var userContext = SessionManager.GetUserContext(new UserCredentials(u, p));
+            var userContext = SessionManager.GetUserContext(new UserCredentials(decodedUsername, decodedPassword));
 
            if (userContext != null && userContext.Authenticated)
            {
-               Console.WriteLine("Successful authentication." + u + " #" +  SessionManager.Count +  " logged on in : " + (Environment.TickCount - t) + "ms");
+               Console.WriteLine("Successful authentication." + decodedUsername + " #" +  SessionManager.Count +  " logged on in : " + (Environment.TickCount - startTicks) + "ms");
                return;
             }
 
            Console.WriteLine("Authentication failed");
-           throw new WebFault(String.Format("Validation failed for user {0}", u));
+           throw new WebFault(String.Format("Validation failed for user {0}", decodedUsername));
         }
     }
 }
