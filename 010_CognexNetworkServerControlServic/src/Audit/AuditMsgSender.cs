@@ -226,9 +226,9 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
                     _socket?.Close();
                 }
             }
-            catch (Exception exc1)
+            catch (Exception exc)
             {
-                EventLog.WriteEntry("Cognex Network Service", exc1.ToString(), EventLogEntryType.Error);
+                EventLog.WriteEntry("Cognex Network Service", exc.ToString(), EventLogEntryType.Error);
             }
         }
 
