@@ -74,13 +74,12 @@ namespace Cognex.NetworkServer.ControlService.Application
         {
             _backupFolderPath = backupFolderDir;
 
-            var serviceFolderPath = serviceFolderDir;
-            _ldapConfigFilePath = Path.Combine(serviceFolderPath, LDAPconfigFileName);
+            _ldapConfigFilePath = Path.Combine(serviceFolderDir, LDAPconfigFileName);
             _certFolderPath = GetCertFolder();
 
             //ensure existence of directory structure
             Directory.CreateDirectory(_backupFolderPath);
-            Directory.CreateDirectory(serviceFolderPath); //creates root also
+            Directory.CreateDirectory(serviceFolderDir); //creates root also
 
             _config = null;
 
