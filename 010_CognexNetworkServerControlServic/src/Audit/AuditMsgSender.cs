@@ -72,12 +72,12 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
                 {
                     // Resolution errors and hosts with no IPv4 address both surface as the same
                     // CDSException code.
-                    throw new CDSException(1009);
+                    throw new CDSException(CDSException.CAN_NOT_CONNECT_TO_AUDIT_SERVER);
                 }
 
                 if (ipAddr == null)
                 {
-                    throw new CDSException(1009);
+                    throw new CDSException(CDSException.CAN_NOT_CONNECT_TO_AUDIT_SERVER);
                 }
 
                 _ipEndPoint = new IPEndPoint(ipAddr, port);
@@ -170,7 +170,7 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
         /// </summary>
         protected static void KeepConnectionAliveMethod()
         {
-            WaitHandle[] waithandles = new WaitHandle[1] { (WaitHandle)StopEvent };
+            WaitHandle[] waithandles = new WaitHandle[1] { StopEvent };
             try
             {
 
@@ -226,9 +226,9 @@ namespace Cognex.NetworkServer.ControlService.Application.Audit
                     _socket?.Close();
                 }
             }
-            catch (Exception exc1)
+            catch (Exception exc)
             {
-                EventLog.WriteEntry("Cognex Network Service", exc1.ToString(), EventLogEntryType.Error);
+                EventLog.WriteEntry("Cognex Network Service", exc.ToString(), EventLogEntryType.Error);
             }
         }
 
