@@ -25,9 +25,9 @@ namespace Cognex.CNSM.Service.Controllers
         [HttpGet]
         public async Task<IEnumerable<string>> GetBackups()
         {
-            var abc = await mBackupRepo.GetBackups();
+            var backups = await mBackupRepo.GetBackups();
 
-            return abc;
+            return backups;
         }
 
         [HttpPost]

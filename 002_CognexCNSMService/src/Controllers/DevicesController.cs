@@ -25,9 +25,9 @@ namespace Cognex.CNSM.Service.Controllers
         [HttpGet]
         public async Task<IEnumerable<Device>> GetUsers()
         {
-            var abc = await mDeviceRepo.GetDevices();
+            var devices = await mDeviceRepo.GetDevices();
 
-            return abc;
+            return devices;
         }
 
         [HttpPost]
