@@ -6,11 +6,11 @@ namespace Cognex.CNSM.Service.Repos.CNS
 {
     public class CnsAdUserRepo : IAdUserRepo
     {
-        private readonly CnsHttpService _csnService;
+        private readonly CnsHttpService _cnsService;
 
         public CnsAdUserRepo(CnsHttpService cnsHttpService)
         {
-            _csnService = cnsHttpService;
+            _cnsService = cnsHttpService;
         }
 
         /// <summary>
@@ -20,12 +20,12 @@ namespace Cognex.CNSM.Service.Repos.CNS
         public async Task<AdUserListResponse> GetAdUsers(AdUserListRequest request, int pageNum = 1)
         {
             // Get the total number of pages and ad users on this page number
-            AdUserListResponse response = new AdUserListResponse { Page = pageNum, Pages = await _csnService.PostAsync<int, AdUserListRequest>($@"ControlService/UserImport/pagecount", request) };
+            AdUserListResponse response = new AdUserListResponse { Page = pageNum, Pages = await _cnsService.PostAsync<int, AdUserListRequest>($@"ControlService/UserImport/pagecount", request) };
 
             // if there are no more pages or the user has specified a page that does not exist
             if (!(response.Pages <= 0 || pageNum > response.Pages))
             {
-                var adUsers = await _csnService.PostAsync<System.Collections.Generic.List<AdUser>, AdUserListRequest>($@"ControlService/UserImport/paged?pagenum={pageNum - 1}", request);
+                var adUsers = await _cnsService.PostAsync<System.Collections.Generic.List<AdUser>, AdUserListRequest>($@"ControlService/UserImport/paged?pagenum={pageNum - 1}", request);
 
                 adUsers?.ForEach(adUser =>
                 {
