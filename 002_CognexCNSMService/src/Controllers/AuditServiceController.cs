@@ -51,28 +51,28 @@ namespace Cognex.CNSM.Service.Controllers
         [HttpGet]
         public async Task<AuditServiceConfig> GetAuditServerConfig()
         {
-            var auditService = _auditService.AuditSettings;
+            var auditSettings = _auditService.AuditSettings;
             bool avail = _localDb.IsAvailable();
             
-            if (!avail && auditService.UseLocal) {
-                auditService.UseLocal = false;
+            if (!avail && auditSettings.UseLocal) {
+                auditSettings.UseLocal = false;
             }
             if (
-                (!auditService.LocalAvailable & avail) ||
-                (auditService.LocalAvailable && !avail)
+                (!auditSettings.LocalAvailable & avail) ||
+                (auditSettings.LocalAvailable && !avail)
             ) {
-                auditService.LocalAvailable = avail;
+                auditSettings.LocalAvailable = avail;
                 if (avail) {
                     _localDb.Initialize("Cognex");
                 }
             }
 
-            if (string.IsNullOrEmpty(auditService.IP))
+            if (string.IsNullOrEmpty(auditSettings.IP))
             {
                 // Default to the service host
                 var serviceStatus = await _serviceRepo.GetServiceStatus();
-                auditService.IP = serviceStatus.HostName;
-                auditService.Port = "5753";
+                auditSettings.IP = serviceStatus.HostName;
+                auditSettings.Port = "5753";
             }
 
             return _auditService.AuditSettings;

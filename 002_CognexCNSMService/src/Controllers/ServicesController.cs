@@ -80,9 +80,9 @@ namespace Cognex.CNSM.Service.Controllers
         [HttpGet("config")]
         public async Task<ServiceConfiguration> GetServiceConfiguration()
         {
-            var policy = await mServiceRepo.GetServiceConfiguration();
+            var config = await mServiceRepo.GetServiceConfiguration();
 
-            return policy;
+            return config;
         }
 
         [HttpPost("config")]
