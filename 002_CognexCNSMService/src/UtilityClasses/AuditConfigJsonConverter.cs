@@ -16,8 +16,7 @@ namespace Cognex.CNSM.Service.UtilityClasses
         {
 
             // Load JObject from the value
-            JToken jObject = JToken.FromObject(value);         
-            JObject jo = (JObject)jObject;
+            JObject jo = (JObject)JToken.FromObject(value);
             JToken token = jo.SelectToken("Database.Password");
 
             string password = token?.Value<string>();

@@ -42,7 +42,7 @@ namespace Cognex.CNSM.Service.Services.CNS
             {
                 // The name is base64-encoded from UTF-8 so non-ASCII names survive as a header
                 // value; for example, "bob" becomes "Ym9i".
-                var userNameStr = httpContextAccessor.HttpContext.User.Identity.Name.ToString();
+                var userNameStr = httpContextAccessor.HttpContext.User.Identity.Name;
                 byte[] plainTextBytes = Encoding.UTF8.GetBytes(userNameStr);
                 string base64string = Convert.ToBase64String(plainTextBytes);
                 // TryAddWithoutValidation is used because "From" is normally an email-typed header
