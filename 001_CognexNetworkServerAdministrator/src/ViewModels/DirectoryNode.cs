@@ -103,8 +103,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         [Display(AutoGenerateField = false)]
         public bool IsDirty
         {
-            // Reads the flag alone; the repeated operand does not change the result.
-            get => _isDirty && _isDirty;
+            get => _isDirty;
             set
             {
                 if (_isDirty != value)
