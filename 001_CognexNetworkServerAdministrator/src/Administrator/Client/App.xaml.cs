@@ -199,7 +199,7 @@ namespace Administrator.Client
         /// LastActivityTime is the first tick after the latest input, and idle time is counted from
         /// up to 5 seconds after that input.
         /// </summary>
-        private void OnIdleTimerTick(object o, EventArgs sender)
+        private void OnIdleTimerTick(object sender, EventArgs e)
         {
             // IsIdle will be false if we detect user activity since last tick
             if (!IsIdle)

@@ -11,11 +11,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
     /// </summary>
     public static class FailSafe
     {
-        public static void Query(Action<IAsyncResult> call, IAsyncResult proxy, IBusy subject)
+        public static void Query(Action<IAsyncResult> call, IAsyncResult result, IBusy subject)
         {
             try
             {
-                call(proxy);
+                call(result);
             }
             catch (Exception e)
             {
@@ -37,11 +37,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             }
         }
 
-        public static T Query<T>(Func<IAsyncResult, T> call, IAsyncResult proxy, IBusy subject)
+        public static T Query<T>(Func<IAsyncResult, T> call, IAsyncResult result, IBusy subject)
         {
             try
             {
-                return call(proxy);
+                return call(result);
             }
             catch (Exception e)
             {

@@ -60,13 +60,13 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
 
         private void GetUsersPageCountCallBack(IAsyncResult result, UserImportConnectionConfig config)
         {
-            IUserImporter users = result.AsyncState as IUserImporter;
+            IUserImporter proxy = result.AsyncState as IUserImporter;
 
-            if (users != null)
+            if (proxy != null)
             {
                 try
                 {
-                    this._pageCount = users.End_GetUsersPageCount(result);
+                    this._pageCount = proxy.End_GetUsersPageCount(result);
 
                     // A count of zero leaves the new list empty and ends the busy state here,
                     // since no page is requested.
