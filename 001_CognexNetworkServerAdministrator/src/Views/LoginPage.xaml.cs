@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Cognex.NetworkServer.Administrator.Client.ViewModels;
+using Cognex.NetworkServer.ServiceBase.Internal;
 using GalaSoft.MvvmLight.Threading;
 
 namespace Cognex.NetworkServer.Administrator.Client.Views
@@ -98,9 +99,9 @@ namespace Cognex.NetworkServer.Administrator.Client.Views
         {
             try
             {
-                // The installer link uses the host that served the application, on fixed port
-                // 52444. If no valid URI can be built, the link is hidden.
-                Uri installer = new Uri("http://" + Application.Current.Host.Source.Host + ":52444/Admin/Cognex Certificate Authority Installer.exe");
+                // The installer link uses the host that served the application, on the fixed
+                // unsecured port. If no valid URI can be built, the link is hidden.
+                Uri installer = new Uri("http://" + Application.Current.Host.Source.Host + ":" + SolutionConfiguration.UnSecurePort + "/Admin/Cognex Certificate Authority Installer.exe");
                 CertificateDetectionLink.NavigateUri = installer;
                 CertificateDetectionLink.TargetName = "_blank";
             }
