@@ -51,7 +51,7 @@ namespace Cognex.NetworkServer.Administrator.Client.ViewModels
         public string GetLocalizedNameFromDictionary(Dictionary<string, string> dict, string defaultName)
         {
             string uiLanguage = LocalizationHelper.GetUILanguage().ToUpper();
-            string defaultLanguage = ("en").ToUpper();
+            string defaultLanguage = LocalizationHelper.DefaultLanguage.ToUpper();
             if (dict.ContainsKey(uiLanguage))
             {
                 return dict[uiLanguage];
