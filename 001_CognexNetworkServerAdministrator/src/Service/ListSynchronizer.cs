@@ -270,7 +270,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
             // Protocol errors are reported as a CDSException with code 1032.
             if (ex is ProtocolException)
             {
-                throw new CDSException(1032, new string[0]);
+                throw new CDSException(CDSException.GENERAL_COMMUNICATION_ERROR);
             }
 
             // An access-denied communication error is dropped after clearing the busy state.

@@ -23,7 +23,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
                 // a failed or timed-out connection, propagates as it is.
                 if (e is ProtocolException)
                 {
-                    throw new CDSException(1032);
+                    throw new CDSException(CDSException.GENERAL_COMMUNICATION_ERROR);
                 }
                 else
                 {
@@ -47,7 +47,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             {
                 if (e is ProtocolException)
                 {
-                    throw new CDSException(1032);
+                    throw new CDSException(CDSException.GENERAL_COMMUNICATION_ERROR);
                 }
                 else if (e is CDSException)
                 {
