@@ -321,7 +321,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
 
         private void RemoveSuccessfullAndDispose(T item, IDisposable subscription, bool isLast)
         {
-            RemoveAn(item);
+            RemoveFromCollection(item);
             subscription.Dispose();
             if (isLast)
             {
@@ -330,7 +330,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
             
         }
 
-        private void RemoveAn(T item)
+        private void RemoveFromCollection(T item)
         {
             // Matched by CognexUID, since the passed instance may not be the one held in
             // Collection.
@@ -345,7 +345,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
 
         private void RemoveSuccessfull(T item)
         {
-            RemoveAn(item);
+            RemoveFromCollection(item);
             IsBusy = false;
         }
                 
