@@ -270,7 +270,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
             // Protocol errors are reported as a CDSException with code 1032.
             if (ex is ProtocolException)
             {
-                throw new CDSException(1032, new string[0]);
+                throw new CDSException(CDSException.GENERAL_COMMUNICATION_ERROR);
             }
 
             // An access-denied communication error is dropped after clearing the busy state.
@@ -321,7 +321,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
 
         private void RemoveSuccessfullAndDispose(T item, IDisposable subscription, bool isLast)
         {
-            RemoveAn(item);
+            RemoveFromCollection(item);
             subscription.Dispose();
             if (isLast)
             {
@@ -330,7 +330,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
             
         }
 
-        private void RemoveAn(T item)
+        private void RemoveFromCollection(T item)
         {
             // Matched by CognexUID, since the passed instance may not be the one held in
             // Collection.
@@ -345,7 +345,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Service
 
         private void RemoveSuccessfull(T item)
         {
-            RemoveAn(item);
+            RemoveFromCollection(item);
             IsBusy = false;
         }
                 

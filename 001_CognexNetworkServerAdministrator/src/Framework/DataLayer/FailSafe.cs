@@ -11,11 +11,11 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
     /// </summary>
     public static class FailSafe
     {
-        public static void Query(Action<IAsyncResult> call, IAsyncResult proxy, IBusy subject)
+        public static void Query(Action<IAsyncResult> call, IAsyncResult result, IBusy subject)
         {
             try
             {
-                call(proxy);
+                call(result);
             }
             catch (Exception e)
             {
@@ -23,7 +23,7 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
                 // a failed or timed-out connection, propagates as it is.
                 if (e is ProtocolException)
                 {
-                    throw new CDSException(1032);
+                    throw new CDSException(CDSException.GENERAL_COMMUNICATION_ERROR);
                 }
                 else
                 {
@@ -37,17 +37,17 @@ namespace Cognex.NetworkServer.Administrator.Client.Framework.DataLayer
             }
         }
 
-        public static T Query<T>(Func<IAsyncResult, T> call, IAsyncResult proxy, IBusy subject)
+        public static T Query<T>(Func<IAsyncResult, T> call, IAsyncResult result, IBusy subject)
         {
             try
             {
-                return call(proxy);
+                return call(result);
             }
             catch (Exception e)
             {
                 if (e is ProtocolException)
                 {
-                    throw new CDSException(1032);
+                    throw new CDSException(CDSException.GENERAL_COMMUNICATION_ERROR);
                 }
                 else if (e is CDSException)
                 {
