@@ -561,9 +561,7 @@ namespace Cognex.NetworkServer.Manager {
     }
 
     public void CreateDefaultCER(string sslFolder) {
-      // ReSharper disable once StringLiteralTypo
-      var args = DefaultCACertPemToCer;
-      var psi = new ProcessStartInfo(Path.Combine(OpenLDAPInstallFolder, "openssl.exe"), args) {
+      var psi = new ProcessStartInfo(Path.Combine(OpenLDAPInstallFolder, "openssl.exe"), DefaultCACertPemToCer) {
         WorkingDirectory = sslFolder
       };
 
@@ -794,8 +792,7 @@ namespace Cognex.NetworkServer.Manager {
         }
 
         // Mono's Import throws PlatformNotSupportedException: the constructor reads the file.
-        var cert = new X509Certificate2(certFile);
-        return cert;
+        return new X509Certificate2(certFile);
       } catch (Exception e) {
         EventLog.WriteEntry(_evtLogSource, $"Exception in {nameof(GetServerCertificate)}\n{e}",
           EventLogEntryType.Error);

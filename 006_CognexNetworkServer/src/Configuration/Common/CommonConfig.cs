@@ -22,9 +22,7 @@ namespace Cognex.NetworkServer.Configuration.Common
                     Product
                 };
 
-                string folderPath = allFolders.Aggregate((a, b) => Path.Combine(a, b));
-
-                return folderPath;
+                return allFolders.Aggregate((a, b) => Path.Combine(a, b));
             }
         }
     }
