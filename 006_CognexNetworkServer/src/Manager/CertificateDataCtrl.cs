@@ -768,7 +768,7 @@ namespace Cognex.NetworkServer.Manager {
     }
 
     public static X509Certificate2 GetLatestCognexCaCertificate() {
-      var latestCert = (X509Certificate2)null;
+      X509Certificate2 latestCert = null;
       var latestDateTime = DateTime.MinValue;
       var certCollection = GetAllCognexCaCertificates();
       // Picks the certificate with the latest NotBefore, compared in UTC. Returns null when the

@@ -8,7 +8,7 @@ namespace Cognex.NetworkServer.ControlService.Application
             foreach (char c in asciiString)
             {
                 int tmp = c;
-                hex += string.Format("{0:x2}", (uint)System.Convert.ToUInt32(tmp.ToString()));
+                hex += string.Format("{0:x2}", System.Convert.ToUInt32(tmp.ToString()));
             }
             return hex;
         }
