@@ -373,9 +373,7 @@ namespace Cognex.NetworkServer.Monitor
                 }
 
                 // Mono's Import throws PlatformNotSupportedException: the constructor reads the file.
-                var cert = new X509Certificate2(path);
-
-                return cert;
+                return new X509Certificate2(path);
             }
             catch (Exception ex)
             {
