@@ -40,13 +40,12 @@ namespace Cognex.CogNode.Configuration
 
         public static DiscoveryConfiguration Discovery
         {
-            get { return _instance._discovery; ;
-            }
+            get { return _instance._discovery; }
         }
 
         public static FileHostConfiguration FileHost
         {
-            get { return _instance._filehost;; }
+            get { return _instance._filehost; }
         }
 
         public static CAPConfiguration AccessPolicy
