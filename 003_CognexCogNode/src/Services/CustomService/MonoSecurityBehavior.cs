@@ -150,14 +150,14 @@ namespace Cognex.CogNode.Services.CustomService
                         for (var j = 0; j < properties; j++)
                         {
                             blob.ReadByte();
-                            var type = blob.ReadByte();
+                            var type = (SerializationTypeCode)blob.ReadByte();
                             var name = blob.ReadSerializedString();
                             object value;
-                            if (type == 0x0E)
+                            if (type == SerializationTypeCode.String)
                             {
                                 value = blob.ReadSerializedString();
                             }
-                            else if (type == 0x02)
+                            else if (type == SerializationTypeCode.Boolean)
                             {
                                 value = blob.ReadBoolean();
                             }
