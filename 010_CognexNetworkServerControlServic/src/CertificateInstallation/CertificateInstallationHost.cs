@@ -59,7 +59,7 @@ namespace Cognex.NetworkServer.ControlService.Application.CertificateInstallatio
         {
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
             WebOperationContext.Current.OutgoingResponse.ContentType = "text/javascript";
-            return LoadFile(Path.Combine(@".\CertificateInstall\scripts\lib\",lib + @"\" + script), @".\CertificateInstall\scripts\lib\");
+            return LoadFile(lib + @"\" + script, @".\CertificateInstall\scripts\lib\");
         }
 
         public Stream GetLogoImage()
@@ -80,17 +80,22 @@ namespace Cognex.NetworkServer.ControlService.Application.CertificateInstallatio
         {
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.OK;
             WebOperationContext.Current.OutgoingResponse.ContentType = "application/json";
-            return LoadFile(Path.Combine(@".\CertificateInstall\languages\",langResource), @".\CertificateInstall\languages\");
+            return LoadFile(langResource, @".\CertificateInstall\languages\");
         }
 
+        /// <param name="folder">Where a name taken from the request is served from; fileName is relative to it.</param>
         private Stream LoadFile(string fileName, string folder = null)
         {
             try
             {
                 // A name taken from the request is served only from inside its folder.
-                if (folder != null && !Path.GetFullPath(fileName).StartsWith(Path.GetFullPath(folder), StringComparison.Ordinal))
+                if (folder != null)
                 {
-                    return null;
+                    fileName = Path.Combine(folder, fileName);
+                    if (!Path.GetFullPath(fileName).StartsWith(Path.GetFullPath(folder), StringComparison.Ordinal))
+                    {
+                        return null;
+                    }
                 }
                 return File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             }
